@@ -1,0 +1,6 @@
+using System.Collections.Generic;
+
+public interface IInputLayer
+{
+	bool should_continue_processing(List<TouchResult> touches);
+}

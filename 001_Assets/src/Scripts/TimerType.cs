@@ -1,0 +1,8 @@
+namespace CyleBex
+{
+    public enum TimerType
+    {
+        Stopwatch = 0,
+        Date = 1,
+    }
+}

@@ -1,0 +1,5 @@
+public struct VersionDetails
+{
+    public string Version;
+    public string ReleaseNotes;
+}

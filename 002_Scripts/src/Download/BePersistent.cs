@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class BePersistent : MonoBehaviour
+{
+	private void Awake()
+	{
+		DontDestroyOnLoad(gameObject);
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class BePersistant : MonoBehaviour
+{
+  void Awake ()
+  {
+    DontDestroyOnLoad (gameObject);
+  }
+}

@@ -1,0 +1,3 @@
+using UnityEngine;
+
+public delegate void CallbackRegistryDelegate(int index, GameObject game_object);
