@@ -1,0 +1,119 @@
+public class ABVariableInt : ABVariable<int>
+{
+    private readonly int? m_min;
+    private readonly int? m_max;
+
+    public ABVariableInt(string name, int default_value = 0, int? min = null, int? max = null) : base(name, default_value)
+    {
+        m_min = min;
+        m_max = max;
+    }
+
+    protected override int validate(int value)
+    {
+        if (m_min.HasValue && value < m_min.Value) {
+            value = m_min.Value;
+        }
+        if (m_max.HasValue && value > m_max.Value) {
+            value = m_max.Value;
+        }
+        return value;
+    }
+}
+
+
+public class ABVariableFloat : ABVariable<float>
+{
+    private readonly float? m_min;
+    private readonly float? m_max;
+
+    public ABVariableFloat(string name, float default_value = 0f, float? min = null, float? max = null) : base(name, default_value)
+    {
+        m_min = min;
+        m_max = max;
+    }
+
+    protected override float validate(float value)
+    {
+        if (m_min.HasValue && value < m_min.Value) {
+            value = m_min.Value;
+        }
+        if (m_max.HasValue && value > m_max.Value) {
+            value = m_max.Value;
+        }
+        return value;
+    }
+}
+
+
+public class ABVariableBool : ABVariable<bool>
+{
+    public ABVariableBool(string name, bool default_value = false) : base(name, default_value)
+    {
+    }
+}
+
+
+public class ABVariableString : ABVariable<string>
+{
+    public ABVariableString(string name, string default_value = "") : base(name, default_value ?? string.Empty)
+    {
+    }
+
+    protected override string validate(string value)
+    {
+        return value ?? string.Empty;
+    }
+}
+
+
+public class ABVariableArrayString : ABVariable<string[]>
+{
+    public ABVariableArrayString(string name, string[] default_value = null) : base(name, default_value ?? new string[0])
+    {
+    }
+
+    protected override string[] validate(string[] value)
+    {
+        return value ?? new string[0];
+    }
+}
+
+
+public class ABVariableArrayInt : ABVariable<int[]>
+{
+    public ABVariableArrayInt(string name, int[] default_value = null) : base(name, default_value ?? new int[0])
+    {
+    }
+
+    protected override int[] validate(int[] value)
+    {
+        return value ?? new int[0];
+    }
+}
+
+
+public class ABVariableArrayFloat : ABVariable<float[]>
+{
+    public ABVariableArrayFloat(string name, float[] default_value = null) : base(name, default_value ?? new float[0])
+    {
+    }
+
+    protected override float[] validate(float[] value)
+    {
+        return value ?? new float[0];
+    }
+}
+
+
+public class ABVariableArrayBool : ABVariable<bool[]>
+{
+    public ABVariableArrayBool(string name, bool[] default_value = null) : base(name, default_value ?? new bool[0])
+    {
+    }
+
+    protected override bool[] validate(bool[] value)
+    {
+        return value ?? new bool[0];
+    }
+}
