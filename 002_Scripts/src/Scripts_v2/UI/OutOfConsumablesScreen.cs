@@ -83,7 +83,7 @@ public class OutOfConsumablesScreen : MonoBehaviourSingleton<OutOfConsumablesScr
 			event_data = new MetricEventData(event_name, primary_type, secondary_type, data);
 		}
 		
-		CentralMetricsHandler.Instance.track_event(event_data, MetricsLevel.Level30);
+		CentralMetricsHandler.Instance.track_event(event_data, MetricsLevel.Normal);
 	}
 	
 	private void disable_on_grabs_gain(NamedValueBase named_value)

@@ -55,14 +55,14 @@ public class PerformanceMonitor : MonoBehaviour
         }
 
         Dictionary<string, string> event_data = new Dictionary<string, string> { { "Type", load_type } };
-        Metrics.track_event(new MetricEventData("LoadTimes", "Performance", event_data, load_time), MetricsLevel.DEBUG);
+        Metrics.track_event(new MetricEventData("LoadTimes", "Performance", event_data, load_time), MetricsLevel.Debug);
     }
 
     public static void log_average_fps()
     {
         float avgFPS = (float)(s_total_frame_count / s_total_frame_time);
 
-        Metrics.track_event(new MetricEventData("AvgFPS", "Performance", null, (int)avgFPS), MetricsLevel.DEBUG);
+        Metrics.track_event(new MetricEventData("AvgFPS", "Performance", null, (int)avgFPS), MetricsLevel.Debug);
 
         //reset our static fields in case monitor used again...
         s_total_frame_count = 0;

@@ -165,7 +165,7 @@ public class CentralMetricsHandler : Singleton<CentralMetricsHandler>
         Metrics.add_global_event_data(TOTAL_KEY_PREFIX + VIDEO_GRABS_KEY, m_per_lifetime_stats.VideoRewards.ToString());
     }
 
-    public void track_event(MetricEventData event_data, MetricsLevel level = MetricsLevel.SERIOUS)
+    public void track_event(MetricEventData event_data, MetricsLevel level = MetricsLevel.High)
     {
         refresh_global_game_data();
         Metrics.track_event(event_data, level);
@@ -226,7 +226,7 @@ public class CentralMetricsHandler : Singleton<CentralMetricsHandler>
         };
 
         MetricEventData event_data = new MetricEventData("Collect", "Items", cd_dict);
-        track_event(event_data, MetricsLevel.SERIOUS);
+        track_event(event_data, MetricsLevel.High);
     }
 	
 	public void track_claw_results(string claw_name, string joystick_name, string item_collected_name, ItemBase item, bool grab_successful)
@@ -242,7 +242,7 @@ public class CentralMetricsHandler : Singleton<CentralMetricsHandler>
         };
 
         MetricEventData event_data = new MetricEventData("ClawResults", cd_dict);
-        track_event(event_data, MetricsLevel.SERIOUS);
+        track_event(event_data, MetricsLevel.High);
 	}
 
     private string get_item_type_string(ItemBase.ItemType item_type)
@@ -278,7 +278,7 @@ public class CentralMetricsHandler : Singleton<CentralMetricsHandler>
         };
 
         MetricEventData event_data = new MetricEventData("Used", "Power", cd_dict);
-        track_event(event_data, MetricsLevel.SERIOUS);
+        track_event(event_data, MetricsLevel.High);
 	}
 
     public void track_ui_button_pressed(string screen_name, string button_name)
@@ -290,7 +290,7 @@ public class CentralMetricsHandler : Singleton<CentralMetricsHandler>
         };
 
         MetricEventData event_data = new MetricEventData("ButtonPressed", UI_KEY, cd_dict);
-        track_event(event_data, MetricsLevel.SERIOUS);
+        track_event(event_data, MetricsLevel.High);
     }
 
     void on_purchase_successful_listener(IAPOffer offer)
@@ -309,7 +309,7 @@ public class CentralMetricsHandler : Singleton<CentralMetricsHandler>
         };
 
         MetricEventData event_data = new MetricEventData("MissionCompleted", "Progression", cd_dict);
-        track_event(event_data, MetricsLevel.NORMAL);
+        track_event(event_data, MetricsLevel.Normal);
 
         // Handle AppsFlyer tracking of tutorial missions.
         MissionSystemBase ms_instance = MissionSystemBase.get_instance();
@@ -371,7 +371,7 @@ public class CentralMetricsHandler : Singleton<CentralMetricsHandler>
         };
 
         MetricEventData event_data = new MetricEventData("Completed", "Collection", cd_dict);
-        track_event(event_data, MetricsLevel.NORMAL);
+        track_event(event_data, MetricsLevel.Normal);
     }
 
     void on_puzzle_completed_listener(string puzzle_name, int num_times_completed)
@@ -384,7 +384,7 @@ public class CentralMetricsHandler : Singleton<CentralMetricsHandler>
         };
 
         MetricEventData event_data = new MetricEventData("Completed", "Collection", cd_dict);
-        track_event(event_data, MetricsLevel.NORMAL);
+        track_event(event_data, MetricsLevel.Normal);
     }
 
     void on_tier_traded_in_listener(string prizeline_name, int new_tier, int num_times_traded_in)
@@ -397,7 +397,7 @@ public class CentralMetricsHandler : Singleton<CentralMetricsHandler>
         };
 
         MetricEventData event_data = new MetricEventData("Traded", "Collection", cd_dict);
-        track_event(event_data, MetricsLevel.NORMAL);
+        track_event(event_data, MetricsLevel.Normal);
     }
 
     public void on_xp_gained_listener(float xp_gained, float previous_xp_amount, float new_xp_amount_before_leveling_up, float current_xp_amount, float xp_to_next_level, string reward_source)
@@ -413,7 +413,7 @@ public class CentralMetricsHandler : Singleton<CentralMetricsHandler>
         };
 
         MetricEventData event_data = new MetricEventData("XPEarned", "Resources", cd_dict);
-        track_event(event_data, MetricsLevel.NORMAL);
+        track_event(event_data, MetricsLevel.Normal);
     }
 
     void on_level_changed_listener(int new_level, int xp_earned_over_last_level)
@@ -434,7 +434,7 @@ public class CentralMetricsHandler : Singleton<CentralMetricsHandler>
         };
 
         MetricEventData event_data = new MetricEventData("LevelUp", "Progression", cd_dict);
-        track_event(event_data, MetricsLevel.MISSING_DEPENDENCY);
+        track_event(event_data, MetricsLevel.High);
 
         // Reset the per level stats
         m_per_level_stats = new ProgressionStats();
@@ -500,7 +500,7 @@ public class CentralMetricsHandler : Singleton<CentralMetricsHandler>
         };
         
         MetricEventData event_data = new MetricEventData("LevelProgress", "Progression", cd_dict);
-        track_event(event_data, MetricsLevel.SERIOUS);
+        track_event(event_data, MetricsLevel.High);
 
         // NOTE: Per level stats are not reset here because if the player quits out, they'll restart at the beginning of the level they were working on.
     }
@@ -529,7 +529,7 @@ public class CentralMetricsHandler : Singleton<CentralMetricsHandler>
         };
 
         MetricEventData event_data = new MetricEventData("SessionEnd", "Progression", cd_dict);
-        track_event(event_data, MetricsLevel.SERIOUS);
+        track_event(event_data, MetricsLevel.High);
 
         m_per_session_stats = new ProgressionStats();
     }
@@ -543,7 +543,7 @@ public class CentralMetricsHandler : Singleton<CentralMetricsHandler>
         Dictionary<string, string> dict = new Dictionary<string, string>();
         dict.Add(TYPE_KEY, earn_source_type);
         MetricEventData event_data = new MetricEventData("CoinsEarned", "Resources", dict, coins_earned);
-        track_event(event_data, MetricsLevel.NORMAL);
+        track_event(event_data, MetricsLevel.Normal);
     }
 	
     void on_currency_spent_listener(int coins_spent, string spend_source_type, string item_bought)
@@ -552,7 +552,7 @@ public class CentralMetricsHandler : Singleton<CentralMetricsHandler>
         dict.Add(NAME_KEY, item_bought);
         dict.Add(TYPE_KEY, spend_source_type);
         MetricEventData event_data = new MetricEventData("CoinsSpent", "Resources", dict, coins_spent);
-        track_event(event_data, MetricsLevel.NORMAL);
+        track_event(event_data, MetricsLevel.Normal);
     }
 
     public void on_energy_gained_listener(int energy_gained, string reward_source)
@@ -560,7 +560,7 @@ public class CentralMetricsHandler : Singleton<CentralMetricsHandler>
         Dictionary<string, string> dict = new Dictionary<string, string>();
 		dict.Add(TYPE_KEY, reward_source);
         MetricEventData event_data = new MetricEventData("EnergyEarned", "Resources", dict, energy_gained);
-        track_event(event_data, MetricsLevel.NORMAL);
+        track_event(event_data, MetricsLevel.Normal);
     }
 
     public void on_grabs_gained_listener(int grabs_gained, string reward_source)
@@ -588,7 +588,7 @@ public class CentralMetricsHandler : Singleton<CentralMetricsHandler>
             Dictionary<string, string> dict = new Dictionary<string, string>();
             dict.Add(TYPE_KEY, reward_source);
             MetricEventData event_data = new MetricEventData("GrabsEarned", "Resources", dict, grabs_gained);
-            track_event(event_data, MetricsLevel.NORMAL);
+            track_event(event_data, MetricsLevel.Normal);
         }
     }
 
@@ -596,21 +596,21 @@ public class CentralMetricsHandler : Singleton<CentralMetricsHandler>
     {
         Dictionary<string, string> data = new Dictionary<string, string>();
         data.Add(TYPE_KEY,type);
-        track_event(new MetricEventData(BUTTON_PRESSED_KEY, "Notification", "Local", data),MetricsLevel.SERIOUS);
+        track_event(new MetricEventData(BUTTON_PRESSED_KEY, "Notification", "Local", data),MetricsLevel.High);
     }
 
     public void on_toast_displayed_listener(Dictionary<string, string> additional_data)
     {
-        track_event(new MetricEventData("Displayed", "Toast", additional_data), MetricsLevel.SERIOUS);
+        track_event(new MetricEventData("Displayed", "Toast", additional_data), MetricsLevel.High);
     }
 
     public void on_tip_displayed_listener(Dictionary<string, string> additional_data)
     {
-        track_event(new MetricEventData("Displayed", "Tip", additional_data), MetricsLevel.SERIOUS);
+        track_event(new MetricEventData("Displayed", "Tip", additional_data), MetricsLevel.High);
     }
 
     public void on_clickable_pressed_listener(Dictionary<string, string> additional_data)
     {
-        track_event(new MetricEventData("ButtonPressed", UI_KEY, additional_data), MetricsLevel.SERIOUS);
+        track_event(new MetricEventData("ButtonPressed", UI_KEY, additional_data), MetricsLevel.High);
     }
 }

@@ -651,7 +651,7 @@ public class GameUIManager : MonoBehaviour
 				{ 
 					{ "ButtonName" , "FreeGrabs_" + placement.ToString() }
 				}),
-			MetricsLevel.All ); 
+			MetricsLevel.Vital ); 
 
 		FreeGrabsAlert.deactivate();
 
@@ -703,7 +703,7 @@ public class GameUIManager : MonoBehaviour
 				{ 
 					{ "ButtonName" , "FreeCoins_" + placement.ToString() }
 				}),
-			MetricsLevel.All ); 
+			MetricsLevel.Vital ); 
 
 		if( NetworkStateManager.isConnected == false )
 		{

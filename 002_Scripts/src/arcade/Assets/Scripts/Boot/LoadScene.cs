@@ -20,14 +20,14 @@ public class LoadScene : MonoBehaviour
     {
         if(Debug.isDebugBuild)
         {
-            DebugManager.LogLevel = LogLevel.NONE;
+            DebugManager.LogLevel = LogLevel.LogNone;
         }
         
         if (Debug.isDebugBuild)
         {
             m_pending_android_permissions.Enqueue(
                 CyleBex.NativeUtilities.AndroidDangerousPermissions.
-                    PERMISSION_ACCESS_COARSE_LOCATION);
+                    ACCESS_COARSE_LOCATION);
         }
 
         request_pending_android_permission();

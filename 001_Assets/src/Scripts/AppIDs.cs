@@ -1,0 +1,57 @@
+using System.Collections.Generic;
+
+// The game's ids and keys with the services it uses, by ValidAppIDs. An id the game has none for is empty.
+public static class AppIDs
+{
+    private static readonly Dictionary<ValidAppIDs, string> s_string_ids = new Dictionary<ValidAppIDs, string>()
+    {
+        { ValidAppIDs.TapjoySdkKey, "tapjoy-sdk-key" },
+    };
+
+    // ids that are lists, e.g. TapjoyPayPerActionIDs as "game_event:tapjoy_event_id" pairs
+    private static readonly Dictionary<ValidAppIDs, string[]> s_list_ids = new Dictionary<ValidAppIDs, string[]>()
+    {
+        { ValidAppIDs.TapjoyPayPerActionIDs, new string[0] },
+    };
+
+    public static bool has_string_id(ValidAppIDs id)
+    {
+        string[] list;
+        if (s_list_ids.TryGetValue(id, out list))
+        {
+            return list.Length > 0;
+        }
+        return !string.IsNullOrEmpty(get_string_id(id));
+    }
+
+    private static string get_string_id(ValidAppIDs id)
+    {
+        string value;
+        return s_string_ids.TryGetValue(id, out value) ? value : string.Empty;
+    }
+
+    private static IEnumerable<string> get_list_id(ValidAppIDs id)
+    {
+        string[] list;
+        return s_list_ids.TryGetValue(id, out list) ? list : new string[0];
+    }
+
+    public static string TapjoySdkKey { get { return get_string_id(ValidAppIDs.TapjoySdkKey); } }
+    public static IEnumerable<string> TapjoyPayPerActionIDs { get { return get_list_id(ValidAppIDs.TapjoyPayPerActionIDs); } }
+
+    public static string AdMobID { get { return get_string_id(ValidAppIDs.AdMobBannerID); } }
+    public static string ChartboostID { get { return get_string_id(ValidAppIDs.ChartboostID); } }
+    public static string ChartboostSignature { get { return get_string_id(ValidAppIDs.ChartboostSignature); } }
+    public static string FyberAppID { get { return get_string_id(ValidAppIDs.FyberAppID); } }
+    public static string FyberSecurityKey { get { return get_string_id(ValidAppIDs.FyberSecurityKey); } }
+    public static string InMobiBannerID { get { return get_string_id(ValidAppIDs.InMobiBannerID); } }
+    public static string InMobiInterstitialID { get { return get_string_id(ValidAppIDs.InMobiInterstitialID); } }
+    public static string MillennialMediaBannerID { get { return get_string_id(ValidAppIDs.MillennialMediaBannerID); } }
+    public static string MillennialMediaInterstitialID { get { return get_string_id(ValidAppIDs.MillennialMediaInterstitialID); } }
+    public static string MillennialMediaTrackingID { get { return get_string_id(ValidAppIDs.MillennialMediaTrackingID); } }
+    public static string MoPubBannerID { get { return get_string_id(ValidAppIDs.MoPubBannerID); } }
+    public static string MoPubInterstitialID { get { return get_string_id(ValidAppIDs.MoPubInterstitialID); } }
+    public static string MoPubIncentivizedID { get { return get_string_id(ValidAppIDs.MoPubIncentivizedID); } }
+    public static string PlayhavenID { get { return get_string_id(ValidAppIDs.PlayhavenID); } }
+    public static string PlayhavenSecret { get { return get_string_id(ValidAppIDs.PlayhavenSecret); } }
+}
