@@ -41,12 +41,7 @@ namespace SimpleJSON
 	{
 		public abstract JSONNodeType Tag { get; }
 
-		public bool IsArray { get { return Tag == JSONNodeType.Array; } }
-		public bool IsObject { get { return Tag == JSONNodeType.Object; } }
-		public bool IsString { get { return Tag == JSONNodeType.String; } }
-		public bool IsNumber { get { return Tag == JSONNodeType.Number; } }
 		public bool IsBoolean { get { return Tag == JSONNodeType.Boolean; } }
-		public bool IsNull { get { return Tag == JSONNodeType.NullValue; } }
 
 		// a child by position or by key: null where there is none
 		public virtual JSONNode this[int index]
@@ -138,26 +133,6 @@ namespace SimpleJSON
 
 		internal abstract void write(Utf8JsonWriter writer);
 
-		public static implicit operator JSONNode(string value)
-		{
-			return value == null ? (JSONNode)new JSONNull() : new JSONString(value);
-		}
-
-		public static implicit operator JSONNode(double value)
-		{
-			return new JSONNumber(value);
-		}
-
-		public static implicit operator JSONNode(bool value)
-		{
-			return new JSONBool(value);
-		}
-
-		public static implicit operator string(JSONNode node)
-		{
-			return node == null ? null : node.Value;
-		}
-
 		internal static JSONNode from_element(JsonElement element)
 		{
 			switch (element.ValueKind)
@@ -216,40 +191,6 @@ namespace SimpleJSON
 				else
 				{
 					m_members[index] = new KeyValuePair<string, JSONNode>(key, node);
-				}
-			}
-		}
-
-		public override JSONNode this[int index]
-		{
-			get { return index < 0 || index >= m_members.Count ? null : m_members[index].Value; }
-			set
-			{
-				if (index >= 0 && index < m_members.Count)
-				{
-					m_members[index] = new KeyValuePair<string, JSONNode>(m_members[index].Key, value ?? new JSONNull());
-				}
-			}
-		}
-
-		public override IEnumerable<string> Keys
-		{
-			get
-			{
-				foreach (KeyValuePair<string, JSONNode> member in m_members)
-				{
-					yield return member.Key;
-				}
-			}
-		}
-
-		public override IEnumerable<JSONNode> Children
-		{
-			get
-			{
-				foreach (KeyValuePair<string, JSONNode> member in m_members)
-				{
-					yield return member.Value;
 				}
 			}
 		}

@@ -147,6 +147,7 @@ public static class DeviceUtilities {
 
     // The answer comes through NativeUtilitiesCallbackManager.OnRequestPermissionsResultGranted/Denied.
     public static void check_and_request_permission(AndroidDangerousPermissions permission) {
+        // the receiver of the device's answer
         NativeUtilitiesCallbackManager callback_manager = NativeUtilitiesCallbackManager.Instance;
         if (IsAndroid) {
             DeviceUtilitiesAndroid.check_and_request_permission(permission);
@@ -167,8 +168,9 @@ public static class DeviceUtilities {
         int request_id = s_next_dialog_request_id++;
         s_dialog_callbacks[request_id] = new Action[] { on_positive, on_negative };
 
-        NativeUtilitiesCallbackManager callback_manager = NativeUtilitiesCallbackManager.Instance;
         if (IsAndroid) {
+            // the receiver of the device's answer
+            NativeUtilitiesCallbackManager callback_manager = NativeUtilitiesCallbackManager.Instance;
             DeviceUtilitiesAndroid.show_native_dialog(request_id, title, message, button_positive, button_negative ?? string.Empty, should_negative_be_bold);
             return;
         }

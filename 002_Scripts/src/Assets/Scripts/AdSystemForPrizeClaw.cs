@@ -58,7 +58,7 @@ public class AdSystemForPrizeClaw : MonoBehaviourSingleton<AdSystemForPrizeClaw>
         //overriding this here so that the local copy of AdSystem doesn't get removed accidentally
         if (Debug.isDebugBuild)
         {
-            DebugManager.LogLevel = LogLevel.NONE;
+            DebugManager.LogLevel = LogLevel.LogNone;
         }
     }
 

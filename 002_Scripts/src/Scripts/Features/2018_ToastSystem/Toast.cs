@@ -492,7 +492,7 @@ public class ToastRateUs : Toast
     {
         this.m_has_been_tapped = true;
         SaveSystem.set_bool("Toast::" + this.Identifier.ToString() + "::completed", true);
-        Application.OpenURL(URLData.Instance.get_url_by_app_type(AppType.High_Roller_Store));
+        Application.OpenURL(URLData.Instance.get_url_by_app_type(AppType.PrizeClaw));
     }
 
     protected override Dictionary<string, string> generate_metric_data()
