@@ -1,5 +1,4 @@
 // Stand-in for NGUI's UIGrid: lays its children out in a column, one every cellHeight pixels downwards, the active ones ordered by name (as the game's lists use it).
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 

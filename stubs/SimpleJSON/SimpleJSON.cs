@@ -1,5 +1,4 @@
 // Stand-in for the SimpleJSON library (namespace SimpleJSON): a tree of JSON nodes, parsed with System.Text.Json's JsonDocument and written with its Utf8JsonWriter.
-using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -43,7 +42,7 @@ namespace SimpleJSON
 
 		public bool IsBoolean { get { return Tag == JSONNodeType.Boolean; } }
 
-		// a child by position or by key: null where there is none
+		// a child by position or by key: null where there is none; a value has no children, so setting one on it does nothing
 		public virtual JSONNode this[int index]
 		{
 			get { return null; }
@@ -65,16 +64,6 @@ namespace SimpleJSON
 		public virtual string Value
 		{
 			get { return ""; }
-		}
-
-		public virtual IEnumerable<string> Keys
-		{
-			get { yield break; }
-		}
-
-		public virtual IEnumerable<JSONNode> Children
-		{
-			get { yield break; }
 		}
 
 		public virtual double AsDouble
@@ -239,11 +228,6 @@ namespace SimpleJSON
 				}
 				m_items[index] = value ?? new JSONNull();
 			}
-		}
-
-		public override IEnumerable<JSONNode> Children
-		{
-			get { return m_items; }
 		}
 
 		public void Add(JSONNode item)

@@ -13,6 +13,11 @@ namespace UnityEngine
 		{
 		}
 
+		public ReturnType Call<ReturnType>(string method_name, params object[] args)
+		{
+			return default(ReturnType);
+		}
+
 		public void CallStatic(string method_name, params object[] args)
 		{
 		}

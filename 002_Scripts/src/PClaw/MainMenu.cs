@@ -287,7 +287,7 @@ public class MainMenu : MonoBehaviour
 			{
 				AppsFlyer.track_event("SessionStart", SessionManager.num_sessions_played);
 
-				if (NetworkStateManager.isConnected)
+				if (NetworkStateManager.is_connected())
 				{
 					if (m_delayed_game_start_coroutine == null)
 					{
@@ -296,7 +296,7 @@ public class MainMenu : MonoBehaviour
 				}
 				else
 				{
-					NetworkStateManager.OnConnectedEvent += on_connection_change_listener;
+					NetworkStateManager.add_connected_event(on_connection_change_listener);
 					AdSystem.OnInterstitialDisplayedEvent += on_interstitial_displayed_listener;
 					AdSystem.OnIncentivizedDisplayedEvent += on_incentivized_displayed_listener;
 				}
@@ -322,7 +322,7 @@ public class MainMenu : MonoBehaviour
 			return;
 		}
 
-		NetworkStateManager.OnConnectedEvent -= on_connection_change_listener;
+		NetworkStateManager.remove_connected_event(on_connection_change_listener);
 
 		if (m_delayed_game_start_coroutine == null)
 		{
@@ -332,7 +332,7 @@ public class MainMenu : MonoBehaviour
 
 	private void on_interstitial_displayed_listener(string provider, string placement)
 	{
-		NetworkStateManager.OnConnectedEvent -= on_connection_change_listener;
+		NetworkStateManager.remove_connected_event(on_connection_change_listener);
 		AdSystem.OnInterstitialDisplayedEvent -= on_interstitial_displayed_listener;
 		AdSystem.OnIncentivizedDisplayedEvent -= on_incentivized_displayed_listener;
 
@@ -344,7 +344,7 @@ public class MainMenu : MonoBehaviour
 
 	private void on_incentivized_displayed_listener(string provider, string placement)
 	{
-		NetworkStateManager.OnConnectedEvent -= on_connection_change_listener;
+		NetworkStateManager.remove_connected_event(on_connection_change_listener);
 		AdSystem.OnInterstitialDisplayedEvent -= on_interstitial_displayed_listener;
 		AdSystem.OnIncentivizedDisplayedEvent -= on_incentivized_displayed_listener;
 
@@ -395,7 +395,7 @@ public class MainMenu : MonoBehaviour
 
 	void OnDestroy()
 	{			
-		NetworkStateManager.OnConnectedEvent -= on_connection_change_listener;
+		NetworkStateManager.remove_connected_event(on_connection_change_listener);
 		AdSystem.OnInterstitialDisplayedEvent -= on_interstitial_displayed_listener;
 		AdSystem.OnIncentivizedDisplayedEvent -= on_incentivized_displayed_listener;
 	}
@@ -1089,7 +1089,7 @@ public class MainMenu : MonoBehaviour
 
 	public void show_video(string placement)
 	{
-		if (NetworkStateManager.isConnected)
+		if (NetworkStateManager.is_connected())
 		{
 			// Add session count information here as well
 			CentralMetricsHandler.Instance.refresh_global_game_data();

@@ -306,7 +306,7 @@ public class AdSystemForPrizeClaw : MonoBehaviourSingleton<AdSystemForPrizeClaw>
 
     void on_internal_banner_touched(AppType data)
     {
-        if(!NetworkStateManager.isConnected)
+        if(!NetworkStateManager.is_connected())
         {
             GameUIManager game_ui_manager = GameUIManager.get_instance();
             if(game_ui_manager != null)

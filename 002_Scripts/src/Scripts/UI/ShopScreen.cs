@@ -247,7 +247,7 @@ public class ShopScreen : MonoBehaviourSingleton<ShopScreen>
 
     private void try_to_purchase_iap(ShopItem item)
 	{
-		if (!NetworkStateManager.isConnected)
+		if (!NetworkStateManager.is_connected())
 		{
 			var game_ui_manager = GameUIManager.get_instance();
 			if (game_ui_manager)

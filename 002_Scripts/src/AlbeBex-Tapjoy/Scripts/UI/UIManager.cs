@@ -185,7 +185,7 @@ public class UIManager : MonoBehaviourSingleton<UIManager>
         }
 
         tween_ref.from = tween_ref.value;
-        TweenHelper.play(tween_ref, true);
+        TweenHelper.play(tween_ref, true, true);
     }
 
     void toggle_faded_background(bool visible, FadedBackgroundType faded_background_type, bool is_instant)

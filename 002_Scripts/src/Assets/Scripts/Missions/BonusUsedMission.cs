@@ -54,11 +54,11 @@ public class BonusUsedMission : Mission {
 
   public override void save_instance_data(int scene) {
     base.save_instance_data(scene);
-    SaveSystem.set_int(make_player_prefs_prefix(scene) + "use_count", m_use_count);
+    SaveSystem.SetInt(make_player_prefs_prefix(scene) + "use_count", m_use_count);
   }
 
   public override void load_instance_data(int scene) {
     base.load_instance_data(scene);
-    m_use_count = Mathf.Clamp(SaveSystem.get_int(make_player_prefs_prefix(scene) + "use_count", m_use_count), 0, m_num_times);
+    m_use_count = Mathf.Clamp(SaveSystem.GetInt(make_player_prefs_prefix(scene) + "use_count", m_use_count), 0, m_num_times);
   }
 }

@@ -363,12 +363,12 @@ public abstract class Mission : MonoBehaviour
 
     public virtual void save_instance_data(int scene)
     {
-        SaveSystem.set_float(make_player_prefs_prefix(scene) + "progress", m_progress);
+        SaveSystem.SetFloat(make_player_prefs_prefix(scene) + "progress", m_progress);
     }
 
     public virtual void load_instance_data(int scene)
     {
-        m_progress = SaveSystem.get_float(make_player_prefs_prefix(scene) + "progress", m_progress);
+        m_progress = SaveSystem.GetFloat(make_player_prefs_prefix(scene) + "progress", m_progress);
     }
 
     public MainSubHUDManager.Arrows get_tutorial_arrow()

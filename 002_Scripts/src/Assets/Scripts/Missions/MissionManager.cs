@@ -465,28 +465,28 @@ public class MissionManager : MonoBehaviour {
           normal_mission_id = m_current_mission.get_mission_identifier();
         }
       }
-      SaveSystem.set_int("MissionManager::global_mission_id", global_mission_id);
-      SaveSystem.set_int("MissionManager::scene_" + scene + "::normal_mission_id", normal_mission_id);
-      SaveSystem.set_int("MissionManager::scene_" + scene + "::prerequisite_mission", m_current_mission.get_prerequisite_mission_index());
+      SaveSystem.SetInt("MissionManager::global_mission_id", global_mission_id);
+      SaveSystem.SetInt("MissionManager::scene_" + scene + "::normal_mission_id", normal_mission_id);
+      SaveSystem.SetInt("MissionManager::scene_" + scene + "::prerequisite_mission", m_current_mission.get_prerequisite_mission_index());
       m_current_mission.save_instance_data(scene);
     } else {
-      SaveSystem.set_int("MissionManager::global_mission_id", -1);
-      SaveSystem.set_int("MissionManager::scene_" + scene + "::normal_mission_id", -1);
-      SaveSystem.set_int("MissionManager::scene_" + scene + "::prerequisite_mission", -1);
+      SaveSystem.SetInt("MissionManager::global_mission_id", -1);
+      SaveSystem.SetInt("MissionManager::scene_" + scene + "::normal_mission_id", -1);
+      SaveSystem.SetInt("MissionManager::scene_" + scene + "::prerequisite_mission", -1);
     }
 
     UnityHelper.save_bitarray_with_prefix("MissionManager::global_completion_status_", global_completion_status);
     UnityHelper.save_bitarray_with_prefix("MissionManager::scene_" + scene + "::normal_completion_status_", normal_completion_status);
     UnityHelper.save_bitarray_with_prefix("MissionManager::scene_" + scene + "::prereq_completion_status_", m_prerequisite_completion_status);
-    SaveSystem.set_int("MissionManager::scene_" + scene + "::num_times_missions_reset", m_num_times_missions_reset);
+    SaveSystem.SetInt("MissionManager::scene_" + scene + "::num_times_missions_reset", m_num_times_missions_reset);
   }
 
   public void load_instance_data(int scene) {
-    m_loaded_instance_data_version = SaveSystem.get_int("MissionManager::INSTANCE_DATA_VERSION", 0);
+    m_loaded_instance_data_version = SaveSystem.GetInt("MissionManager::INSTANCE_DATA_VERSION", 0);
 
     // Get mission IDs
-    int global_mission_id = SaveSystem.get_int("MissionManager::global_mission_id", 0);
-    int normal_mission_id = SaveSystem.get_int("MissionManager::scene_" + scene + "::normal_mission_id", SaveSystem.get_int("MissionManager::scene_" + scene + "::current_mission", -1) + SaveSystem.get_int("MissionManager::scene_" + scene + "::current_mission_complete", 0));
+    int global_mission_id = SaveSystem.GetInt("MissionManager::global_mission_id", 0);
+    int normal_mission_id = SaveSystem.GetInt("MissionManager::scene_" + scene + "::normal_mission_id", SaveSystem.GetInt("MissionManager::scene_" + scene + "::current_mission", -1) + SaveSystem.GetInt("MissionManager::scene_" + scene + "::current_mission_complete", 0));
 
     if (m_loaded_instance_data_version == 0) {
       // We used to assign missions an identifier based on their order in the hierarchy.
@@ -498,7 +498,7 @@ public class MissionManager : MonoBehaviour {
       }
     }
 
-    int prerequisite_mission = SaveSystem.get_int("MissionManager::scene_" + scene + "::prerequisite_mission", -1);
+    int prerequisite_mission = SaveSystem.GetInt("MissionManager::scene_" + scene + "::prerequisite_mission", -1);
 
     BitArray normal_completion_status = UnityHelper.load_bitarray_with_prefix("MissionManager::scene_" + scene + "::normal_completion_status_", m_max_identifier + 1);
     m_prerequisite_completion_status = UnityHelper.load_bitarray_with_prefix("MissionManager::scene_" + scene + "::prereq_completion_status_", m_prerequisite_missions.Length);
@@ -589,14 +589,14 @@ public class MissionManager : MonoBehaviour {
       Debug.LogError("Ended load with null mission!");
     }
 
-    m_num_times_missions_reset = SaveSystem.get_int("MissionManager::scene_" + scene + "::num_times_missions_reset", m_num_times_missions_reset);
+    m_num_times_missions_reset = SaveSystem.GetInt("MissionManager::scene_" + scene + "::num_times_missions_reset", m_num_times_missions_reset);
   }
 
   private void version_changed(int from_version, int to_version) {
     if (m_current_mission.is_prerequisite_mission() && !m_current_mission.meets_prerequisites()) {
       resume_mission();
     }
-    SaveSystem.set_int("MissionManager::INSTANCE_DATA_VERSION", to_version);
+    SaveSystem.SetInt("MissionManager::INSTANCE_DATA_VERSION", to_version);
   }
 
   // Called when we get to the last normal mission and have no unfinished missions left.

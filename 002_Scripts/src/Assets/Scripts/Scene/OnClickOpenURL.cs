@@ -17,7 +17,7 @@ public class OnClickOpenURL : OnClickBase
     
     public void OnClick()
     {
-        if (!NetworkStateManager.isConnected)
+        if (!NetworkStateManager.is_connected())
         {
             GameUIManager game_ui_manager = GameUIManager.get_instance();
             if (game_ui_manager != null)

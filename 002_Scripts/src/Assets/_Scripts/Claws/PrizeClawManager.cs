@@ -222,8 +222,8 @@ public class PrizeClawManager : MonoBehaviour
 
     public void Start()
     {
-        ScalabilityManager.DeviceCategories device_category = ScalabilityManager.instance.current_device_category;
-        if (device_category == ScalabilityManager.DeviceCategories.LOW_END)
+        ScalabilityManager.DeviceCategories device_category = ScalabilityManager.get_current_device_category_static();
+        if (device_category == ScalabilityManager.DeviceCategories.DEVICE_LOW)
         {
             Destroy(m_claw_parent.GetComponent<Rigidbody>());
             Destroy(m_claw_parent.GetComponent<Collider>());

@@ -40,7 +40,7 @@ public abstract class Toast : MonoBehaviour
 
     public void click()
     {
-        if (this.m_requires_internet && !NetworkStateManager.isConnected)
+        if (this.m_requires_internet && !NetworkStateManager.is_connected())
         {
             GameUIManager gameUIManager = GameUIManager.get_instance();
             bool flag = gameUIManager;
@@ -377,7 +377,7 @@ public class ToastOfferwall : Toast
             }
             else
             {
-                bool flag3 = !NetworkStateManager.isConnected;
+                bool flag3 = !NetworkStateManager.is_connected();
                 result = !flag3;
             }
         }
@@ -468,7 +468,7 @@ public class ToastRateUs : Toast
             }
             else
             {
-                bool flag2 = !NetworkStateManager.isConnected;
+                bool flag2 = !NetworkStateManager.is_connected();
                 if (flag2)
                 {
                     result = false;
@@ -568,7 +568,7 @@ public class ToastVideoItem : Toast
         }
         else
         {
-            bool flag2 = !NetworkStateManager.isConnected;
+            bool flag2 = !NetworkStateManager.is_connected();
             if (flag2)
             {
                 result = false;

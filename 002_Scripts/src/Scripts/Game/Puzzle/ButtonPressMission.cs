@@ -141,7 +141,7 @@ public class ButtonPressMission : Mission
 	{
 		base.save_instance_data (scene);		
 		for (int i = 0; i < 4; ++i) {
-			SaveSystem.set_int (make_player_prefs_prefix (scene) + "buttons_pressed_" + i, (int)m_has_buttons_been_pressed.value_array[i]);	
+			SaveSystem.SetInt (make_player_prefs_prefix (scene) + "buttons_pressed_" + i, (int)m_has_buttons_been_pressed.value_array[i]);	
 		}
 	}
 	
@@ -149,7 +149,7 @@ public class ButtonPressMission : Mission
 	{
 		base.load_instance_data (scene);
 		for (int i = 0; i < 4; ++i) {
-			m_has_buttons_been_pressed.value_array[i] = (uint)SaveSystem.get_int (make_player_prefs_prefix (scene) + "buttons_pressed_" + i, 0);	
+			m_has_buttons_been_pressed.value_array[i] = (uint)SaveSystem.GetInt (make_player_prefs_prefix (scene) + "buttons_pressed_" + i, 0);	
 		}
 		refresh_progress ();
 	}

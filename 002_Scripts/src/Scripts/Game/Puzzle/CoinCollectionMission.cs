@@ -65,13 +65,13 @@ public class CoinCollectionMission : Mission
 	{
 		base.save_instance_data(scene);
 		
-		SaveSystem.set_int(make_player_prefs_prefix(scene) + "num_coins_collected", m_num_coins_collected);
+		SaveSystem.SetInt(make_player_prefs_prefix(scene) + "num_coins_collected", m_num_coins_collected);
 	}
 
 	public override void load_instance_data (int scene)
 	{
 		// Load previous instance data
 		base.load_instance_data(scene);
-		m_num_coins_collected = (int)Mathf.Clamp(SaveSystem.get_int(make_player_prefs_prefix(scene) + "num_coins_collected", m_num_coins_collected), 0, m_amount_of_coin);
+		m_num_coins_collected = (int)Mathf.Clamp(SaveSystem.GetInt(make_player_prefs_prefix(scene) + "num_coins_collected", m_num_coins_collected), 0, m_amount_of_coin);
 	}
 }

@@ -260,7 +260,7 @@ public class ItemCollectionMission : Mission
 		// Save all the data
 		string prefix = make_player_prefs_prefix (scene);	
 		for (int i = 0; i < m_num_collected.Length; ++i) {
-			SaveSystem.set_int (prefix + "num_collected[" + i + "]", m_num_collected [i]);
+			SaveSystem.SetInt (prefix + "num_collected[" + i + "]", m_num_collected [i]);
 		}
 	}
 	
@@ -271,7 +271,7 @@ public class ItemCollectionMission : Mission
 		
 		string prefix = make_player_prefs_prefix (scene);
 		for (int i = 0; i < m_num_collected.Length; ++i) {
-			m_num_collected [i] = SaveSystem.get_int (prefix + "num_collected[" + i + "]", m_num_collected [i]);
+			m_num_collected [i] = SaveSystem.GetInt (prefix + "num_collected[" + i + "]", m_num_collected [i]);
 		}
 	}
 	

@@ -315,7 +315,7 @@ public class LinkBtnManager : MonoBehaviour
     {
         foreach (LinkButtonDescriptions link_btn in m_link_button_descriptions)
         {
-            SaveSystem.set_int("LinkBtnDesc_" + link_btn.identifier + "::status_", (int)link_btn.status);
+            SaveSystem.SetInt("LinkBtnDesc_" + link_btn.identifier + "::status_", (int)link_btn.status);
         }
     }
 
@@ -329,7 +329,7 @@ public class LinkBtnManager : MonoBehaviour
             {
                 m_link_button_descriptions[i] = new LinkButtonDescriptions();
                 m_link_button_descriptions[i].identifier = m_link_buttons[i].get_identifier();
-                m_link_button_descriptions[i].status = (LinkBtnStatus)SaveSystem.get_int("LinkBtnDesc_" + m_link_buttons[i].get_identifier() + "::status_", (int)LinkBtnStatus.DISABLED);
+                m_link_button_descriptions[i].status = (LinkBtnStatus)SaveSystem.GetInt("LinkBtnDesc_" + m_link_buttons[i].get_identifier() + "::status_", (int)LinkBtnStatus.DISABLED);
             }
         }
     }

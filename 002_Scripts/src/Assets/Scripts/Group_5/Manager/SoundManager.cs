@@ -136,7 +136,7 @@ public class SoundManager : MonoBehaviour
 		}
 	}	// End of function init()
 	
-	public void play_sound( SoundItem.SoundEnum play_event, bool looping )
+	public void play_sound( SoundItem.SoundEnum play_event, bool looping = false )
 	{
 		// Check if sound is enabled.
 		if( !m_sound_enabled ) return;

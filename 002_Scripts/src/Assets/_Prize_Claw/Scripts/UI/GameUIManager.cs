@@ -29,7 +29,7 @@ public class GameUIManager : MonoBehaviour
 	[Serializable]
 	private class AndroidRemoveAdsDescription 
 	{
-		public MPTKAspectRatio aspect_ratio = MPTKAspectRatio.ASPECT_SQUISHED;
+		public MPTKAspectRatio aspect_ratio = MPTKAspectRatio.AspectOthers;
 		public float upward_move_delta;
 	}
 
@@ -655,7 +655,7 @@ public class GameUIManager : MonoBehaviour
 
 		FreeGrabsAlert.deactivate();
 
-		if( NetworkStateManager.isConnected == false )
+		if( NetworkStateManager.is_connected() == false )
 		{
 			display_no_internet_connection_message();
 			return;
@@ -705,7 +705,7 @@ public class GameUIManager : MonoBehaviour
 				}),
 			MetricsLevel.Vital ); 
 
-		if( NetworkStateManager.isConnected == false )
+		if( NetworkStateManager.is_connected() == false )
 		{
 			display_no_internet_connection_message();
 			return;

@@ -148,7 +148,7 @@ public class CollectionSet : MonoBehaviour, IEnumerable, ISortable {
 
     public bool MoveNext() {
       this.m_current_rarity = (CollectionSetManager.RarityTypes) ((int) m_current_rarity + 1);
-      return ( (int) m_current_rarity <= (int) CollectionSetManager.RarityTypes.ULTRA );
+      return ( (int) m_current_rarity <= (int) CollectionSetManager.RarityTypes.VERY_RARE );
     }
 
     public void Reset() {

@@ -29,7 +29,7 @@ public class ScalabilitySettings : MonoBehaviour
 	// Use this for initialization
 	void Start()
 	{
-		ScalabilityManager.DeviceCategories device_type = ScalabilityManager.current_device_category_static;
+		ScalabilityManager.DeviceCategories device_type = ScalabilityManager.get_current_device_category_static();
 
 		for (int i = 0; i < m_device_settings.Length; ++i)
 		{
