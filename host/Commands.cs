@@ -82,6 +82,12 @@ namespace Host
 				output.WriteLine("no active object \"" + name + "\"");
 				return false;
 			}
+			Collider collider = target.GetComponent<Collider>();
+			if (collider != null && !collider.enabled)
+			{
+				output.WriteLine("\"" + name + "\" is disabled");
+				return false;
+			}
 
 			target.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
 			Player.step();

@@ -1,5 +1,5 @@
+using System;
 using System.Collections;
-using UnityEngine;
 using Xunit;
 
 namespace Tests
@@ -11,19 +11,21 @@ namespace Tests
 		{
 			using (Game game = new Game())
 			{
-				SaveSystem.initialize();
-				SaveSystem.set_int("Tests::coins", 42);
-				SaveSystem.set_string("Tests::name", "claw");
-				SaveSystem.set_int("Tests::gone", 7);
-				SaveSystem.save_game_state();
-				SaveSystem.delete_key("Tests::gone");
+				dynamic save = game.type("SaveSystem");
+				save.initialize();
+				save.set_int("Tests::coins", 42);
+				save.set_string("Tests::name", "claw");
+				save.set_int("Tests::gone", 7);
+				save.save_game_state();
+				save.delete_key("Tests::gone");
 
 				game.restart();
-				SaveSystem.initialize();
+				save = game.type("SaveSystem");
+				save.initialize();
 
-				Assert.Equal(42, PlayerPrefs.GetInt("Tests::coins"));
-				Assert.Equal("claw", SaveSystem.get_string("Tests::name", ""));
-				Assert.False(SaveSystem.has_key("Tests::gone"));
+				Assert.Equal(42, (int)game.type("UnityEngine.PlayerPrefs").GetInt("Tests::coins"));
+				Assert.Equal("claw", (string)save.get_string("Tests::name", ""));
+				Assert.False((bool)save.has_key("Tests::gone"));
 			}
 		}
 
@@ -32,7 +34,11 @@ namespace Tests
 		{
 			using (Game game = new Game())
 			{
-				Assert.Empty(UnitTest.UnitTestManager.run(new NamedValueRegistry_UnitTest()));
+				Type test_case = game.find_type("UnitTest.TestCase");
+				Array cases = Array.CreateInstance(test_case, 1);
+				cases.SetValue(System.Activator.CreateInstance(game.find_type("NamedValueRegistry_UnitTest")), 0);
+
+				Assert.Empty((IEnumerable)game.type("UnitTest.UnitTestManager").run(cases));
 			}
 		}
 
@@ -42,14 +48,14 @@ namespace Tests
 			using (Game game = new Game())
 			{
 				bool finished = false;
-				System.Action listener = () => finished = true;
-				ABTestManager.OnDownloadsFinished += listener;
-				Singleton<ABTestManager>.Instance.initialize("advertiser", null);
-				ABTestManager.OnDownloadsFinished -= listener;
+				game.find_type("ABTestManager").GetEvent("OnDownloadsFinished").AddEventHandler(null, new Action(() => finished = true));
+				dynamic manager = game.find_type("Singleton`1").MakeGenericType(game.find_type("ABTestManager")).GetProperty("Instance").GetValue(null);
+				manager.initialize("advertiser", null);
 
+				dynamic variables = game.type("ABVariables");
 				Assert.True(finished);
-				Assert.Equal(20, ABVariables.STARTING_GRAB_AMOUNT.Value);
-				Assert.False(ABVariables.GDPR_PROMPT_ENABLED.Value);
+				Assert.Equal(20, (int)variables.STARTING_GRAB_AMOUNT.Value);
+				Assert.False((bool)variables.GDPR_PROMPT_ENABLED.Value);
 			}
 		}
 
@@ -58,9 +64,8 @@ namespace Tests
 		{
 			using (Game game = new Game())
 			{
-				MonoBehaviour owner = CoroutineManager.Instance;
 				int calls = 0;
-				GameHelper.wait_to_call(owner, () => ++calls, 1.0f, false);
+				game.type("GameHelper").wait_to_call(game.type("CoroutineManager").Instance, new Action(() => ++calls), 1.0f, false);
 
 				game.run("wait 0.5");
 				Assert.Equal(0, calls);
@@ -74,18 +79,19 @@ namespace Tests
 		{
 			using (Game game = new Game())
 			{
-				Assert.Equal("a claw\nmachine", UnityHelper.format_string("a claw machine", 7));
+				Assert.Equal("a claw\nmachine", (string)game.type("UnityHelper").format_string("a claw machine", 7));
 
+				dynamic json = game.type("JsonExtensions");
 				Hashtable table = new Hashtable { { "grabs", 25 }, { "placement", "offer_wall" } };
-				Hashtable back = table.to_json().hash_table_from_json();
+				Hashtable back = json.hash_table_from_json((string)json.to_json(table));
 				Assert.Equal("offer_wall", back["placement"]);
-				Assert.Equal(25, System.Convert.ToInt32(back["grabs"]));
+				Assert.Equal(25, Convert.ToInt32(back["grabs"]));
 
 				BitArray flags = new BitArray(40);
 				flags[3] = true;
 				flags[39] = true;
-				UnityHelper.save_bitarray_with_prefix("Tests::flags", flags);
-				BitArray loaded = UnityHelper.load_bitarray_with_prefix("Tests::flags", 40);
+				game.type("UnityHelper").save_bitarray_with_prefix("Tests::flags", flags);
+				BitArray loaded = game.type("UnityHelper").load_bitarray_with_prefix("Tests::flags", 40, false);
 				Assert.True(loaded[3] && loaded[39] && !loaded[4]);
 			}
 		}

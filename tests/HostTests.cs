@@ -9,12 +9,12 @@ namespace Tests
 		{
 			using (Game game = new Game())
 			{
-				float before = UnityEngine.Time.time;
+				float before = game.type("UnityEngine.Time").time;
 				string output = game.run("wait 1", "screen", "quit");
 
-				Assert.True(UnityEngine.Time.time >= before + 1.0f);
+				Assert.True(game.type("UnityEngine.Time").time >= before + 1.0f);
 				Assert.Contains("scene Boot", output);
-				Assert.True(UnityEngine.Hosting.Player.quit_requested);
+				Assert.True(game.type("UnityEngine.Hosting.Player").quit_requested);
 			}
 		}
 
@@ -23,8 +23,8 @@ namespace Tests
 		{
 			using (Game game = new Game())
 			{
-				Assert.False(Host.Commands.run("jump", new System.IO.StringWriter()));
-				Assert.False(Host.Commands.run("tap Nothing", new System.IO.StringWriter()));
+				Assert.Contains("unknown command", game.run("jump"));
+				Assert.Contains("no active object", game.run("tap Nothing"));
 			}
 		}
 	}

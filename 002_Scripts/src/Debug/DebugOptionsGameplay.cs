@@ -9,8 +9,8 @@ public static class DebugOptionsGameplay
 	{
 		var debug_menu_function = new DebugMenuFunction(debug_menu_gameplay);
 
-		debug_menu_function.insert("[Shop]", debug_menu_shop, route_criterias: new List<string>{"Scene,Bedroom", "Scene,Space"});
-		debug_menu_function.insert("[Missions]", debug_menu_missions, route_criterias: new List<string>{"Scene,Bedroom", "Scene,Space"});
+		debug_menu_function.insert("[Shop]", debug_menu_shop, allowed_states: new List<string>{"Scene,Bedroom", "Scene,Space"});
+		debug_menu_function.insert("[Missions]", debug_menu_missions, allowed_states: new List<string>{"Scene,Bedroom", "Scene,Space"});
 		
 		DebugMenuDisplay.Instance.open_sub_menu(debug_menu_function);
 	}

@@ -34,7 +34,7 @@ public static class DebugOptionsItems
 
 	private static void debug_menu_prize_collection(CollectionSet collection)
 	{
-		var debug_menu_function = new DebugMenuFunction(() => debug_menu_prize_collection(collection), identifier: "debug_menu_prize_collection");
+		var debug_menu_function = new DebugMenuFunction(() => debug_menu_prize_collection(collection), function_name: "debug_menu_prize_collection");
 		
 		debug_menu_function.insert("+1 Each Prize", () => debug_add_one_of_prizeline(collection));
 		
@@ -100,7 +100,7 @@ public static class DebugOptionsItems
 		var debug_menu_function = new DebugMenuFunction(debug_menu_puzzles);
 		
 		debug_menu_function.insert("Complete Current Puzzle", () => PuzzleManager.get_instance().resolve_current_puzzle());
-		debug_menu_function.insert("Spawn Puzzle Piece", () => PuzzleManager.get_instance().spawn_puzzle_piece());
+		debug_menu_function.insert("Spawn Puzzle Piece", () => PuzzleManager.get_instance().spawn_puzzle_piece(false));
 		debug_menu_function.insert("Remove All Spawned Puzzles", () => Spawner.get_instance().destroy_all(false, false, false, true));
 		
 		DebugMenuDisplay.Instance.open_sub_menu(debug_menu_function);

@@ -241,7 +241,7 @@ public class LevelManager : MonoBehaviour
 
                     if (collection_set_manager)
                     {
-                        collection_set_manager.create_random_prize(false);
+                        collection_set_manager.create_random_prize(false, false);
                     }
                     break;
                 case LevelUpRewards.SPAWN_A_PUZZLE_PIECE:
@@ -250,7 +250,7 @@ public class LevelManager : MonoBehaviour
 
                         if (puzzle_manager)
                         {
-                            puzzle_manager.spawn_puzzle_piece();
+                            puzzle_manager.spawn_puzzle_piece(false);
                         }
                     }
                     break;

@@ -1972,7 +1972,7 @@ public class BonusManager : MonoBehaviour
                 }
                 else if (collection_set_manager)
                 {
-                    collection_set_manager.create_random_prize();
+                    collection_set_manager.create_random_prize(false, false);
                 }
 
                 yield return new WaitForSeconds(m_special_item_time_between_spawns);
@@ -1991,7 +1991,7 @@ public class BonusManager : MonoBehaviour
         Player player = Player.get_instance();
         if (player)
         {
-            player.gain_xp(m_special_item_extra_xp * extra_bonus);
+            player.gain_xp(m_special_item_extra_xp * extra_bonus, false);
         }
 
         MessageManager.display_message_static(MessageManager.MessageTypes.GEM_COLLECTED);

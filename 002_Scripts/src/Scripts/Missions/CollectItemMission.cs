@@ -34,7 +34,7 @@ public class CollectItemMission : MissionBase
 			PuzzleManager puzzle_manager = PuzzleManager.get_instance();
 			if (puzzle_manager)
 			{
-				puzzle_manager.spawn_specific_puzzle_piece(m_puzzle_piece_prefab.get_collection_identifier(), m_puzzle_piece_prefab.get_item_identifier());
+				puzzle_manager.spawn_specific_puzzle_piece(m_puzzle_piece_prefab.get_item_identifier(), m_puzzle_piece_prefab.get_collection_identifier());
 			}
 		}
 

@@ -108,7 +108,7 @@ public class ShopScreenUI : ScreenScrollable
             if (m_scrollable_base != null)
             {
                 reset_scroll_position();
-                m_scrollable_base.setup();
+                m_scrollable_base.setup(null, null);
                 refresh_scrollable_base();
             }
         }, 0f);

@@ -63,7 +63,7 @@ public static class DebugOptionsResources
 	//---------------------------------------------------------------------------------------------------
 	private static void give_xp(float xp_to_give)
 	{
-		Player.get_instance().gain_xp(xp_to_give, logActivity: "GameActivity");
+		Player.get_instance().gain_xp(xp_to_give, false, "GameActivity");
 	}
 	//---------------------------------------------------------------------------------------------------
 	private static void level_up(int levels_to_go_up)

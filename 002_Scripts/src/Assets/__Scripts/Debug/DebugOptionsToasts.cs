@@ -18,7 +18,7 @@ public static class DebugOptionsToasts
 	//---------------------------------------------------------------------------------------------------
 	private static void debug_menu_toasts()
 	{
-		DebugMenuFunction function = new DebugMenuFunction(debug_menu_toasts, float_data1: 1f);
+		DebugMenuFunction function = new DebugMenuFunction(debug_menu_toasts, auto_refresh_interval: 1f);
 
 		ToastManager toast_manager = ToastManager.get_instance();
 		List<Toast> toasts = toast_manager != null ? toast_manager.get_toasts() : null;
@@ -46,7 +46,7 @@ public static class DebugOptionsToasts
 	//---------------------------------------------------------------------------------------------------
 	private static void debug_menu_toast(ToastManager toast_manager, Toast toast)
 	{
-		DebugMenuFunction function = new DebugMenuFunction(delegate { debug_menu_toast(toast_manager, toast); }, float_data1: 1f);
+		DebugMenuFunction function = new DebugMenuFunction(delegate { debug_menu_toast(toast_manager, toast); }, auto_refresh_interval: 1f);
 
 		function.insert("Show", delegate { });
 		
@@ -84,7 +84,7 @@ public static class DebugOptionsToasts
 	//---------------------------------------------------------------------------------------------------
 	private static void debug_menu_bonus_timers()
 	{
-		DebugMenuFunction function = new DebugMenuFunction(debug_menu_bonus_timers, float_data1: 1f);
+		DebugMenuFunction function = new DebugMenuFunction(debug_menu_bonus_timers, auto_refresh_interval: 1f);
 
 		BonusManager bonus_manager = BonusManager.get_instance();
 		

@@ -7,7 +7,7 @@ public class CoinPrerequisite : PrerequisiteBase
 	public override bool meets_requirement ()
 	{
 		Player player = Player.get_instance ();
-		if (player && player.get_current_bonus_currency () >= m_coins_required) {
+		if (player && player.CurrentCurrency >= m_coins_required) {
 			return true;
 		}
 		

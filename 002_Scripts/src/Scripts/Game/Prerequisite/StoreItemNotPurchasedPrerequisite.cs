@@ -8,7 +8,7 @@ public class StoreItemNotPurchasedPrerequisite : PrerequisiteBase
 	{
 		if(this.m_shop_that_is_purchased)
 		{
-			return !(m_shop_that_is_purchased.get_unlock_state());
+			return !(m_shop_that_is_purchased.is_item_purchased());
 		}
 		return false;
 	}

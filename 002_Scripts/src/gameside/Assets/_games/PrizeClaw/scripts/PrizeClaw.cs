@@ -188,7 +188,7 @@ public class PrizeClaw : MonoBehaviour
 			PrizeClawManager mgr = PrizeClawManager.get_instance();
 			if (mgr)
 			{
-				if (mgr.register_held_item(item))
+				if (mgr.register_held_item(item, true))
 				{
 					item.set_can_be_redeemed(false);
 				}
@@ -203,7 +203,7 @@ public class PrizeClaw : MonoBehaviour
 			m_held_object = item;
 			item.GetComponent<Rigidbody>().isKinematic = true;
 			
-			m_held_object.start_grabbed_coroutines(get_grab_position());
+			m_held_object.start_grabbed_coroutines(get_grab_position(), 0.4f);
 		}
 	}
 
