@@ -4,10 +4,11 @@ using System.Globalization;
 using System.IO;
 using System.Text;
 using UnityEngine;
-using UnityEngine.Hosting;
 
 namespace Host
 {
+	using Player = UnityEngine.Hosting.Player;
+
 	public static class Commands
 	{
 		public const string HELP =

@@ -2,10 +2,11 @@
 // scene Boot, runs the player loop at a fixed step and feeds it the commands read on standard input.
 using System;
 using System.IO;
-using UnityEngine.Hosting;
 
 namespace Host
 {
+	using Player = UnityEngine.Hosting.Player;
+
 	public static class Program
 	{
 		public const string FIRST_SCENE = "Boot";
