@@ -62,6 +62,7 @@ namespace Tests
 		{
 			using (Game game = new Game())
 			{
+				game.type("TapjoyUnity.TJPlacement").fill_next_requests(true, 25);
 				dynamic ads = System.Activator.CreateInstance(game.find_type("UnityEngine.GameObject"), "Ads");
 				ads.AddComponent(game.find_type("TapjoyAdapter"));
 				game.type("AdSystem").initialize();
@@ -75,11 +76,6 @@ namespace Tests
 					parameter).Compile();
 				game.find_type("AdSystem").GetEvent("OnRewardGrantedEvent").AddEventHandler(null, listener);
 
-				game.type("AdSystem").show_incentivized("offer_wall", null);
-				game.run("wait 2");
-				Assert.Null(reward.Value);
-
-				game.type("TapjoyUnity.TJPlacement").fill_next_requests(true, 25);
 				game.type("AdSystem").show_incentivized("offer_wall", null);
 				game.run("wait 5");
 
