@@ -174,6 +174,11 @@ namespace Host
 				{
 					text.Append(": \"").Append(shown).Append('"');
 				}
+				Collider collider = game_object.GetComponent<Collider>();
+				if (collider != null && !collider.enabled)
+				{
+					text.Append(" (disabled)");
+				}
 				text.AppendLine();
 			}
 			foreach (string control in Player.gui_controls)

@@ -112,6 +112,7 @@ namespace UnityEngine
 		private static int s_next_scene_handle = 1;
 		// above zero while a resource is being loaded: the objects made then are prefabs, kept outside every scene
 		internal static int s_prefab_depth;
+		internal static bool s_building_scene;	// a scene's objects wake up once all of them exist, as after Unity's scene load
 		internal static bool s_in_frame;
 		internal static bool s_quit_requested;
 		internal static bool s_has_quit;
@@ -258,7 +259,7 @@ namespace UnityEngine
 		internal static void refresh_component(Behaviour component)
 		{
 			MonoBehaviour behaviour = component as MonoBehaviour;
-			if ((object)behaviour == null || behaviour.m_destroyed)
+			if ((object)behaviour == null || behaviour.m_destroyed || s_building_scene)
 			{
 				return;
 			}

@@ -152,6 +152,7 @@ namespace UnityEngine.SceneManagement
 			SceneData loaded = PlayerLoop.new_scene(scene_name, s_scene_names.IndexOf(scene_name));
 			PlayerLoop.s_scenes.Add(loaded);
 			PlayerLoop.s_active_scene = loaded;
+			PlayerLoop.s_building_scene = true;
 			try
 			{
 				s_builders[scene_name]();
@@ -159,6 +160,11 @@ namespace UnityEngine.SceneManagement
 			catch (Exception exception)
 			{
 				Debug.LogException(exception);
+			}
+			PlayerLoop.s_building_scene = false;
+			foreach (GameObject root in loaded.m_roots.ToArray())
+			{
+				PlayerLoop.refresh_hierarchy(root);
 			}
 			UnityAction<Scene, Scene> changed = activeSceneChanged;
 			if (changed != null)
