@@ -47,13 +47,10 @@ namespace Tests
 		{
 			using (Game game = new Game())
 			{
-				bool finished = false;
-				game.find_type("ABTestManager").GetEvent("OnDownloadsFinished").AddEventHandler(null, new Action(() => finished = true));
-				dynamic manager = game.find_type("Singleton`1").MakeGenericType(game.find_type("ABTestManager")).GetProperty("Instance").GetValue(null);
-				manager.initialize("advertiser", null);
+				string screen = game.run("wait 1", "screen");
 
 				dynamic variables = game.type("ABVariables");
-				Assert.True(finished);
+				Assert.DoesNotContain("scene Boot", screen);
 				Assert.Equal(20, (int)variables.STARTING_GRAB_AMOUNT.Value);
 				Assert.False((bool)variables.GDPR_PROMPT_ENABLED.Value);
 			}

@@ -54,14 +54,23 @@ namespace Tests
 		}
 
 		/// <summary>
-		/// Runs host commands and returns what they printed.
+		/// Runs host commands and returns what they and the game's log printed.
 		/// </summary>
 		public string run(params string[] lines)
 		{
 			StringWriter output = new StringWriter();
-			foreach (string line in lines)
+			TextWriter console = Console.Out;
+			Console.SetOut(output);
+			try
 			{
-				type("Host.Commands").run(line, output);
+				foreach (string line in lines)
+				{
+					type("Host.Commands").run(line, output);
+				}
+			}
+			finally
+			{
+				Console.SetOut(console);
 			}
 			return output.ToString();
 		}

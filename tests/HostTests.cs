@@ -13,7 +13,7 @@ namespace Tests
 				string output = game.run("wait 1", "screen", "quit");
 
 				Assert.True(game.type("UnityEngine.Time").time >= before + 1.0f);
-				Assert.Contains("scene Boot", output);
+				Assert.Contains("scene ", output);
 				Assert.True(game.type("UnityEngine.Hosting.Player").quit_requested);
 			}
 		}
