@@ -119,5 +119,25 @@ namespace Tests
 				Assert.Equal(9, (int)game.type("SaveSystem").get_int("scene0::m_current_consumable_count", 0));
 			}
 		}
+	
+		[Fact]
+		public void the_start_waits_for_the_privacy_consent_when_the_prompt_is_on_and_asks_once()
+		{
+			using (Game game = new Game())
+			{
+				System.IO.Directory.CreateDirectory(game.DataPath);
+				System.IO.File.WriteAllText(System.IO.Path.Combine(game.DataPath, "ab_variable_overrides.json"),
+					"{\"CyleBex.GDPR.PermissionDialogEnabled\": true}");
+				game.restart();
+
+				string screen = game.run("wait 2", "screen");
+				Assert.Contains("scene Boot", screen);
+				Assert.Contains("GUI Button: Accept", screen);
+
+				Assert.Contains("scene Clawz_Bedroom", game.run("gui Accept", "wait 1", "screen"));
+				game.restart();
+				Assert.Contains("scene Clawz_Bedroom", game.run("wait 1", "screen"));
+			}
+		}
 	}
 }
