@@ -1,6 +1,4 @@
 // Stand-in for NGUI's TweenAlpha: fades the alpha of the widget or panel on its object (or else below it) from `from` to `to`.
-using UnityEngine;
-
 public class TweenAlpha : UITweener
 {
 	public float from = 1f;

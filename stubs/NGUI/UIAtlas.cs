@@ -9,7 +9,6 @@ public class UIAtlas : MonoBehaviour
 	public List<UISpriteData> spriteList
 	{
 		get { return m_sprites; }
-		set { m_sprites = value ?? new List<UISpriteData>(); }
 	}
 
 	public UISpriteData GetSprite(string name)

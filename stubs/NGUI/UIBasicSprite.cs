@@ -6,10 +6,6 @@ public abstract class UIBasicSprite : UIWidget
 	public enum Type
 	{
 		Simple,
-		Sliced,
-		Tiled,
-		Filled,
-		Advanced,
 	}
 
 	[SerializeField] private Type m_type = Type.Simple;

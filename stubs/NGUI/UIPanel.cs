@@ -30,6 +30,5 @@ public class UIPanel : UIRect
 	public float height
 	{
 		get { return m_clip_height > 0f ? m_clip_height : Screen.height; }
-		set { m_clip_height = value; }
 	}
 }

@@ -27,12 +27,6 @@ public abstract class UITweener : MonoBehaviour
 	private float m_factor;
 	private bool m_forward = true;
 
-	public float tweenFactor
-	{
-		get { return m_factor; }
-		set { m_factor = Mathf.Clamp01(value); }
-	}
-
 	// the factor's change per second, its sign the direction
 	private float amount_per_delta
 	{

@@ -7,20 +7,12 @@ public class UIWidget : UIRect
 	{
 		TopLeft,
 		Top,
-		TopRight,
-		Left,
-		Center,
-		Right,
-		BottomLeft,
 		Bottom,
-		BottomRight,
 	}
 
 	public enum AspectRatioSource
 	{
 		Free,
-		BasedOnWidth,
-		BasedOnHeight,
 	}
 
 	// NGUI keeps a widget at least this many pixels wide and high

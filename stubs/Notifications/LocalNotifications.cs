@@ -26,18 +26,6 @@ public static class LocalNotifications
     private static LocalNotification s_opened_notification;
     private static int s_next_id = 1;
 
-    // The notifications waiting to fire.
-    public static IList<LocalNotification> scheduled
-    {
-        get { return s_scheduled.AsReadOnly(); }
-    }
-
-    // Every notification cancelled before it fired.
-    public static IList<LocalNotification> cancelled
-    {
-        get { return s_cancelled.AsReadOnly(); }
-    }
-
     // Returns the id the device gave the notification.
     public static int schedule(LocalNotification notification)
     {

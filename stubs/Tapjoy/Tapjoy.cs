@@ -14,12 +14,6 @@ namespace TapjoyUnity
 		private static bool s_connecting = false;
 		private static int s_balance = 0;
 
-		private static string s_user_id = null;
-		private static int s_user_level = 0;
-		private static bool s_subject_to_gdpr = false;
-		private static string s_user_consent = null;
-		private static bool s_debug_enabled = false;
-
 		public static event Action OnConnectSuccess;
 		public static event Action OnConnectFailure;
 		public static event Action<string, int> OnEarnedCurrency;
@@ -63,27 +57,22 @@ namespace TapjoyUnity
 
 		public static void SetDebugEnabled(bool enabled)
 		{
-			s_debug_enabled = enabled;
 		}
 
 		public static void SubjectToGDPR(bool subject)
 		{
-			s_subject_to_gdpr = subject;
 		}
 
 		public static void SetUserConsent(string consent)
 		{
-			s_user_consent = consent;
 		}
 
 		public static void SetUserID(string user_id)
 		{
-			s_user_id = user_id;
 		}
 
 		public static void SetUserLevel(int level)
 		{
-			s_user_level = level;
 		}
 
 		public static void ActionComplete(string action_id)

@@ -27,12 +27,6 @@ namespace UnityEngine
 		{
 		}
 
-		internal AnimationState(string name, AnimationClip clip)
-		{
-			this.name = name;
-			this.clip = clip;
-		}
-
 		[field: SerializeField] public string name { get; private set; }
 		[field: SerializeField] public AnimationClip clip { get; private set; }
 
@@ -56,7 +50,6 @@ namespace UnityEngine
 		public float normalizedTime
 		{
 			get { return length > 0f ? time / length : (m_playing ? 1f : 0f); }
-			set { time = value * length; }
 		}
 
 		internal bool playing
@@ -101,29 +94,6 @@ namespace UnityEngine
 		public AnimationClip clip
 		{
 			get { return m_clip; }
-			set
-			{
-				m_clip = value;
-				if (value && this[value.name] == null)
-				{
-					AddClip(value, value.name);
-				}
-			}
-		}
-
-		public bool isPlaying
-		{
-			get
-			{
-				foreach (AnimationState state in m_states)
-				{
-					if (state.playing)
-					{
-						return true;
-					}
-				}
-				return false;
-			}
 		}
 
 		public AnimationState this[string name]
@@ -139,20 +109,6 @@ namespace UnityEngine
 				}
 				return null;
 			}
-		}
-
-		public void AddClip(AnimationClip new_clip, string new_name)
-		{
-			if (!new_clip)
-			{
-				return;
-			}
-			AnimationState existing = this[new_name];
-			if (existing != null)
-			{
-				m_states.Remove(existing);
-			}
-			m_states.Add(new AnimationState(new_name, new_clip));
 		}
 
 		public int GetClipCount()

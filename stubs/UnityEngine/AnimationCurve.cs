@@ -10,19 +10,6 @@ namespace UnityEngine
 		public float value;
 		public float inTangent;
 		public float outTangent;
-
-		public Keyframe(float time, float value)
-			: this(time, value, 0f, 0f)
-		{
-		}
-
-		public Keyframe(float time, float value, float in_tangent, float out_tangent)
-		{
-			this.time = time;
-			this.value = value;
-			inTangent = in_tangent;
-			outTangent = out_tangent;
-		}
 	}
 
 	[Serializable]
@@ -34,20 +21,10 @@ namespace UnityEngine
 		{
 		}
 
-		public AnimationCurve(params Keyframe[] keys)
-		{
-			this.keys = keys;
-		}
-
 		// A copy, sorted by time.
 		public Keyframe[] keys
 		{
 			get { return m_keys == null ? new Keyframe[0] : (Keyframe[])m_keys.Clone(); }
-			set
-			{
-				m_keys = value == null ? new Keyframe[0] : (Keyframe[])value.Clone();
-				Array.Sort(m_keys, (a, b) => a.time.CompareTo(b.time));
-			}
 		}
 
 		public float Evaluate(float time)

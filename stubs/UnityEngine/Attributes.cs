@@ -19,26 +19,8 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
 	public sealed class RequireComponent : Attribute
 	{
-		public Type m_Type0;
-		public Type m_Type1;
-		public Type m_Type2;
-
 		public RequireComponent(Type required_component)
 		{
-			m_Type0 = required_component;
-		}
-
-		public RequireComponent(Type required_component, Type required_component2)
-		{
-			m_Type0 = required_component;
-			m_Type1 = required_component2;
-		}
-
-		public RequireComponent(Type required_component, Type required_component2, Type required_component3)
-		{
-			m_Type0 = required_component;
-			m_Type1 = required_component2;
-			m_Type2 = required_component3;
 		}
 	}
 }

@@ -16,20 +16,8 @@ namespace UnityEngine
 			m_extents = size * 0.5f;
 		}
 
-		public Vector3 center { get { return m_center; } }
-		public Vector3 size { get { return m_extents * 2f; } }
-		public Vector3 extents { get { return m_extents; } }
 		public Vector3 min { get { return m_center - m_extents; } }
 		public Vector3 max { get { return m_center + m_extents; } }
-
-		public bool Contains(Vector3 point)
-		{
-			Vector3 lo = min;
-			Vector3 hi = max;
-			return point.x >= lo.x && point.x <= hi.x
-				&& point.y >= lo.y && point.y <= hi.y
-				&& point.z >= lo.z && point.z <= hi.z;
-		}
 
 		public bool Intersects(Bounds other)
 		{
@@ -92,9 +80,6 @@ namespace UnityEngine
 			distance = Math.Max(t_min, 0f);
 			return true;
 		}
-
-		public static bool operator ==(Bounds a, Bounds b) { return a.m_center == b.m_center && a.m_extents == b.m_extents; }
-		public static bool operator !=(Bounds a, Bounds b) { return !(a == b); }
 
 		public bool Equals(Bounds other) { return m_center.Equals(other.m_center) && m_extents.Equals(other.m_extents); }
 		public override bool Equals(object other) { return other is Bounds && Equals((Bounds)other); }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Collider, BoxCollider and SphereCollider (UnityEngine): shapes with world bounds taken from the transform, used for triggers and raycasts; no collision response.
+// Stand-in for Unity's Collider and BoxCollider (UnityEngine): shapes with world bounds taken from the transform, used for triggers and raycasts; no collision response.
 namespace UnityEngine
 {
 	public class Collider : Component
@@ -59,22 +59,6 @@ namespace UnityEngine
 		internal override Bounds compute_bounds()
 		{
 			return world_box(center, size);
-		}
-	}
-
-	public class SphereCollider : Collider
-	{
-		[field: SerializeField] public Vector3 center { get; set; } = Vector3.zero;
-		[field: SerializeField] public float radius { get; set; } = 0.5f;
-
-		internal override Bounds compute_bounds()
-		{
-			Transform own = transform;
-			Vector3 scale = own.lossyScale;
-			float largest = Mathf.Max(Mathf.Abs(scale.x), Mathf.Max(Mathf.Abs(scale.y), Mathf.Abs(scale.z)));
-			Vector3 world_center = own.position + own.rotation * Vector3.Scale(scale, center);
-			float world_radius = radius * largest;
-			return new Bounds(world_center, new Vector3(world_radius, world_radius, world_radius) * 2f);
 		}
 	}
 }

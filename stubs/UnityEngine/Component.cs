@@ -1,6 +1,4 @@
 // Stand-in for Unity's Component and Behaviour (UnityEngine): a part attached to a GameObject, forwarding to it; a Behaviour can be enabled and disabled.
-using System;
-
 namespace UnityEngine
 {
 	public partial class Component : Object
@@ -20,7 +18,6 @@ namespace UnityEngine
 		public string tag
 		{
 			get { return m_game_object.tag; }
-			set { m_game_object.tag = value; }
 		}
 
 		internal override string get_object_name()
@@ -41,11 +38,6 @@ namespace UnityEngine
 		public bool CompareTag(string tag)
 		{
 			return m_game_object.CompareTag(tag);
-		}
-
-		public Component GetComponent(Type type)
-		{
-			return m_game_object.GetComponent(type);
 		}
 
 		public T GetComponent<T>()
@@ -71,11 +63,6 @@ namespace UnityEngine
 		public T[] GetComponentsInChildren<T>(bool include_inactive)
 		{
 			return m_game_object.GetComponentsInChildren<T>(include_inactive);
-		}
-
-		public void SendMessage(string method_name)
-		{
-			m_game_object.SendMessage(method_name);
 		}
 
 		public void SendMessage(string method_name, object value)

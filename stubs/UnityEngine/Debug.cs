@@ -54,11 +54,6 @@ namespace UnityEngine
 			write(LogType.Log, text(message), "");
 		}
 
-		public static void Log(object message, Object context)
-		{
-			write(LogType.Log, text(message), "");
-		}
-
 		public static void LogFormat(string format, params object[] args)
 		{
 			write(LogType.Log, string.Format(format, args), "");

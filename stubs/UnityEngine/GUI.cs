@@ -6,15 +6,10 @@ namespace UnityEngine
 {
 	public enum TextAnchor
 	{
-		UpperLeft,
-		UpperCenter,
-		UpperRight,
 		MiddleLeft,
 		MiddleCenter,
 		MiddleRight,
 		LowerLeft,
-		LowerCenter,
-		LowerRight
 	}
 
 	public class GUIContent

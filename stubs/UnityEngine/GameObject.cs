@@ -134,12 +134,6 @@ namespace UnityEngine
 			}
 		}
 
-		// Unity's older shortcut for GetComponent<Renderer>()
-		public Renderer renderer
-		{
-			get { return GetComponent<Renderer>(); }
-		}
-
 		public string tag
 		{
 			get { return m_tag; }
@@ -220,11 +214,6 @@ namespace UnityEngine
 			return to_array<T>(GetComponents(typeof(T)));
 		}
 
-		public Component GetComponentInChildren(Type type)
-		{
-			return GetComponentInChildren(type, false);
-		}
-
 		public Component GetComponentInChildren(Type type, bool include_inactive)
 		{
 			List<Component> found = new List<Component>();
@@ -241,11 +230,6 @@ namespace UnityEngine
 		{
 			Component component = GetComponentInChildren(typeof(T), include_inactive);
 			return (object)component == null ? default(T) : (T)(object)component;
-		}
-
-		public Component[] GetComponentsInChildren(Type type)
-		{
-			return GetComponentsInChildren(type, false);
 		}
 
 		public Component[] GetComponentsInChildren(Type type, bool include_inactive)

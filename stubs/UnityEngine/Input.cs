@@ -15,42 +15,16 @@ namespace UnityEngine
 
 	public enum KeyCode
 	{
-		None,
-		Backspace,
-		Tab,
-		Return,
 		Escape,
-		Space,
 		Menu,
-		UpArrow,
-		DownArrow,
-		RightArrow,
-		LeftArrow,
-		Alpha0,
-		Alpha1,
-		Alpha2,
-		Alpha3,
-		Alpha4,
-		Alpha5,
-		Alpha6,
-		Alpha7,
-		Alpha8,
-		Alpha9,
-		A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z
+		K
 	}
 
 	public struct Touch
 	{
-		internal int m_finger_id;
 		internal Vector2 m_position;
 		internal Vector2 m_delta_position;
 		internal TouchPhase m_phase;
-		internal int m_tap_count;
-
-		public int fingerId
-		{
-			get { return m_finger_id; }
-		}
 
 		public Vector2 position
 		{
@@ -65,11 +39,6 @@ namespace UnityEngine
 		public TouchPhase phase
 		{
 			get { return m_phase; }
-		}
-
-		public int tapCount
-		{
-			get { return m_tap_count; }
 		}
 	}
 
@@ -130,7 +99,6 @@ namespace UnityEngine
 				touch.m_phase = touch_event.m_phase;
 				touch.m_position = touch_event.m_position;
 				touch.m_delta_position = touch_event.m_phase == TouchPhase.Began ? Vector2.zero : touch_event.m_position - s_finger_position;
-				touch.m_tap_count = 1;
 				s_touches = new Touch[] { touch };
 				s_finger_position = touch_event.m_position;
 				s_mouse_position = new Vector3(touch_event.m_position.x, touch_event.m_position.y, 0f);
@@ -143,7 +111,6 @@ namespace UnityEngine
 				Touch touch = new Touch();
 				touch.m_phase = TouchPhase.Stationary;
 				touch.m_position = s_finger_position;
-				touch.m_tap_count = 1;
 				s_touches = new Touch[] { touch };
 			}
 			else

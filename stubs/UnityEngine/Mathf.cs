@@ -8,7 +8,6 @@ namespace UnityEngine
 		public const float PI = (float)Math.PI;
 		public const float Deg2Rad = PI / 180f;
 		public const float Rad2Deg = 180f / PI;
-		public const float Infinity = float.PositiveInfinity;
 		public static readonly float Epsilon = float.Epsilon;
 
 		public static float Abs(float f) { return Math.Abs(f); }
@@ -27,20 +26,6 @@ namespace UnityEngine
 				return 0f;
 			}
 			float result = values[0];
-			for (int i = 1; i < values.Length; i++)
-			{
-				result = Max(result, values[i]);
-			}
-			return result;
-		}
-
-		public static int Max(params int[] values)
-		{
-			if (values.Length == 0)
-			{
-				return 0;
-			}
-			int result = values[0];
 			for (int i = 1; i < values.Length; i++)
 			{
 				result = Max(result, values[i]);
@@ -74,7 +59,6 @@ namespace UnityEngine
 		public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
 		public static float Sin(float f) { return (float)Math.Sin(f); }
 		public static float Cos(float f) { return (float)Math.Cos(f); }
-		public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
 
 		public static float Floor(float f) { return (float)Math.Floor(f); }
 		public static int FloorToInt(float f) { return (int)Math.Floor(f); }
@@ -94,11 +78,6 @@ namespace UnityEngine
 			t = Clamp01(t);
 			t = t * t * (3f - 2f * t);
 			return from + (to - from) * t;
-		}
-
-		public static float Repeat(float t, float length)
-		{
-			return Clamp(t - Floor(t / length) * length, 0f, length);
 		}
 
 		// A critically damped spring (the closed form's usual rational approximation), stepped by Time.deltaTime.

@@ -1,7 +1,5 @@
 // Stand-in for Unity's MonoBehaviour (UnityEngine): the base of the game's scripts, with coroutines and delayed calls by method name.
-using System;
 using System.Collections;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -10,7 +8,6 @@ namespace UnityEngine
 		// lifecycle state kept by the player loop
 		internal bool m_awoken;
 		internal bool m_started;
-		internal bool m_start_pending;
 		internal bool m_enable_called;
 
 		public Coroutine StartCoroutine(IEnumerator routine)
@@ -25,47 +22,6 @@ namespace UnityEngine
 				return null;
 			}
 			return Coroutines.start(this, routine, null);
-		}
-
-		public Coroutine StartCoroutine(string method_name)
-		{
-			return start_coroutine_by_name(method_name, null, false);
-		}
-
-		public Coroutine StartCoroutine(string method_name, object value)
-		{
-			return start_coroutine_by_name(method_name, value, true);
-		}
-
-		private Coroutine start_coroutine_by_name(string method_name, object value, bool has_value)
-		{
-			MethodInfo method = Callbacks.find_message(GetType(), method_name, has_value);
-			if (method == null || !typeof(IEnumerator).IsAssignableFrom(method.ReturnType))
-			{
-				Debug.LogError("Coroutine '" + method_name + "' couldn't be started!");
-				return null;
-			}
-			if (m_destroyed || !m_game_object.activeInHierarchy)
-			{
-				Debug.LogError("Coroutine couldn't be started because the game object '" + name + "' is inactive!");
-				return null;
-			}
-			object[] arguments = method.GetParameters().Length == 0 ? null : new object[] { value };
-			IEnumerator routine;
-			try
-			{
-				routine = (IEnumerator)method.Invoke(this, arguments);
-			}
-			catch (TargetInvocationException exception)
-			{
-				Debug.LogException(exception.InnerException ?? exception);
-				return null;
-			}
-			if (routine == null)
-			{
-				return null;
-			}
-			return Coroutines.start(this, routine, method_name);
 		}
 
 		public void StopCoroutine(IEnumerator routine)

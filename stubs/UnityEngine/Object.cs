@@ -1,6 +1,5 @@
 // Stand-in for Unity's Object (UnityEngine): the base of every engine object, with Unity's null for destroyed objects, Instantiate, Destroy and the Find helpers.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -87,11 +86,6 @@ namespace UnityEngine
 		public static Object Instantiate(Object original)
 		{
 			return ObjectCloner.instantiate(original, null, false, Vector3.zero, Quaternion.identity);
-		}
-
-		public static Object Instantiate(Object original, Transform parent)
-		{
-			return ObjectCloner.instantiate(original, parent, false, Vector3.zero, Quaternion.identity);
 		}
 
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)

@@ -15,11 +15,6 @@ namespace UnityEngine
 			{
 				this.constant = constant;
 			}
-
-			public static implicit operator MinMaxCurve(float constant)
-			{
-				return new MinMaxCurve(constant);
-			}
 		}
 
 		// A view onto the system's main settings, as in Unity: setting through it changes the system.
@@ -35,13 +30,11 @@ namespace UnityEngine
 			public MinMaxCurve startLifetime
 			{
 				get { return m_system.m_start_lifetime; }
-				set { m_system.m_start_lifetime = value; }
 			}
 
 			public MinMaxCurve startDelay
 			{
 				get { return m_system.m_start_delay; }
-				set { m_system.m_start_delay = value; }
 			}
 		}
 

@@ -8,12 +8,8 @@ namespace UnityEngine
 	public struct RaycastHit
 	{
 		internal Collider m_collider;
-		internal Vector3 m_point;
-		internal float m_distance;
 
 		public Collider collider { get { return m_collider; } }
-		public Vector3 point { get { return m_point; } }
-		public float distance { get { return m_distance; } }
 	}
 
 	public static partial class Physics
@@ -65,8 +61,6 @@ namespace UnityEngine
 				nearest = distance;
 				found = true;
 				hit_info.m_collider = collider;
-				hit_info.m_distance = distance;
-				hit_info.m_point = ray.GetPoint(distance);
 			}
 			return found;
 		}

@@ -147,7 +147,6 @@ namespace UnityEngine
 			scene.m_handle = s_next_scene_handle++;
 			scene.m_name = name;
 			scene.m_build_index = build_index;
-			scene.m_loaded = true;
 			return scene;
 		}
 

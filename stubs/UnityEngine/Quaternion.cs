@@ -75,10 +75,6 @@ namespace UnityEngine
 				}
 				return new Vector3(wrap_degrees((float)(ex * Mathf.Rad2Deg)), wrap_degrees((float)(ey * Mathf.Rad2Deg)), wrap_degrees((float)(ez * Mathf.Rad2Deg)));
 			}
-			set
-			{
-				this = Euler(value);
-			}
 		}
 
 		// Makes this the shortest turn that takes from_direction onto to_direction.
@@ -170,9 +166,6 @@ namespace UnityEngine
 			Vector3 t = 2f * Vector3.Cross(u, v);
 			return v + q.w * t + Vector3.Cross(u, t);
 		}
-
-		public static bool operator ==(Quaternion a, Quaternion b) { return dot(a, b) > 0.999999f; }
-		public static bool operator !=(Quaternion a, Quaternion b) { return !(a == b); }
 
 		public bool Equals(Quaternion other) { return x.Equals(other.x) && y.Equals(other.y) && z.Equals(other.z) && w.Equals(other.w); }
 		public override bool Equals(object other) { return other is Quaternion && Equals((Quaternion)other); }

@@ -1,5 +1,4 @@
 // Stand-in for Unity's Ray (UnityEngine): an origin and a normalized direction.
-using System;
 using System.Globalization;
 
 namespace UnityEngine
@@ -18,18 +17,11 @@ namespace UnityEngine
 		public Vector3 origin
 		{
 			get { return m_origin; }
-			set { m_origin = value; }
 		}
 
 		public Vector3 direction
 		{
 			get { return m_direction; }
-			set { m_direction = value.normalized; }
-		}
-
-		public Vector3 GetPoint(float distance)
-		{
-			return m_origin + m_direction * distance;
 		}
 
 		public override string ToString()

@@ -81,10 +81,5 @@ namespace UnityEngine
 			}
 			m_positions[index] = position;
 		}
-
-		public Vector3 GetPosition(int index)
-		{
-			return index >= 0 && index < m_positions.Count ? m_positions[index] : Vector3.zero;
-		}
 	}
 }

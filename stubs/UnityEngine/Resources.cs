@@ -73,16 +73,6 @@ namespace UnityEngine
 			return (object)asset != null && system_type.IsInstanceOfType(asset) ? asset : null;
 		}
 
-		public static T Load<T>(string path) where T : Object
-		{
-			return Load(path, typeof(T)) as T;
-		}
-
-		public static ResourceRequest LoadAsync(string path)
-		{
-			return LoadAsync(path, typeof(Object));
-		}
-
 		public static ResourceRequest LoadAsync(string path, Type type)
 		{
 			ResourceRequest request = new ResourceRequest();

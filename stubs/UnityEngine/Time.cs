@@ -1,6 +1,4 @@
 // Stand-in for Unity's Time (UnityEngine): game time advanced by the player loop at a fixed step of 0.02 s a frame, scaled by timeScale; not the wall clock, so runs repeat.
-using System;
-
 namespace UnityEngine
 {
 	public static class Time
@@ -69,21 +67,11 @@ namespace UnityEngine
 		public static float fixedDeltaTime
 		{
 			get { return s_fixed_delta_time; }
-			set { s_fixed_delta_time = Math.Max(0.0001f, value); }
 		}
 
 		public static float timeScale
 		{
 			get { return s_time_scale; }
-			set
-			{
-				if (value < 0f)
-				{
-					Debug.LogError("Time.timeScale is out of range. Needs to be between 0 and 100.");
-					return;
-				}
-				s_time_scale = value;
-			}
 		}
 	}
 }

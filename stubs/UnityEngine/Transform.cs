@@ -94,11 +94,6 @@ namespace UnityEngine
 			set { SetParent(value, true); }
 		}
 
-		public void SetParent(Transform new_parent)
-		{
-			SetParent(new_parent, true);
-		}
-
 		public void SetParent(Transform new_parent, bool world_position_stays)
 		{
 			if ((object)new_parent == (object)m_parent)
@@ -151,40 +146,6 @@ namespace UnityEngine
 				throw new ArgumentOutOfRangeException("index", "Transform child out of bounds");
 			}
 			return m_children[index];
-		}
-
-		// a child found by name, or by a path of names separated by '/'
-		public Transform Find(string path)
-		{
-			if (path == null)
-			{
-				return null;
-			}
-			Transform current = this;
-			foreach (string part in path.Split('/'))
-			{
-				Transform next = null;
-				for (int index = 0; index < current.m_children.Count; index++)
-				{
-					if (current.m_children[index].name == part)
-					{
-						next = current.m_children[index];
-						break;
-					}
-				}
-				if ((object)next == null)
-				{
-					return null;
-				}
-				current = next;
-			}
-			return current;
-		}
-
-		// Unity's older name for Find
-		public Transform FindChild(string path)
-		{
-			return Find(path);
 		}
 
 		public IEnumerator GetEnumerator()

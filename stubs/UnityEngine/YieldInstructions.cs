@@ -1,5 +1,4 @@
 // Stand-in for Unity's yield instructions (UnityEngine): YieldInstruction, Coroutine, WaitForSeconds, WaitForEndOfFrame, WaitForFixedUpdate, CustomYieldInstruction and AsyncOperation, which a coroutine yields to wait.
-using System;
 using System.Collections;
 
 namespace UnityEngine
@@ -87,7 +86,6 @@ namespace UnityEngine
 		public bool allowSceneActivation
 		{
 			get { return m_allow_scene_activation; }
-			set { m_allow_scene_activation = value; }
 		}
 
 		internal void complete()

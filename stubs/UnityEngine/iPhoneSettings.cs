@@ -4,16 +4,6 @@ namespace UnityEngine
 	public enum iPhoneGeneration
 	{
 		Unknown,
-		iPhone3GS,
-		iPhone4,
-		iPhone4S,
-		iPhone5,
-		iPodTouch4Gen,
-		iPodTouch5Gen,
-		iPad2Gen,
-		iPad3Gen,
-		iPad4Gen,
-		iPadMini1Gen,
 	}
 
 	public static class iPhoneSettings

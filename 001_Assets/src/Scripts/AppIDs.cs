@@ -38,20 +38,4 @@ public static class AppIDs
 
     public static string TapjoySdkKey { get { return get_string_id(ValidAppIDs.TapjoySdkKey); } }
     public static IEnumerable<string> TapjoyPayPerActionIDs { get { return get_list_id(ValidAppIDs.TapjoyPayPerActionIDs); } }
-
-    public static string AdMobID { get { return get_string_id(ValidAppIDs.AdMobBannerID); } }
-    public static string ChartboostID { get { return get_string_id(ValidAppIDs.ChartboostID); } }
-    public static string ChartboostSignature { get { return get_string_id(ValidAppIDs.ChartboostSignature); } }
-    public static string FyberAppID { get { return get_string_id(ValidAppIDs.FyberAppID); } }
-    public static string FyberSecurityKey { get { return get_string_id(ValidAppIDs.FyberSecurityKey); } }
-    public static string InMobiBannerID { get { return get_string_id(ValidAppIDs.InMobiBannerID); } }
-    public static string InMobiInterstitialID { get { return get_string_id(ValidAppIDs.InMobiInterstitialID); } }
-    public static string MillennialMediaBannerID { get { return get_string_id(ValidAppIDs.MillennialMediaBannerID); } }
-    public static string MillennialMediaInterstitialID { get { return get_string_id(ValidAppIDs.MillennialMediaInterstitialID); } }
-    public static string MillennialMediaTrackingID { get { return get_string_id(ValidAppIDs.MillennialMediaTrackingID); } }
-    public static string MoPubBannerID { get { return get_string_id(ValidAppIDs.MoPubBannerID); } }
-    public static string MoPubInterstitialID { get { return get_string_id(ValidAppIDs.MoPubInterstitialID); } }
-    public static string MoPubIncentivizedID { get { return get_string_id(ValidAppIDs.MoPubIncentivizedID); } }
-    public static string PlayhavenID { get { return get_string_id(ValidAppIDs.PlayhavenID); } }
-    public static string PlayhavenSecret { get { return get_string_id(ValidAppIDs.PlayhavenSecret); } }
 }

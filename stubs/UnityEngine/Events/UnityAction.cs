@@ -1,7 +1,6 @@
 // Stand-in for Unity's UnityAction delegates (UnityEngine.Events): the callback types of the engine's events, such as SceneManager.sceneLoaded.
 namespace UnityEngine.Events
 {
-	public delegate void UnityAction();
 	public delegate void UnityAction<T0>(T0 arg0);
 	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 }

@@ -6,7 +6,6 @@ namespace UnityEngine.SceneManagement
 	public enum LoadSceneMode
 	{
 		Single,
-		Additive
 	}
 
 	// what the player keeps for one scene: its root objects in order
@@ -15,7 +14,6 @@ namespace UnityEngine.SceneManagement
 		internal int m_handle;
 		internal string m_name;
 		internal int m_build_index;
-		internal bool m_loaded;
 		internal readonly List<GameObject> m_roots = new List<GameObject>();
 	}
 
@@ -43,11 +41,6 @@ namespace UnityEngine.SceneManagement
 			get { return m_data == null ? -1 : m_data.m_build_index; }
 		}
 
-		public bool isLoaded
-		{
-			get { return m_data != null && m_data.m_loaded; }
-		}
-
 		public bool IsValid()
 		{
 			return m_data != null;
@@ -61,16 +54,6 @@ namespace UnityEngine.SceneManagement
 		public override int GetHashCode()
 		{
 			return m_data == null ? 0 : m_data.m_handle;
-		}
-
-		public static bool operator ==(Scene a, Scene b)
-		{
-			return a.m_data == b.m_data;
-		}
-
-		public static bool operator !=(Scene a, Scene b)
-		{
-			return a.m_data != b.m_data;
 		}
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's SceneManager (UnityEngine.SceneManagement): loads the scenes the host registered (by name or build index) at the end of the frame, destroying the objects of the current scene that DontDestroyOnLoad did not keep, and raises the scene events.
+// Stand-in for Unity's SceneManager (UnityEngine.SceneManagement): loads the scenes the host registered by name at the end of the frame, destroying the objects of the current scene that DontDestroyOnLoad did not keep, and raises the scene events.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -65,25 +65,10 @@ namespace UnityEngine.SceneManagement
 			request(scene_name, null);
 		}
 
-		public static void LoadScene(int scene_build_index)
-		{
-			request(name_at(scene_build_index), null);
-		}
-
 		public static AsyncOperation LoadSceneAsync(string scene_name)
 		{
 			AsyncOperation operation = new AsyncOperation();
 			return request(scene_name, operation) ? operation : null;
-		}
-
-		private static string name_at(int build_index)
-		{
-			if (build_index < 0 || build_index >= s_scene_names.Count)
-			{
-				Debug.LogError("Scene with build index " + build_index + " couldn't be loaded because it has not been added to the build settings.");
-				return null;
-			}
-			return s_scene_names[build_index];
 		}
 
 		private static bool request(string scene_name, AsyncOperation operation)
@@ -142,7 +127,6 @@ namespace UnityEngine.SceneManagement
 				{
 					PlayerLoop.destroy_now(root);
 				}
-				scene.m_loaded = false;
 				PlayerLoop.s_scenes.Remove(scene);
 				if (scene.m_build_index >= 0)
 				{

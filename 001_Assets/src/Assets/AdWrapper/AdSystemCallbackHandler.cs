@@ -22,26 +22,6 @@ public class AdSystemCallbackHandler : MonoBehaviour
 		AdSystem.on_application_quit();
 	}
 
-	#region Interstitials
-	void interstitial_displayed_listener(string identifier)
-	{
-		AdSystem.on_displayed(AdSystem.AdKind.Interstitial, identifier);
-		AdSystem.track_identifier(AdSystem.AdKind.Interstitial, "Displayed", identifier);
-	}
-
-	void interstitial_dismissed_listener(string identifier)
-	{
-		AdSystem.on_dismissed(AdSystem.AdKind.Interstitial, identifier);
-		AdSystem.track_identifier(AdSystem.AdKind.Interstitial, "Dismissed", identifier);
-	}
-
-	void interstitial_failed_to_load_listener(string identifier)
-	{
-		AdSystem.on_failed_to_load(AdSystem.AdKind.Interstitial, identifier);
-		AdSystem.track_identifier(AdSystem.AdKind.Interstitial, "FailedToLoad", identifier);
-	}
-	#endregion
-
 	#region Incentivized
 	void incentivized_displayed_listener(string identifier)
 	{

@@ -22,21 +22,6 @@ public class UnitySerializableDictionary<TKey, TValue> : IEnumerable<KeyValuePai
 				throw new KeyNotFoundException("The key '" + key + "' is not in the dictionary.");
 			return m_values[index];
 		}
-		set
-		{
-			int index = index_of(key);
-			if (index >= 0)
-			{
-				m_values[index] = value;
-				return;
-			}
-			// drop keys the inspector left without a value, so the new pair stays side by side
-			int count = Math.Min(m_keys.Count, m_values.Count);
-			m_keys.RemoveRange(count, m_keys.Count - count);
-			m_values.RemoveRange(count, m_values.Count - count);
-			m_keys.Add(key);
-			m_values.Add(value);
-		}
 	}
 
 	public IEnumerator<KeyValuePair<TKey, TValue>> GetEnumerator()

@@ -1,12 +1,11 @@
 using UnityEngine;
 
 /// <summary>
-/// A named Texture. TimeChanged is the game time of the last set made through set_time_tracked_value.
+/// A named Texture.
 /// </summary>
 public class NamedValueTexture : NamedValueBase
 {
 	private Texture m_value;
-	private float m_time_changed;
 
 	public NamedValueTexture(string name, Texture value = null) : base(name)
 	{
@@ -26,14 +25,8 @@ public class NamedValueTexture : NamedValueBase
 		}
 	}
 
-	public float TimeChanged
-	{
-		get { return m_time_changed; }
-	}
-
 	internal void set_time_tracked_value_internal(Texture new_value)
 	{
-		m_time_changed = Time.time;
 		Value = new_value;
 	}
 

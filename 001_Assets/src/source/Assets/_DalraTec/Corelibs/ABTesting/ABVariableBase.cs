@@ -32,9 +32,6 @@ public abstract class ABVariableBase
         get { return m_name; }
     }
 
-    // True while a local override sets the value.
-    public abstract bool OverrideEnabled { get; }
-
     public abstract Type ValueType { get; }
 
     public abstract object DefaultObject { get; }
@@ -107,7 +104,8 @@ public abstract class ABVariable<T> : ABVariableBase
         }
     }
 
-    public override bool OverrideEnabled
+    // True while a local override sets the value.
+    public bool OverrideEnabled
     {
         get { return m_override_enabled; }
     }

@@ -72,11 +72,6 @@ public class ABVariableArrayString : ABVariable<string[]>
     public ABVariableArrayString(string name, string[] default_value = null) : base(name, default_value ?? new string[0])
     {
     }
-
-    protected override string[] validate(string[] value)
-    {
-        return value ?? new string[0];
-    }
 }
 
 
@@ -84,11 +79,6 @@ public class ABVariableArrayInt : ABVariable<int[]>
 {
     public ABVariableArrayInt(string name, int[] default_value = null) : base(name, default_value ?? new int[0])
     {
-    }
-
-    protected override int[] validate(int[] value)
-    {
-        return value ?? new int[0];
     }
 }
 
@@ -98,11 +88,6 @@ public class ABVariableArrayFloat : ABVariable<float[]>
     public ABVariableArrayFloat(string name, float[] default_value = null) : base(name, default_value ?? new float[0])
     {
     }
-
-    protected override float[] validate(float[] value)
-    {
-        return value ?? new float[0];
-    }
 }
 
 
@@ -110,10 +95,5 @@ public class ABVariableArrayBool : ABVariable<bool[]>
 {
     public ABVariableArrayBool(string name, bool[] default_value = null) : base(name, default_value ?? new bool[0])
     {
-    }
-
-    protected override bool[] validate(bool[] value)
-    {
-        return value ?? new bool[0];
     }
 }
