@@ -1,18 +1,18 @@
 using UnityEngine;
 
 /// <summary>
-/// A named GameObject (usually a prefab that bindings instantiate or read components from).
+/// A named Unity object. Setting Value to another object raises on_changed_event.
 /// </summary>
-public class NamedValueObject : NamedValueBase
+public class NamedValueReference<T> : NamedValueBase where T : Object
 {
-	private GameObject m_value;
+	private T m_value;
 
-	public NamedValueObject(string name, GameObject value = null) : base(name)
+	public NamedValueReference(string name, T value) : base(name)
 	{
 		m_value = value;
 	}
 
-	public GameObject Value
+	public T Value
 	{
 		get { return m_value; }
 		set
@@ -28,5 +28,15 @@ public class NamedValueObject : NamedValueBase
 	public override string data_as_string()
 	{
 		return m_value == null ? string.Empty : m_value.name;
+	}
+}
+
+/// <summary>
+/// A named GameObject (usually a prefab that bindings instantiate or read components from).
+/// </summary>
+public class NamedValueObject : NamedValueReference<GameObject>
+{
+	public NamedValueObject(string name, GameObject value = null) : base(name, value)
+	{
 	}
 }

@@ -3,35 +3,14 @@ using UnityEngine;
 /// <summary>
 /// A named Texture.
 /// </summary>
-public class NamedValueTexture : NamedValueBase
+public class NamedValueTexture : NamedValueReference<Texture>
 {
-	private Texture m_value;
-
-	public NamedValueTexture(string name, Texture value = null) : base(name)
+	public NamedValueTexture(string name, Texture value = null) : base(name, value)
 	{
-		m_value = value;
-	}
-
-	public Texture Value
-	{
-		get { return m_value; }
-		set
-		{
-			if (object.ReferenceEquals(m_value, value)) {
-				return;
-			}
-			m_value = value;
-			notify_changed();
-		}
 	}
 
 	internal void set_time_tracked_value_internal(Texture new_value)
 	{
 		Value = new_value;
-	}
-
-	public override string data_as_string()
-	{
-		return m_value == null ? string.Empty : m_value.name;
 	}
 }
