@@ -1,20 +1,23 @@
-public class ABVariableInt : ABVariable<int>
-{
-    private readonly int? m_min;
-    private readonly int? m_max;
+using System;
 
-    public ABVariableInt(string name, int default_value = 0, int? min = null, int? max = null) : base(name, default_value)
+// A number kept within its optional min and max.
+public abstract class ABVariableBounded<T> : ABVariable<T> where T : struct, IComparable<T>
+{
+    private readonly T? m_min;
+    private readonly T? m_max;
+
+    protected ABVariableBounded(string name, T default_value, T? min, T? max) : base(name, default_value)
     {
         m_min = min;
         m_max = max;
     }
 
-    protected override int validate(int value)
+    protected override T validate(T value)
     {
-        if (m_min.HasValue && value < m_min.Value) {
+        if (m_min.HasValue && value.CompareTo(m_min.Value) < 0) {
             value = m_min.Value;
         }
-        if (m_max.HasValue && value > m_max.Value) {
+        if (m_max.HasValue && value.CompareTo(m_max.Value) > 0) {
             value = m_max.Value;
         }
         return value;
@@ -22,26 +25,18 @@ public class ABVariableInt : ABVariable<int>
 }
 
 
-public class ABVariableFloat : ABVariable<float>
+public class ABVariableInt : ABVariableBounded<int>
 {
-    private readonly float? m_min;
-    private readonly float? m_max;
-
-    public ABVariableFloat(string name, float default_value = 0f, float? min = null, float? max = null) : base(name, default_value)
+    public ABVariableInt(string name, int default_value = 0, int? min = null, int? max = null) : base(name, default_value, min, max)
     {
-        m_min = min;
-        m_max = max;
     }
+}
 
-    protected override float validate(float value)
+
+public class ABVariableFloat : ABVariableBounded<float>
+{
+    public ABVariableFloat(string name, float default_value = 0f, float? min = null, float? max = null) : base(name, default_value, min, max)
     {
-        if (m_min.HasValue && value < m_min.Value) {
-            value = m_min.Value;
-        }
-        if (m_max.HasValue && value > m_max.Value) {
-            value = m_max.Value;
-        }
-        return value;
     }
 }
 
