@@ -9,33 +9,12 @@ namespace Host
 
 	public static partial class Scenes
 	{
-		// ResourceID guid -> Resources path of each popup the main menu loads
-		static readonly string[,] MAIN_SCREEN_POPUPS =
-		{
-			{ "welcome_back", "Popups/WelcomeBack" },
-			{ "machine_purchase_confirmation", "Popups/MachinePurchaseConfirmation" },
-			{ "quit_game_confirmation", "Popups/QuitGameConfirmation" },
-			{ "daily_bonus", "Popups/DailyBonus" },
-		};
-
 		static void register_main_screen()
 		{
 			scene("Clawz_MainScreen", build_main_screen);
 
-			Player.register_resource("ResourceRecords", () =>
-			{
-				ResourceRecords records = new ResourceRecords();
-				Type meta_data = typeof(ResourceRecords).GetNestedType("ResourceMetaData", System.Reflection.BindingFlags.NonPublic);
-				IList resources = (IList)System.Activator.CreateInstance(typeof(System.Collections.Generic.List<>).MakeGenericType(meta_data));
-				for (int row = 0; row < MAIN_SCREEN_POPUPS.GetLength(0); ++row)
-				{
-					resources.Add(System.Activator.CreateInstance(meta_data, MAIN_SCREEN_POPUPS[row, 0], MAIN_SCREEN_POPUPS[row, 1], ".prefab"));
-				}
-				set(records, "m_resources", resources);
-				return records;
-			});
-			Player.register_resource("Popups/WelcomeBack", build_welcome_back);
-			Player.register_resource("Popups/MachinePurchaseConfirmation", () =>
+			resource("welcome_back", "Popups/WelcomeBack", build_welcome_back);
+			resource("machine_purchase_confirmation", "Popups/MachinePurchaseConfirmation", () =>
 			{
 				GameObject popup = new GameObject("MachinePurchaseConfirmation");
 				label(popup, "Question", "UNLOCK THE SPACE MACHINE NOW?");
@@ -43,7 +22,7 @@ namespace Host
 				button(popup, "DismissPurchase", "MainMenu.dismiss_purchase_confirmation", 0);
 				return popup;
 			});
-			Player.register_resource("Popups/QuitGameConfirmation", () =>
+			resource("quit_game_confirmation", "Popups/QuitGameConfirmation", () =>
 			{
 				GameObject popup = new GameObject("QuitGameConfirmation");
 				label(popup, "Question", "QUIT THE GAME?");
@@ -51,7 +30,7 @@ namespace Host
 				button(popup, "DismissQuit", "MainMenu.dismiss_quit_game", 0);
 				return popup;
 			});
-			Player.register_resource("Popups/DailyBonus", () =>
+			resource("daily_bonus", "Popups/DailyBonus", () =>
 			{
 				GameObject popup = new GameObject("DailyBonus");
 				bound_label(popup, "DailyBonusAmount", "DailyBonusManager.current_reward_amount", "DAILY BONUS: ");
@@ -75,9 +54,8 @@ namespace Host
 				"m_secondary_repeating_items", new DailyBonusItem[] { daily_bonus(50, DailyBonusManager.DailyBonusType.Experience), daily_bonus(10, DailyBonusManager.DailyBonusType.Grabs) });
 
 			GameObject popups = root("Popups");
-			for (int row = 0; row < MAIN_SCREEN_POPUPS.GetLength(0); ++row)
+			foreach (string guid in new string[] { "welcome_back", "machine_purchase_confirmation", "quit_game_confirmation", "daily_bonus" })
 			{
-				string guid = MAIN_SCREEN_POPUPS[row, 0];
 				add<ResourceLoader>(child(popups, guid + "Loader"), "m_resource_id", new ResourceID(guid));
 			}
 

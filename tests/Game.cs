@@ -78,9 +78,13 @@ namespace Tests
 		/// <summary>
 		/// The program quits, and starts again on the same data folder.
 		/// </summary>
-		public void restart()
+		public void restart(Action<Game> before_start = null)
 		{
 			type("UnityEngine.Hosting.Player").quit();
+			if (before_start != null)
+			{
+				before_start(this);
+			}
 			start();
 		}
 

@@ -6,19 +6,13 @@ namespace Tests
 	public class StartTests
 	{
 		/// <summary>
-		/// A start on a data folder where a machine has been played once (the machine's GameBase counts its runs).
+		/// A start on a data folder where the Arcade machine has been played once (the machine's GameBase counts its runs).
 		/// </summary>
 		static Game main_menu(Action<dynamic> before_start = null)
 		{
 			Game game = new Game();
 			game.run("wait 1");
-			dynamic prefs = game.type("UnityEngine.PlayerPrefs");
-			prefs.SetInt("GameBase::number_of_runs", 1);
-			if (before_start != null)
-			{
-				before_start(game);
-			}
-			game.restart();
+			game.restart(before_start);
 			game.run("wait 1");
 			return game;
 		}
@@ -30,7 +24,6 @@ namespace Tests
 			{
 				Assert.Contains("scene Clawz_Bedroom", game.run("wait 1", "screen"));
 
-				game.type("UnityEngine.PlayerPrefs").SetInt("GameBase::number_of_runs", 1);
 				game.restart();
 				string screen = game.run("wait 1", "screen");
 
@@ -107,6 +100,7 @@ namespace Tests
 				prefs.SetInt("scene0::last_logoff_top", (int)an_hour_ago.top_half);
 				prefs.SetInt("scene0::last_logoff_bot", (int)an_hour_ago.bottom_half);
 				prefs.SetInt("scene0::m_current_consumable_count", 5);
+				prefs.Save();
 			}))
 			{
 				string screen = game.run("screen");
@@ -136,7 +130,7 @@ namespace Tests
 
 				Assert.Contains("scene Clawz_Bedroom", game.run("gui Accept", "wait 1", "screen"));
 				game.restart();
-				Assert.Contains("scene Clawz_Bedroom", game.run("wait 1", "screen"));
+				Assert.Contains("scene Clawz_MainScreen", game.run("wait 1", "screen"));
 			}
 		}
 	}

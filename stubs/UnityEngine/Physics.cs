@@ -1,4 +1,4 @@
-// Stand-in for Unity's Physics and RaycastHit (UnityEngine): gravity, raycasts against collider bounds, and trigger messages from overlapping bounds; no collision response.
+// Stand-in for Unity's Physics and RaycastHit (UnityEngine): gravity, raycasts against collider bounds, and trigger messages from overlapping bounds; the only collision response is that a falling body stops on a static collider below it.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -73,7 +73,12 @@ namespace UnityEngine
 				Rigidbody body = (Rigidbody)found;
 				if (body)
 				{
+					Vector3 before = body.transform.position;
 					body.integrate(dt);
+					if (body.transform.position.y < before.y)
+					{
+						rest_on_static_collider(body, before);
+					}
 				}
 			}
 
@@ -142,6 +147,32 @@ namespace UnityEngine
 			foreach (TriggerPair pair in exited)
 			{
 				send_both(pair, "OnTriggerExit");
+			}
+		}
+
+		// A body that fell into a static collider (one with no Rigidbody, not a trigger) that was below it stops on its top.
+		private static void rest_on_static_collider(Rigidbody body, Vector3 before)
+		{
+			Collider own = body.GetComponent<Collider>();
+			if (!is_live(own) || own.isTrigger)
+			{
+				return;
+			}
+			Bounds bounds = own.bounds;
+			float fallen = before.y - body.transform.position.y;
+			foreach (Collider other in live_colliders())
+			{
+				if (other.isTrigger || (object)other.attachedRigidbody != null || !bounds.Intersects(other.bounds))
+				{
+					continue;
+				}
+				float top = other.bounds.max.y;
+				if (bounds.min.y + fallen >= top - 1e-4f)
+				{
+					body.transform.position = body.transform.position + new Vector3(0f, top - bounds.min.y, 0f);
+					body.velocity = Vector3.zero;
+					return;
+				}
 			}
 		}
 
