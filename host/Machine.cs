@@ -131,6 +131,8 @@ namespace Host
 					"m_name_text_mesh", add<TextMesh>(child(timer_prefab, "Name")), "m_timer_text_mesh", add<TextMesh>(child(timer_prefab, "Time"))));
 			set(timers, "m_timer_position", timers.transform);
 
+			build_powers_hud(ui);
+
 			GameObject loaders = child(ui, "Loaders");
 			add<ResourceLoader>(child(loaders, "HudTopLoader"), "m_resource_id", new ResourceID("hud_top"));
 			add<ResourceLoader>(child(loaders, "HudBottomLoader"), "m_resource_id", new ResourceID("hud_bottom"));
@@ -222,42 +224,6 @@ namespace Host
 				"m_joystick_object", joystick_object);
 		}
 
-		/// <summary>
-		/// BonusManager with the machine's four powers, a trade-in reward for each prize line, and the gems' special
-		/// bonuses; returns the gems' bonuses, which sit on the gem prefabs.
-		/// </summary>
-		static BonusItem[] build_bonuses(int scene_number, GameObject prefabs, out BonusItem[] trade_in_items)
-		{
-			GameObject bonus_manager = root("BonusManager");
-			GameObject powers = child(bonus_manager, (scene_number == 0) ? "ArcadePowers" : "SpacePowers");
-			power<BonusItemWithPrefab>(powers, BonusManager.BonusTypes.Bomb, "Bomb", 10, 1);
-			emitter(power<BonusItemWithFloatModifier>(powers, BonusManager.BonusTypes.StrongClaw, "Strong Claw", 15, 2).gameObject, "StrongClawFX");
-			power<BonusItem>(powers, BonusManager.BonusTypes.TractorBeam, "Tractor Beam", 20, 4);
-			emitter(power<BonusItemWithGameObject>(powers, BonusManager.BonusTypes.MagnetClaw, "Magnet Claw", 25, 6).gameObject, "MagnetClawFX");
-			GameObject trade_ins = child(bonus_manager, (scene_number == 0) ? "ArcadeTradeIns" : "SpaceTradeIns");
-			trade_in_items = new BonusItem[PRIZE_LINES[scene_number].Length];
-			for (int line = 0; line < trade_in_items.Length; ++line)
-			{
-				trade_in_items[line] = trade_in(trade_ins, PRIZE_LINES[scene_number][line]);
-			}
-
-			BonusItem[] gems =
-			{
-				gem(prefabs, "BlueGem", BonusManager.BonusTypes.SpecialItemBlue),
-				gem(prefabs, "RedGem", BonusManager.BonusTypes.SpecialItemRed),
-			};
-			add<BonusManager>(bonus_manager,
-				(scene_number == 0) ? "m_arcade_powers_parent" : "m_space_powers_parent", powers,
-				(scene_number == 0) ? "m_arcade_trade_in_parent" : "m_space_trade_in_parent", trade_ins,
-				"m_special_bonuses", gems);
-			return gems;
-		}
-
-		static T power<T>(GameObject parent, BonusManager.BonusTypes type, string name, int cost, int level) where T : BonusItem
-		{
-			return add<T>(child(parent, name), "m_bonus_type", type, "m_name", name, "m_cost", cost, "m_level_unlocked", level);
-		}
-
 		static BonusItemWithGenericReward trade_in(GameObject parent, string line)
 		{
 			Type tier_type = typeof(BonusItemWithGenericReward).GetNestedType("BonusRewardTier", System.Reflection.BindingFlags.NonPublic);
@@ -272,12 +238,6 @@ namespace Host
 			}
 			return add<BonusItemWithGenericReward>(child(parent, line + "TradeIn"),
 				"m_bonus_type", BonusManager.BonusTypes.GenericRewards, "m_name", line + " Trade-In", "m_reward_tiers", tiers);
-		}
-
-		static BonusItem gem(GameObject prefabs, string name, BonusManager.BonusTypes type)
-		{
-			ItemBase gem_item = item(prefabs, name, ItemBase.ItemType.ITEM_SPECIAL_ITEM, -1, (int)type, ItemBase.ItemWeight.LIGHT, 5, 50, 1);
-			return add<BonusItem>(gem_item.gameObject, "m_bonus_type", type, "m_name", name);
 		}
 
 		/// <summary>
