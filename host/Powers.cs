@@ -46,7 +46,7 @@ namespace Host
 			else
 			{
 				GameObject laser = child(powers, "Laser");
-				add<LineRenderer>(laser);
+				add<LineRenderer>(laser).enabled = false;
 				add<Laser>(laser, "m_claw_transform", claw_parent.transform);
 				power<BonusItemWithGameObject>(powers, BonusManager.BonusTypes.LaserSight, "Laser Sight", 10, 1,
 					"m_bonus_game_object", game_objects(laser, BonusItemWithGameObject.BonusGameObjectTypes.BP_LASER));

@@ -1,0 +1,257 @@
+using System;
+using System.Globalization;
+using Xunit;
+
+namespace Tests
+{
+	public class PowersTests
+	{
+		/// <summary>
+		/// A first start, into the Arcade machine, with the player at that level (the powers unlock by level).
+		/// </summary>
+		static Game arcade(int level)
+		{
+			Game game = new Game();
+			game.run("wait 1");
+			game.type("Player").get_instance().CurrentLevel = level;
+			game.run("wait 0.1");
+			return game;
+		}
+
+		/// <summary>
+		/// The Space machine, unlocked, loaded from the main menu of a second start, with the player at that level.
+		/// </summary>
+		static Game space(int level)
+		{
+			Game game = new Game();
+			game.run("wait 1");
+			game.restart(before => {
+				before.type("SaveSystem").set_int("machine_two_unlocked", 1);
+				before.type("SaveSystem").save_game_state();
+			});
+			game.run("wait 1", "tap LoadSpace", "wait 2");
+			game.type("Player").get_instance().CurrentLevel = level;
+			game.run("wait 0.1");
+			return game;
+		}
+
+		static dynamic bonus_manager(Game game)
+		{
+			return game.type("BonusManager").get_instance();
+		}
+
+		static int energy(Game game)
+		{
+			return (int)bonus_manager(game).CurrentEnergy;
+		}
+
+		static dynamic find(Game game, string name)
+		{
+			return game.type("UnityEngine.GameObject").Find(name);
+		}
+
+		static dynamic vector(Game game, float x, float y, float z)
+		{
+			return System.Activator.CreateInstance(game.find_type("UnityEngine.Vector3"), x, y, z);
+		}
+
+		/// <summary>
+		/// The special item (gem or boost) of that name spawned and dropped into the prize box, which collects it.
+		/// </summary>
+		static void collect(Game game, string name)
+		{
+			dynamic spawner = game.type("Spawner").get_instance();
+			dynamic[] special_items = spawner.get_special_items();
+			int index = Array.FindIndex(special_items, item => item.name == name);
+			dynamic gem = spawner.spawn_special_item(index, false);
+			gem.transform.position = vector(game, -0.75f, 0.3f, -0.75f);
+			game.run("wait 0.2");
+		}
+
+		/// <summary>
+		/// The screen point (for touch) where the main camera shows that object.
+		/// </summary>
+		static string screen_point(Game game, dynamic target)
+		{
+			dynamic camera = game.type("UnityEngine.Camera").main;
+			dynamic seen = game.type("UnityEngine.Quaternion").Inverse(camera.transform.rotation) * (target.transform.position - camera.transform.position);
+			double half_height = Math.Tan(camera.fieldOfView * Math.PI / 360.0);
+			double x = (seen.x / seen.z / (half_height * camera.aspect) + 1.0) / 2.0 * (int)game.type("UnityEngine.Screen").width;
+			double y = (seen.y / seen.z / half_height + 1.0) / 2.0 * (int)game.type("UnityEngine.Screen").height;
+			return x.ToString("F1", CultureInfo.InvariantCulture) + " " + y.ToString("F1", CultureInfo.InvariantCulture);
+		}
+
+		static System.Collections.Generic.List<dynamic> items(Game game)
+		{
+			System.Collections.Generic.List<dynamic> list = new System.Collections.Generic.List<dynamic>();
+			foreach (dynamic item in game.type("Spawner").get_instance().transform)
+			{
+				list.Add(item);
+			}
+			return list;
+		}
+
+		/// <summary>
+		/// What the screen shows of the items in the machine.
+		/// </summary>
+		static string in_spawner(string screen)
+		{
+			return System.Text.RegularExpressions.Regex.Match(screen, "\n  Spawner\n(    .*\n)*").Value;
+		}
+
+		static string positions(System.Collections.Generic.List<dynamic> items)
+		{
+			string text = "";
+			foreach (dynamic item in items)
+			{
+				dynamic position = item.position;
+				text += item.name + " " + ((float)position.x).ToString("F4") + " " + ((float)position.y).ToString("F4") + " " + ((float)position.z).ToString("F4") + "\n";
+			}
+			return text;
+		}
+
+		[Fact]
+		public void the_bomb_spends_its_energy_and_explodes_among_the_items()
+		{
+			using (Game game = arcade(1))
+			{
+				System.Collections.Generic.List<dynamic> in_machine = items(game);
+				string before = positions(in_machine);
+				string screen = game.run("tap Power0", "wait 0.5", "screen");
+				Assert.Contains("Power0Icon: \"power_bomb\"", screen);
+				Assert.Contains("Energy: \"ENERGY 20\"", screen);
+				Assert.Contains("BombPrefab(Clone)", screen);
+				Assert.Contains("TopBack (disabled)", screen);
+
+				screen = game.run("wait 1.6", "screen");
+				Assert.DoesNotContain("BombPrefab(Clone)", screen);
+				Assert.Contains("ExplosionFX(Clone)", screen);
+				Assert.DoesNotContain("TopBack (disabled)", screen);
+				Assert.NotEqual(before, positions(in_machine));
+				Assert.Contains("TopBack (disabled)", game.run("wait 2", "screen"));
+			}
+		}
+
+		[Fact]
+		public void the_flick_tosses_the_touched_prize_into_the_prize_box()
+		{
+			using (Game game = arcade(4))
+			{
+				dynamic prize = find(game, "DalraTecVeryCommon(Clone)");
+				string point = screen_point(game, prize);
+				game.run("tap Power3", "wait 0.5", "touch began " + point, "touch ended " + point, "wait 3");
+
+				Assert.Equal(5, energy(game));
+				Assert.True(prize == null);
+				Assert.Equal(1, (int)game.type("CollectionSetManager").get_instance().get_collection_sets()[1].get_prize_script_by_index(0).get_num_collected());
+			}
+		}
+
+		[Fact]
+		public void the_tractor_beam_carries_the_touched_prize_to_the_prize_box()
+		{
+			using (Game game = space(2))
+			{
+				dynamic prize = find(game, "SpacesuitVeryCommon(Clone)");
+				string point = screen_point(game, prize);
+				game.run("tap Power1", "wait 0.5", "touch began " + point, "touch ended " + point);
+				Assert.Equal(15, energy(game));
+				game.run("wait 12");
+
+				Assert.True(prize == null);
+				Assert.Equal(1, (int)game.type("CollectionSetManager").get_instance().get_collection_sets()[1].get_prize_script_by_index(0).get_num_collected());
+			}
+		}
+
+		[Fact]
+		public void phase_out_vaporizes_the_coins_for_its_time_then_the_machine_refills()
+		{
+			using (Game game = space(3))
+			{
+				string screen = game.run("tap Power2", "wait 2.5", "screen");
+				Assert.DoesNotContain("Coin", in_spawner(screen));
+				Assert.Contains("Name: \"Phase Out\"", screen);
+
+				screen = game.run("wait 11", "screen");
+				Assert.DoesNotContain("Phase Out", screen);
+				Assert.Contains("Coin", in_spawner(screen));
+			}
+		}
+
+		[Fact]
+		public void the_black_hole_swallows_every_item_and_the_machine_refills()
+		{
+			using (Game game = space(4))
+			{
+				dynamic[] prizes = { find(game, "InvaderVeryCommon(Clone)"), find(game, "SpacesuitVeryCommon(Clone)") };
+				string screen = game.run("tap Power3", "wait 5", "screen");
+
+				Assert.All(prizes, prize => Assert.True(prize == null));
+				Assert.Contains("Coin", in_spawner(screen));
+			}
+		}
+
+		[Fact]
+		public void the_laser_sight_shines_under_the_claw_until_the_claw_drops()
+		{
+			using (Game game = space(1))
+			{
+				dynamic laser = find(game, "Laser").GetComponent(game.find_type("UnityEngine.LineRenderer"));
+				Assert.False(laser.enabled);
+				game.run("tap Power0", "wait 0.5");
+				Assert.True(laser.enabled);
+				Assert.Equal(20, energy(game));
+				game.run("tap Grab", "wait 0.5");
+				Assert.False(laser.enabled);
+			}
+		}
+
+		[Fact]
+		public void a_power_needs_its_energy_and_an_idle_claw()
+		{
+			using (Game game = arcade(4))
+			{
+				string output = game.run("tap Power0", "tap Power3", "wait 0.5");
+				Assert.Contains("Can't afford power. Bonus Cost = 25", output);
+				Assert.Equal(20, energy(game));
+
+				output = game.run("wait 2", "tap Grab", "wait 0.2", "tap Power0", "wait 0.2");
+				Assert.DoesNotContain("Can't afford", output);
+				Assert.Equal(20, energy(game));
+			}
+		}
+
+		[Fact]
+		public void energy_regenerates_a_point_each_regeneration_time_and_shows()
+		{
+			using (Game game = arcade(1))
+			{
+				string regen_time = ((float)bonus_manager(game).get_energy_regen_time()).ToString(CultureInfo.InvariantCulture);
+				game.run("tap Power0", "wait 0.1");
+				int spent = energy(game);
+				Assert.Contains("Energy: \"ENERGY " + spent + "\"", game.run("screen"));
+
+				Assert.Contains("Energy: \"ENERGY " + (spent + 1) + "\"", game.run("wait " + regen_time, "screen"));
+				Assert.Contains("Energy: \"ENERGY " + (spent + 3) + "\"", game.run("wait " + regen_time, "wait " + regen_time, "screen"));
+			}
+		}
+
+		[Fact]
+		public void energy_does_not_regenerate_past_its_maximum_and_double_energy_halves_the_time()
+		{
+			using (Game game = arcade(1))
+			{
+				float regen_time = (float)bonus_manager(game).get_energy_regen_time();
+				bonus_manager(game).increment_energy(20, "Test");
+				game.run("wait " + (regen_time + 0.5f).ToString(CultureInfo.InvariantCulture));
+				Assert.Equal(50, energy(game));
+
+				game.run("tap Power0", "wait 0.1");
+				collect(game, "X2Energy");
+				Assert.Equal(regen_time / 2, (float)bonus_manager(game).get_energy_regen_time());
+				game.run("wait " + (regen_time / 2 + 0.2f).ToString(CultureInfo.InvariantCulture));
+				Assert.Equal(41, energy(game));
+			}
+		}
+	}
+}
