@@ -185,6 +185,7 @@ namespace Host
 			PrizeClaw.Stat coin_increase = new PrizeClaw.Stat { Name = "Coin Increase", Rank = rank };
 			PrizeClaw.Stat stability = new PrizeClaw.Stat { Name = "Stability", Rank = rank };
 			return add<PrizeClaw>(claw_object,
+				"m_animation", animation(claw_object, "open", 0.5f, "close", 0.5f, "shut", 0.25f, "open_full", 0.5f),
 				"m_grab_position", marker(claw_object, "GrabPosition", new Vector3(0f, -0.1f, 0f)).transform,
 				"m_rope_attachment_point", marker(claw_object, "RopeAttachment", new Vector3(0f, 0.15f, 0f)).transform,
 				"m_identifier", identifier,
@@ -501,6 +502,26 @@ namespace Host
 			GameObject marker_object = child(parent, name);
 			marker_object.transform.localPosition = local_position;
 			return marker_object;
+		}
+
+		/// <summary>
+		/// A legacy Animation with clips of those names and lengths, given as name, length, name, length ...
+		/// </summary>
+		static Animation animation(GameObject animated, params object[] clips)
+		{
+			Animation animation_component = add<Animation>(animated);
+			System.Collections.IList states = (System.Collections.IList)typeof(Animation)
+				.GetField("m_states", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(animation_component);
+			for (int index = 0; index + 1 < clips.Length; index += 2)
+			{
+				AnimationClip clip = new AnimationClip();
+				clip.name = (string)clips[index];
+				clip.length = (float)clips[index + 1];
+				AnimationState state = (AnimationState)System.Activator.CreateInstance(typeof(AnimationState), true);
+				set(state, "<name>k__BackingField", clip.name, "<clip>k__BackingField", clip);
+				states.Add(state);
+			}
+			return animation_component;
 		}
 
 		static GameObject emitter(GameObject parent, string name)

@@ -1,0 +1,191 @@
+using System;
+using Xunit;
+
+namespace Tests
+{
+	public class MachineTests
+	{
+		// the claw moves right and toward the player until it stops in the empty corner at x 0.9, z -0.9
+		static readonly string[] TO_EMPTY_CORNER = { "touch began 100 100", "touch moved 200 0", "wait 6", "touch ended 200 0" };
+
+		/// <summary>
+		/// A start into the Arcade machine from the main menu, on a data folder where it has been played once;
+		/// before_start changes the saved game first.
+		/// </summary>
+		static Game arcade(Action<dynamic> before_start = null)
+		{
+			Game game = new Game();
+			game.run("wait 1");
+			game.restart(before_start);
+			game.run("wait 1", "tap LoadArcade", "wait 2");
+			return game;
+		}
+
+		static void save_int(dynamic game, string key, int value)
+		{
+			dynamic prefs = game.type("UnityEngine.PlayerPrefs");
+			prefs.SetInt(key, value);
+			prefs.Save();
+		}
+
+		[Fact]
+		public void a_grab_over_a_prize_carries_it_to_the_prize_box_and_counts_it()
+		{
+			using (Game game = new Game())
+			{
+				string output = game.run("wait 2", "tap Grab", "wait 8", "screen");
+
+				Assert.Contains("Name=BearVeryCommon, Type=Prize, Weight=VeryLight, CollectionType=Claw, CollectionName=Bear", output);
+				Assert.Contains("Grabs: \"GRABS 19\"", output);
+				// 5 XP for the prize and 10 for the mission it completes: level 2 at 10 XP, with 50 coins for it
+				Assert.Contains("Level: \"LEVEL 2\"", output);
+				Assert.Contains("XP: \"XP 5\"", output);
+				Assert.Contains("Coins: \"COINS 100\"", output);
+			}
+		}
+
+		[Fact]
+		public void a_grab_that_misses_gives_the_smallest_coin_and_the_joystick_moves_the_claw()
+		{
+			using (Game game = new Game())
+			{
+				game.run("wait 2");
+				game.run(TO_EMPTY_CORNER);
+				string output = game.run("tap Grab", "wait 8", "screen");
+
+				Assert.Contains("Name=Coin1, Type=Coin, Weight=VeryLight, Status=False", output);
+				Assert.DoesNotContain("Type=Prize", output);
+				Assert.Contains("Coins: \"COINS 31\"", output);
+			}
+		}
+
+		[Fact]
+		public void the_camera_rotates_both_ways_and_back()
+		{
+			using (Game game = new Game())
+			{
+				game.run("wait 2", "tap RotateRight", "wait 2");
+				dynamic rotation_point = game.type("UnityEngine.GameObject").Find("CameraRotationPoint");
+				Assert.Equal(-0.7071f, (float)rotation_point.transform.rotation.y, 3);
+				game.run("tap RotateLeft", "wait 2");
+				Assert.Equal(0f, (float)rotation_point.transform.rotation.y, 3);
+				game.run("tap RotateLeft", "wait 2");
+				Assert.Equal(0.7071f, (float)rotation_point.transform.rotation.y, 3);
+			}
+		}
+
+		[Fact]
+		public void at_zero_grabs_the_out_of_grabs_screen_offers_free_grabs_and_closes()
+		{
+			using (Game game = arcade(before => save_int(before, "scene0::m_current_consumable_count", 0)))
+			{
+				string output = game.run("tap Grab", "wait 1", "screen");
+				Assert.Contains("OUT OF GRABS!", output);
+
+				output = game.run("tap FreeGrabs", "wait 1", "screen");
+				Assert.Contains("Incentivized 'offer_wall' failed", output);
+				Assert.DoesNotContain("OUT OF GRABS!", output);
+
+				Assert.DoesNotContain("OUT OF GRABS!", game.run("tap Grab", "wait 1", "tap DismissOutOfGrabs", "wait 1", "screen"));
+			}
+		}
+
+		[Fact]
+		public void grabs_regenerate_online_up_to_the_limit()
+		{
+			using (Game game = new Game())
+			{
+				game.run("wait 2");
+				game.run(TO_EMPTY_CORNER);
+				Assert.Contains("Grabs: \"GRABS 19\"", game.run("tap Grab", "wait 8", "screen"));
+				Assert.Contains("Grabs: \"GRABS 20\"", game.run("wait 50", "screen"));
+				Assert.Contains("Grabs: \"GRABS 20\"", game.run("wait 60", "screen"));
+			}
+		}
+
+		[Fact]
+		public void grabs_regenerated_offline_after_a_quit_are_played_in_the_machine()
+		{
+			using (Game game = arcade(before => {
+				dynamic an_hour_ago = before.type("TimeHelper").get_time_struct(DateTime.Now.AddHours(-1));
+				save_int(before, "scene0::last_logoff_top", (int)an_hour_ago.top_half);
+				save_int(before, "scene0::last_logoff_bot", (int)an_hour_ago.bottom_half);
+				save_int(before, "scene0::m_current_consumable_count", 5);
+			}))
+			{
+				Assert.Contains("Grabs: \"GRABS 9\"", game.run("screen"));
+			}
+		}
+
+		[Fact]
+		public void progress_is_saved_on_quit_and_kept_through_the_main_menu()
+		{
+			using (Game game = new Game())
+			{
+				game.run("wait 2", "tap Grab", "wait 8");
+				game.restart();
+				Assert.Contains("ArcadeLevel: \"LEVEL 2\"", game.run("wait 1", "screen"));
+
+				string screen = game.run("tap LoadArcade", "wait 2", "screen");
+				Assert.Contains("Coins: \"COINS 100\"", screen);
+				Assert.Contains("Grabs: \"GRABS 19\"", screen);
+				Assert.Contains("XP: \"XP 5\"", screen);
+			}
+		}
+
+		[Fact]
+		public void progress_is_saved_on_pause()
+		{
+			using (Game game = new Game())
+			{
+				game.run("wait 2", "tap Grab", "wait 8", "pause");
+				Assert.Equal(100, (int)game.type("SaveSystem").get_int("Player::bonus_currency", 0));
+				Assert.Equal(2, (int)game.type("SaveSystem").get_int("scene0::m_current_level", 0));
+			}
+		}
+
+		[Fact]
+		public void the_switch_machines_confirmation_cancels_or_returns_to_the_main_menu()
+		{
+			using (Game game = new Game())
+			{
+				Assert.Contains("BACK TO THE MACHINE SELECTION?", game.run("wait 2", "tap ChangeMachine", "screen"));
+				Assert.DoesNotContain("BACK TO THE MACHINE SELECTION?", game.run("tap CancelChangeMachine", "screen"));
+
+				string screen = game.run("tap ChangeMachine", "tap ConfirmChangeMachine", "wait 2", "screen");
+				Assert.Contains("scene Clawz_MainScreen", screen);
+				Assert.Contains("scene Clawz_Bedroom", game.run("tap LoadArcade", "wait 2", "screen"));
+			}
+		}
+
+		[Fact]
+		public void reaching_level_50_unlocks_the_space_machine()
+		{
+			// level 49 needs 490 XP; whatever the claw lands gives at least 1
+			using (Game game = arcade(before => {
+				save_int(before, "scene0::m_current_level", 49);
+				before.type("UnityEngine.PlayerPrefs").SetFloat("scene0::m_current_xp", 489f);
+				before.type("UnityEngine.PlayerPrefs").Save();
+			}))
+			{
+				Assert.Equal(0, (int)game.type("SaveSystem").get_int("machine_two_unlocked", 0));
+
+				string screen = game.run("tap Grab", "wait 8", "screen");
+				Assert.Contains("Level: \"LEVEL 50\"", screen);
+				Assert.Equal(1, (int)game.type("SaveSystem").get_int("machine_two_unlocked", 0));
+				Assert.Contains("scene Clawz_Spaceland", game.run("tap ChangeMachine", "tap ConfirmChangeMachine", "wait 2", "tap LoadSpace", "wait 2", "screen"));
+			}
+		}
+
+		[Fact]
+		public void the_claw_shown_is_the_one_equipped()
+		{
+			using (Game game = arcade(before => save_int(before, "PrizeClawManager::scene_0::current_claw", 0)))
+			{
+				string screen = game.run("screen");
+				Assert.Contains("GoldClaw(Clone)", screen);
+				Assert.DoesNotContain("ArcadeClaw", screen);
+			}
+		}
+	}
+}
