@@ -101,7 +101,7 @@ namespace Host
 				"m_default_machine_frame", machine_frame(frames, (scene_number == 0) ? "Arcade Frame" : "Space Frame"),
 				"m_unlockable_machine_frames", new MachineFrame[] { machine_frame(prefabs, "Gold Frame"), machine_frame(prefabs, "Neon Frame") });
 			add<PuzzleFrameManager>(root("PuzzleFrameManager"));
-			add<ShopScreen>(root("ShopScreen"));
+			build_shop(ui, scene_number);
 			add<PrizesScreen>(root("PrizesScreen"));
 			add<HelpTipManager>(root("HelpTipManager"));
 			add<MissionInfoScreen>(root("MissionInfoScreen"));
