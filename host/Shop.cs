@@ -60,12 +60,12 @@ namespace Host
 			PrizeClawStoreHookups hookups = add<PrizeClawStoreHookups>(root("PrizeClawStoreHookups"));
 
 			GameObject iap = child(shop, "IAPItems");
-			iap_item(iap, "500 Coins", "500_coins", ShopItem.PurchaseType.Coins, ShopItem.UnlockType.UNLOCK_NONE, false, 1);
-			iap_item(iap, "1200 Coins", "1200_coins", ShopItem.PurchaseType.Coins, ShopItem.UnlockType.UNLOCK_NONE, false, 2);
-			iap_item(iap, "25 Grabs", "25_grabs", ShopItem.PurchaseType.Grabs, ShopItem.UnlockType.UNLOCK_GRABS, false, 3);
-			iap_item(iap, "75 Grabs", "75_grabs", ShopItem.PurchaseType.Grabs, ShopItem.UnlockType.UNLOCK_GRABS, false, 4);
-			iap_item(iap, "Remove Ads", "remove_ads", ShopItem.PurchaseType.RemoveAds, ShopItem.UnlockType.UNLOCK_NONE, true, 5);
-			iap_item(iap, "Space Machine", "space", ShopItem.PurchaseType.SecondMachine, ShopItem.UnlockType.UNLOCK_SECOND_MACHINE, true, 6);
+			iap_item(iap, "500 Coins", "500_coins", ShopItem.PurchaseType.Coins, ShopItem.UnlockType.UNLOCK_NONE, false);
+			iap_item(iap, "1200 Coins", "1200_coins", ShopItem.PurchaseType.Coins, ShopItem.UnlockType.UNLOCK_NONE, false);
+			iap_item(iap, "25 Grabs", "25_grabs", ShopItem.PurchaseType.Grabs, ShopItem.UnlockType.UNLOCK_GRABS, false);
+			iap_item(iap, "75 Grabs", "75_grabs", ShopItem.PurchaseType.Grabs, ShopItem.UnlockType.UNLOCK_GRABS, false);
+			iap_item(iap, "Remove Ads", "remove_ads", ShopItem.PurchaseType.RemoveAds, ShopItem.UnlockType.UNLOCK_NONE, true);
+			iap_item(iap, "Space Machine", "space", ShopItem.PurchaseType.SecondMachine, ShopItem.UnlockType.UNLOCK_SECOND_MACHINE, true);
 			shop_item(iap, "25 Energy", ShopItem.PurchaseType.None, ShopItem.UnlockType.UNLOCK_ENERGY, 0, 50, 1, false,
 				"m_script_with_method_to_invoke", hookups, "m_method_to_invoke", "give_25_energy", "m_number_of_consumables_gained", 25);
 			shop_item(iap, "50 Energy", ShopItem.PurchaseType.None, ShopItem.UnlockType.UNLOCK_ENERGY, 1, 90, 1, false,
@@ -118,9 +118,9 @@ namespace Host
 		}
 
 		static ShopItem iap_item(GameObject tab, string name, string offer, ShopItem.PurchaseType purchase_type, ShopItem.UnlockType unlock_type,
-			bool unlocks_once, int priority)
+			bool unlocks_once)
 		{
-			return shop_item(tab, name, purchase_type, unlock_type, -1, 0, 0, unlocks_once, "m_product_offer_name", offer, "m_item_priority", priority);
+			return shop_item(tab, name, purchase_type, unlock_type, -1, 0, 0, unlocks_once, "m_product_offer_name", offer);
 		}
 
 		/// <summary>

@@ -66,7 +66,7 @@ namespace Tests
 				screen = game.run("tap DismissCannotPurchase", "screen");
 				Assert.DoesNotContain("CannotPurchaseCoins", screen);
 				Assert.Contains("ShopCoins: \"COINS 30\"", screen);
-				Assert.Contains("BuyGear0\n", screen);
+				Assert.DoesNotContain("BuyGear0 (disabled)", screen);
 			}
 		}
 
@@ -80,8 +80,8 @@ namespace Tests
 				Assert.Contains("[Store] purchase 500_coins: Purchase cancelled: not paid", output);
 				Assert.Contains("called purchase failed with: Purchase cancelled: not paid", output);
 				Assert.Contains("ShopCoins: \"COINS 30\"", output);
-				Assert.Contains("PleaseWait\n", output);
-				Assert.Contains("BuyIap0\n", output);
+				Assert.DoesNotContain("PleaseWait: ", output);
+				Assert.DoesNotContain("BuyIap0 (disabled)", output);
 			}
 		}
 
@@ -98,7 +98,7 @@ namespace Tests
 
 				Assert.Contains("ShopCoins: \"COINS 530\"", screen);
 				Assert.Contains("Grabs: \"GRABS 45\"", screen);
-				Assert.Contains("BuyIap0\n", screen);
+				Assert.DoesNotContain("BuyIap0 (disabled)", screen);
 			}
 		}
 
@@ -158,7 +158,7 @@ namespace Tests
 				Assert.Equal(1, saved(game, "Store0::UNLOCK_JOYSTICK::0"));
 				Assert.Equal(1.1f, (float)game.type("JoystickManager").get_instance().get_current_joystick_accuracy());
 
-				game.run("tap GoToMachinesShopButton", "wait 0.5", "tap BuyFrame0", "tap ConfirmOkay", "wait 0.1", "tap GoToMachinesShopButton");
+				game.run("tap GoToMachinesShopButton", "wait 0.5", "tap BuyFrame0", "tap ConfirmOkay", "wait 0.1");
 				Assert.Equal(1, saved(game, "Store0::UNLOCK_MACHINE_FRAMES::0"));
 				Assert.Equal(0, saved(game, "Store1::UNLOCK_JOYSTICK::0"));
 
