@@ -19,6 +19,21 @@ namespace Tests
 		}
 
 		/// <summary>
+		/// The Arcade machine loaded from the main menu of a second start, with the player at that level; before_start
+		/// changes the saved game first.
+		/// </summary>
+		static Game arcade_again(int level, Action<Game> before_start)
+		{
+			Game game = new Game();
+			game.run("wait 1");
+			game.restart(before_start);
+			game.run("wait 1", "tap LoadArcade", "wait 2");
+			game.type("Player").get_instance().CurrentLevel = level;
+			game.run("wait 0.1");
+			return game;
+		}
+
+		/// <summary>
 		/// The Space machine, unlocked, loaded from the main menu of a second start, with the player at that level.
 		/// </summary>
 		static Game space(int level)
@@ -251,6 +266,122 @@ namespace Tests
 				Assert.Equal(regen_time / 2, (float)bonus_manager(game).get_energy_regen_time());
 				game.run("wait " + (regen_time / 2 + 0.2f).ToString(CultureInfo.InvariantCulture));
 				Assert.Equal(41, energy(game));
+			}
+		}
+
+		/// <summary>
+		/// The items under the claw moved aside into the empty corner, and that item put under the claw.
+		/// </summary>
+		static void under_the_claw(Game game, dynamic item)
+		{
+			foreach (dynamic other in items(game))
+			{
+				if (other.name != "SpawnPoint" && Math.Abs((float)other.position.x - 0.3f) < 0.5f && Math.Abs((float)other.position.z - 0.3f) < 0.5f)
+				{
+					other.position = vector(game, 0.9f, 0.1f, -0.9f);
+				}
+			}
+			item.transform.position = vector(game, 0.3f, 0.1f, 0.3f);
+			game.run("wait 0.5");
+		}
+
+		static dynamic special_item(Game game, string name)
+		{
+			dynamic spawner = game.type("Spawner").get_instance();
+			dynamic[] special_items = spawner.get_special_items();
+			return spawner.spawn_special_item(Array.FindIndex(special_items, item => item.name == name), false);
+		}
+
+		static bool emitting(Game game, string fx)
+		{
+			return (bool)find(game, fx).GetComponent(game.find_type("UnityEngine.ParticleEmitter")).emit;
+		}
+
+		[Fact]
+		public void the_strong_claw_holds_a_very_heavy_prize_that_the_claw_alone_drops()
+		{
+			foreach (bool strong_claw in new bool[] { false, true })
+			{
+				// the claw's first three grabs, which the game makes easier, already played
+				using (Game game = arcade_again(2, before => {
+					before.type("SaveSystem").set_int("PrizeClawManager::modified_grab_count", 3);
+					before.type("SaveSystem").save_game_state();
+				}))
+				{
+					under_the_claw(game, game.type("Spawner").get_instance().spawn_prize(0, (dynamic)Enum.Parse(game.find_type("CollectionSetManager+RarityTypes"), "VERY_RARE"), false));
+					if (strong_claw)
+					{
+						game.run("tap Power1", "wait 0.1");
+						Assert.Equal(15, energy(game));
+					}
+					string output = game.run("tap Grab", "wait 10");
+
+					Assert.Contains("Name=BearVeryRare, Type=Prize, Weight=VeryHeavy, Status=" + strong_claw, output);
+					Assert.Equal(strong_claw ? 1 : 0, (int)game.type("CollectionSetManager").get_instance().get_collection_sets()[0].get_prize_script_by_index(4).get_num_collected());
+				}
+			}
+		}
+
+		[Fact]
+		public void the_magnet_claw_carries_the_items_near_the_claw_with_the_one_it_grabs()
+		{
+			using (Game game = arcade(3))
+			{
+				find(game, "DalraTecVeryCommon(Clone)").transform.position = vector(game, 0.9f, 0.1f, -0.9f);
+				dynamic[] near = { find(game, "BearVeryCommon(Clone)"), find(game, "Coin5(Clone)") };
+				game.run("wait 0.5", "tap Power2", "wait 0.1");
+				Assert.Equal(10, energy(game));
+				string output = game.run("tap Grab", "wait 10");
+
+				Assert.All(near, item => Assert.True(item == null || !(bool)item.activeInHierarchy));
+				Assert.Contains("CollectionType=Claw, CollectionName=Bear", output);
+			}
+		}
+
+		[Fact]
+		public void a_gem_the_claw_lands_gives_its_energy_with_its_fx()
+		{
+			using (Game game = arcade(1))
+			{
+				under_the_claw(game, special_item(game, "BlueGem"));
+				string screen = game.run("tap Grab", "wait 7.5", "screen");
+
+				// 30, 20 for the blue gem and the point regenerated at 6 s
+				Assert.Contains("Energy: \"ENERGY 51\"", screen);
+				Assert.True(emitting(game, "ItemCollectedFX"));
+				Assert.False(emitting(game, "LevelFX"));
+			}
+		}
+
+		[Fact]
+		public void each_gem_gives_what_its_kind_gives()
+		{
+			using (Game game = arcade(1))
+			{
+				dynamic player = game.type("Player").get_instance();
+				int energy_before = energy(game);
+				collect(game, "BlueGem");
+				Assert.Equal(energy_before + 20, energy(game));
+
+				int grabs = (int)player.CurrentConsumables;
+				collect(game, "PurpleGem");
+				Assert.Equal(grabs + 4, (int)player.CurrentConsumables);
+
+				collect(game, "RedGem");
+				Assert.Equal(3, (int)player.CurrentLevel);
+				Assert.True(emitting(game, "LevelFX"));
+
+				string screen = game.run("screen");
+				collect(game, "GreenGem");
+				int items_before = in_spawner(screen).Split('\n').Length;
+				Assert.True(in_spawner(game.run("wait 3", "screen")).Split('\n').Length >= items_before + 10);
+
+				collect(game, "WhiteGem");
+				screen = game.run("screen");
+				Assert.Contains("Name: \"Fast Claw\"", screen);
+				Assert.Contains("FastClawTimer: \"FAST CLAW 00:30\"", screen);
+				object claw = game.type("PrizeClawManager").get_instance();
+				Assert.Equal(1.5f, claw.GetType().GetField("m_fast_claw_factor", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(claw));
 			}
 		}
 	}
