@@ -207,7 +207,7 @@ public class BonusManager : MonoBehaviour
     private float m_special_item_fast_claw_timer = 0f;
 
     private const string DOUBLE_ENERGY_REGEN_TIMER_TEXT = "x2 Energy";
-    private int m_money_and_xp_multiplier = 1;
+    private int m_money_and_xp_multiplier = 0;
     [SerializeField]
     private float m_x2_money_and_xp_duration = 300;
     private float m_x2_money_and_xp_timer = 0f;
@@ -928,6 +928,7 @@ public class BonusManager : MonoBehaviour
                 game_ui_manager.add_timer(get_x2_money_and_xp_timer, "x2 Coin/EXP");
             }
             m_money_and_xp_multiplier += 2;
+            m_x2_money_and_xp_active = true;
         }
 
         m_x5_money_and_xp_timer = SaveSystem.get_float("BonusManager::scene_" + scene + "::x5_money_and_xp_timer", 0f);
@@ -938,6 +939,7 @@ public class BonusManager : MonoBehaviour
                 game_ui_manager.add_timer(get_x5_money_and_xp_timer, "x5 Coin/EXP");
             }
             m_money_and_xp_multiplier += 5;
+            m_x5_money_and_xp_active = true;
         }
 
         m_x2_energy_timer = Mathf.Max(SaveSystem.get_float("BonusManager::scene_" + scene + "::x2_mana_timer", 0f), 0f);
