@@ -75,12 +75,24 @@ namespace Tests
 		/// </summary>
 		static void collect(Game game, string name)
 		{
-			dynamic spawner = game.type("Spawner").get_instance();
-			dynamic[] special_items = spawner.get_special_items();
-			int index = Array.FindIndex(special_items, item => item.name == name);
-			dynamic gem = spawner.spawn_special_item(index, false);
-			gem.transform.position = vector(game, -0.75f, 0.3f, -0.75f);
+			collect(game, special_item(game, name));
+		}
+
+		static void collect(Game game, dynamic item)
+		{
+			item.transform.position = vector(game, -0.75f, 0.3f, -0.75f);
 			game.run("wait 0.2");
+		}
+
+		/// <summary>
+		/// The coins a coin of 1 gives when collected.
+		/// </summary>
+		static int coin(Game game)
+		{
+			dynamic player = game.type("Player").get_instance();
+			int before = (int)player.CurrentCurrency;
+			collect(game, game.type("Spawner").get_instance().spawn_coin(1, false));
+			return (int)player.CurrentCurrency - before;
 		}
 
 		/// <summary>
@@ -382,6 +394,64 @@ namespace Tests
 				Assert.Contains("FastClawTimer: \"FAST CLAW 00:30\"", screen);
 				object claw = game.type("PrizeClawManager").get_instance();
 				Assert.Equal(1.5f, claw.GetType().GetField("m_fast_claw_factor", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(claw));
+			}
+		}
+
+		[Fact]
+		public void a_double_coins_and_xp_boost_runs_with_its_timer_and_a_new_start_keeps_it_and_the_energy()
+		{
+			// at level 40, far from the next level, whose reward would add coins
+			using (Game game = arcade(40))
+			{
+				int coin_value = coin(game);
+				collect(game, "X2CoinsXP");
+				string screen = game.run("screen");
+				Assert.Contains("Name: \"x2 Coin/EXP\"", screen);
+				Assert.Contains("X2CoinsXPTimer: \"x2 COINS/XP 04:59\"", screen);
+				Assert.Equal(2 * coin_value, coin(game));
+				game.run("tap Power0", "wait 1");
+				int energy_before = energy(game);
+
+				game.restart();
+				screen = game.run("wait 1", "tap LoadArcade", "wait 2", "screen");
+				Assert.Contains("Name: \"x2 Coin/EXP\"", screen);
+				Assert.Contains("X2CoinsXPTimer: \"x2 COINS/XP 04:5", screen);
+				Assert.Contains("Energy: \"ENERGY " + energy_before + "\"", screen);
+				Assert.Equal(2 * coin_value, coin(game));
+			}
+		}
+
+		[Fact]
+		public void boosts_loaded_with_time_left_count_once_and_run_out()
+		{
+			using (Game game = arcade_again(1, before => {
+				before.type("SaveSystem").set_float("BonusManager::scene_0::x2_money_and_xp_timer", 4f);
+				before.type("SaveSystem").set_float("BonusManager::scene_0::x5_money_and_xp_timer", 100f);
+				before.type("SaveSystem").save_game_state();
+			}))
+			{
+				Assert.Equal(7, (int)bonus_manager(game).get_money_and_xp_multiplier());
+				collect(game, "X5CoinsXP");
+				Assert.Equal(7, (int)bonus_manager(game).get_money_and_xp_multiplier());
+
+				string screen = game.run("wait 2", "screen");
+				Assert.Equal(5, (int)bonus_manager(game).get_money_and_xp_multiplier());
+				Assert.DoesNotContain("x2 Coin/EXP", screen);
+				Assert.Contains("Name: \"x5 Coin/EXP\"", screen);
+			}
+		}
+
+		[Fact]
+		public void energy_paid_for_a_power_not_yet_used_comes_back_on_a_new_start()
+		{
+			using (Game game = arcade(2))
+			{
+				game.run("tap Power1", "wait 0.1");
+				Assert.Equal(15, energy(game));
+
+				game.restart();
+				game.run("wait 1", "tap LoadArcade", "wait 2");
+				Assert.Equal(30, energy(game));
 			}
 		}
 	}
