@@ -398,6 +398,22 @@ namespace Tests
 		}
 
 		[Fact]
+		public void the_gem_boost_makes_the_gems_give_more()
+		{
+			using (Game game = arcade(1))
+			{
+				collect(game, "GemBoost");
+				Assert.Contains("Name: \"Gem Boost\"", game.run("screen"));
+				int energy_before = energy(game);
+				collect(game, "BlueGem");
+				Assert.Equal(energy_before + 25, energy(game));
+				int grabs = (int)game.type("Player").get_instance().CurrentConsumables;
+				collect(game, "PurpleGem");
+				Assert.Equal(grabs + 5, (int)game.type("Player").get_instance().CurrentConsumables);
+			}
+		}
+
+		[Fact]
 		public void a_double_coins_and_xp_boost_runs_with_its_timer_and_a_new_start_keeps_it_and_the_energy()
 		{
 			// at level 40, far from the next level, whose reward would add coins
