@@ -85,7 +85,6 @@ namespace Host
 			add<LevelManager>(root("LevelManager"), "m_level_up_info", levels(), "m_level_up_display_hookups", level_up_rewards());
 			add<ScalabilityManager>(root("ScalabilityManager"));
 			add<SoundManager>(root("SoundManager"));
-			add<MessageManager>(root("MessageManager"));
 			add<AchievementSystem>(root("AchievementSystem"));
 			GameObject missions = root("MissionSystem");
 			GameObject mission_list = child(missions, "MissionLoop");
@@ -95,7 +94,6 @@ namespace Host
 					"m_xp_value", 10, "m_coin_value", 20, "m_mission_description", "Put a prize in the bin", "m_is_repeating", true),
 			});
 			add<MissionSystemPrizeClaw>(missions, "m_mission_loop", new System.Collections.Generic.List<MissionList> { mission_list.GetComponent<MissionList>() });
-			add<ToastManager>(root("ToastManager"));
 			GameObject frames = root("MachineFrames");
 			add<MachineFrameManager>(root("MachineFrameManager"),
 				"m_default_machine_frame", machine_frame(frames, (scene_number == 0) ? "Arcade Frame" : "Space Frame"),
@@ -130,6 +128,8 @@ namespace Host
 				"m_timer_prefab", add<TimerItem>(timer_prefab,
 					"m_name_text_mesh", add<TextMesh>(child(timer_prefab, "Name")), "m_timer_text_mesh", add<TextMesh>(child(timer_prefab, "Time"))));
 			set(timers, "m_timer_position", timers.transform);
+
+			build_rewards(ui);
 
 			GameObject loaders = child(ui, "Loaders");
 			add<ResourceLoader>(child(loaders, "HudTopLoader"), "m_resource_id", new ResourceID("hud_top"));
