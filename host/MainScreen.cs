@@ -52,6 +52,7 @@ namespace Host
 				"m_daily_bonus_screen_resource_id", new ResourceID("daily_bonus"),
 				"m_daily_bonus_items", new DailyBonusItem[] { daily_bonus(25, DailyBonusManager.DailyBonusType.Coins), daily_bonus(5, DailyBonusManager.DailyBonusType.Grabs) },
 				"m_secondary_repeating_items", new DailyBonusItem[] { daily_bonus(50, DailyBonusManager.DailyBonusType.Experience), daily_bonus(10, DailyBonusManager.DailyBonusType.Grabs) });
+			build_notifications();
 
 			GameObject popups = root("Popups");
 			foreach (string guid in new string[] { "welcome_back", "machine_purchase_confirmation", "quit_game_confirmation", "daily_bonus" })

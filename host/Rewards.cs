@@ -51,8 +51,6 @@ namespace Host
 					set(message_manager, field, new ResourceID(message_guid(type)));
 				}
 			}
-
-			build_notifications();
 		}
 
 		/// <summary>

@@ -53,6 +53,7 @@ namespace Tests
 				string output = game.run("wait 2", "tap FreeGrabsButton", "wait 2", "screen");
 
 				Assert.Contains("AdSystem: reward of 7 from Tapjoy for 'offer_wall'", output);
+				Assert.Contains("TotalGrabs=7", output);
 				Assert.Contains("Grabs: \"GRABS 27\"", output);
 				Assert.Equal(27, saved(game, "scene0::m_current_consumable_count"));
 			}
@@ -190,21 +191,23 @@ namespace Tests
 		}
 
 		[Fact]
-		public void a_level_up_shows_its_fly_off_message_which_then_goes()
+		public void a_grabbed_prize_and_its_level_up_show_their_fly_off_messages_which_then_go()
 		{
-			using (Game game = arcade(null, before => before.type("SaveSystem").set_float("scene0::m_current_xp", 9.5f)))
+			using (Game game = new Game())
 			{
-				Assert.Contains("Text: \"BONUS COINS!\"", game.run("tap Grab", "wait 2", "screen"));
-				Assert.DoesNotContain("BONUS COINS!", game.run("wait 2", "screen"));
+				string screen = game.run("wait 2", "tap Grab", "wait 7", "screen");
+				Assert.Contains("Text: \"PRIZE COLLECTED!\"", screen);
+				Assert.Contains("Text: \"BONUS COINS!\"", screen);
+				Assert.DoesNotContain("Message", game.run("wait 2", "screen").Replace("MessageManager", ""));
 			}
 		}
 
 		[Fact]
 		public void notifications_are_scheduled_on_pause_and_cancelled_on_resume()
 		{
-			using (Game game = arcade(null))
+			using (Game game = restarted(new Game(), null))
 			{
-				string output = game.run("pause");
+				string output = game.run("wait 1", "pause");
 				Assert.Contains("[LocalNotifications] scheduled #1 at " + DateTime.Now.AddDays(1).ToString("yyyy-MM-dd"), output);
 				Assert.DoesNotContain("scheduled #2", output);
 				Assert.Contains("cancelled 1 scheduled notification(s)", game.run("resume"));
@@ -214,16 +217,16 @@ namespace Tests
 		[Fact]
 		public void a_machine_not_full_gets_its_full_reminder_not_the_days_and_none_when_turned_off()
 		{
-			using (Game game = arcade(null, before => before.type("SaveSystem").set_int("scene0::m_current_consumable_count", 15)))
+			using (Game game = restarted(new Game(), null, before => before.type("SaveSystem").set_int("scene0::m_current_consumable_count", 15)))
 			{
-				string output = game.run("pause");
-				Assert.Contains("Arcade", output);
+				string output = game.run("wait 1", "pause");
+				Assert.Contains("Your Arcade grabs are full", output);
 				Assert.DoesNotContain("Space", output);
 				Assert.Contains("cancelled 1 ", game.run("resume"));
 			}
-			using (Game game = arcade(null, before => before.type("UnityEngine.PlayerPrefs").SetInt("NotificationsManager::notifications_enabled", 0)))
+			using (Game game = restarted(new Game(), null, before => before.type("UnityEngine.PlayerPrefs").SetInt("NotificationsManager::notifications_enabled", 0)))
 			{
-				Assert.DoesNotContain("scheduled", game.run("pause"));
+				Assert.DoesNotContain("scheduled", game.run("wait 1", "pause"));
 			}
 		}
 
@@ -248,6 +251,18 @@ namespace Tests
 				string output = out_of_grabs(game);
 				Assert.Contains("AdSystem: Interstitial 'out_of_grabs' failed (NoProvider)", output);
 				Assert.Contains("OUT OF GRABS!", output);
+			}
+		}
+
+		[Fact]
+		public void the_placements_that_the_ab_variables_turn_on_are_asked_for_at_launch_when_idle_and_back_from_a_machine()
+		{
+			using (Game game = restarted(new Game(), "{\"Interstitials_GameLaunch_Enabled\": true, \"Interstitials_SwitchMachine_Enabled\": true, "
+				+ "\"Interstitials_Idle_Enabled\": true, \"Interstitials_Idle_IdleTime\": 5}", before => before.type("SaveSystem").set_int("scene0::m_current_level", 3)))
+			{
+				Assert.Contains("Interstitial 'game_launch' failed (NoProvider)", game.run("wait 3"));
+				Assert.Contains("Interstitial 'idle' failed (NoProvider)", game.run("tap LoadArcade", "wait 7"));
+				Assert.Contains("Interstitial 'switch_machine' failed (NoProvider)", game.run("tap ChangeMachine", "tap ConfirmChangeMachine", "wait 2"));
 			}
 		}
 
