@@ -55,17 +55,23 @@ namespace Tests
 				Assert.Contains("AdSystem: reward of 7 from Tapjoy for 'offer_wall'", output);
 				Assert.Contains("TotalGrabs=7", output);
 				Assert.Contains("Grabs: \"GRABS 27\"", output);
+				Assert.DoesNotContain("FREE GRABS!", output);
 				Assert.Equal(27, saved(game, "scene0::m_current_consumable_count"));
 			}
 		}
 
 		[Fact]
-		public void the_rewarded_video_variant_grants_the_incentivized_amount_and_no_fill_grants_nothing()
+		public void the_video_variant_grants_its_set_amount_the_coins_offerwall_pays_only_other_networks_and_no_fill_grants_nothing()
 		{
 			using (Game game = arcade("{\"FreeGrabs.HUDButton.RewardedVideoEnabled\": true}", null, 40))
 			{
 				Assert.Contains("reward of 40 from Tapjoy for 'free_grabs'", game.run("tap FreeGrabsButton", "wait 2"));
 				Assert.Equal(26, saved(game, "scene0::m_current_consumable_count"));
+
+				string output = game.run("tap FreeCoinsButton", "wait 2", "screen");
+				Assert.Contains("reward of 40 from Tapjoy for 'menu_coins_offer_wall'", output);
+				Assert.Contains("Coins: \"COINS 30\"", output);
+				Assert.Contains("Grabs: \"GRABS 26\"", output);
 			}
 			using (Game game = new Game())
 			{
@@ -244,6 +250,7 @@ namespace Tests
 				string output = out_of_grabs(game);
 				Assert.DoesNotContain("Interstitial", output);
 				Assert.Equal("BLOCKED - Min Level Req", (string)game.type("AdSystemForPrizeClaw").LastInterstitialStatus);
+				Assert.Contains("FreeGrabsAlert: \"FREE GRABS!\"", output);
 				Assert.Contains("OUT OF GRABS!", output);
 			}
 			using (Game game = arcade(null, before => { one_grab(before); before.type("SaveSystem").set_int("scene0::m_current_level", 3); }))
