@@ -1,7 +1,7 @@
 // The rewards of the machine scenes: the HUD's free grabs and free coins buttons with the free-grabs alert, the
 // toasts (ToastManager and its toast prefab), the fly-off messages (MessageManager and a message prefab for each
-// message type it loads) and the local notifications (NotificationDay, NotificationMaxRegen) that
-// NotificationsManager schedules when the game pauses.
+// message type it loads); and the local notifications (NotificationDay, NotificationMaxRegen), held in the main
+// menu, that NotificationsManager schedules when the game pauses.
 using System;
 using UnityEngine;
 
@@ -107,7 +107,7 @@ namespace Host
 		}
 
 		/// <summary>
-		/// The local notifications of the machines: the next day's reminder, and a reminder when each machine's grabs
+		/// The local notifications of the main menu: the next day's reminder, and a reminder when each machine's grabs
 		/// have regenerated to full.
 		/// </summary>
 		static void build_notifications()
