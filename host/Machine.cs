@@ -135,7 +135,7 @@ namespace Host
 			add<ResourceLoader>(child(loaders, "HudTopLoader"), "m_resource_id", new ResourceID("hud_top"));
 			add<ResourceLoader>(child(loaders, "HudBottomLoader"), "m_resource_id", new ResourceID("hud_bottom"));
 			add<ResourceLoader>(child(loaders, "SwitchMachinesConfirmationLoader"), "m_resource_id", new ResourceID("switch_machines_confirmation"),
-				"m_is_screen", true, "m_unload_on_hardware_back", true);
+				"m_unload_on_hardware_back", true);
 			add<GameUIManager>(root("GameUIManager"),
 				"m_hud_top_resource_id", new ResourceID("hud_top"),
 				"m_hud_bottom_resource_id", new ResourceID("hud_bottom"),

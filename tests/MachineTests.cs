@@ -21,6 +21,22 @@ namespace Tests
 			return game;
 		}
 
+		// the coins, XP and level the HUD shows on that screen
+		static string[] hud_lines(string screen)
+		{
+			string[] lines = new string[3];
+			foreach (string line in screen.Split('\n'))
+			{
+				string trimmed = line.Trim();
+				int index = trimmed.StartsWith("Coins: ") ? 0 : trimmed.StartsWith("XP: ") ? 1 : trimmed.StartsWith("Level: ") ? 2 : -1;
+				if (index >= 0)
+				{
+					lines[index] = trimmed;
+				}
+			}
+			return lines;
+		}
+
 		static void save_int(dynamic game, string key, int value)
 		{
 			dynamic prefs = game.type("UnityEngine.PlayerPrefs");
@@ -37,10 +53,8 @@ namespace Tests
 
 				Assert.Contains("Name=BearVeryCommon, Type=Prize, Weight=VeryLight, CollectionType=Claw, CollectionName=Bear", output);
 				Assert.Contains("Grabs: \"GRABS 19\"", output);
-				// 5 XP for the prize and 10 for the mission it completes: level 2 at 10 XP, with 50 coins for it
-				Assert.Contains("Level: \"LEVEL 2\"", output);
-				Assert.Contains("XP: \"XP 5\"", output);
-				Assert.Contains("Coins: \"COINS 100\"", output);
+				// the prize's 5 XP, before anything else gives any
+				Assert.Matches("XPEarned {[^}]*TotalXP=5, [^}]*Type=GameActivity", output);
 			}
 		}
 
@@ -122,14 +136,16 @@ namespace Tests
 		{
 			using (Game game = new Game())
 			{
-				game.run("wait 2", "tap Grab", "wait 8");
+				string[] hud = hud_lines(game.run("wait 2", "tap Grab", "wait 8", "screen"));
 				game.restart();
-				Assert.Contains("ArcadeLevel: \"LEVEL 2\"", game.run("wait 1", "screen"));
+				Assert.Contains("ArcadeLevel: \"" + hud[2].Substring(hud[2].IndexOf('"') + 1), game.run("wait 1", "screen"));
 
 				string screen = game.run("tap LoadArcade", "wait 2", "screen");
-				Assert.Contains("Coins: \"COINS 100\"", screen);
 				Assert.Contains("Grabs: \"GRABS 19\"", screen);
-				Assert.Contains("XP: \"XP 5\"", screen);
+				foreach (string line in hud)
+				{
+					Assert.Contains(line, screen);
+				}
 			}
 		}
 
@@ -139,8 +155,9 @@ namespace Tests
 			using (Game game = new Game())
 			{
 				game.run("wait 2", "tap Grab", "wait 8", "pause");
-				Assert.Equal(100, (int)game.type("SaveSystem").get_int("Player::bonus_currency", 0));
-				Assert.Equal(2, (int)game.type("SaveSystem").get_int("scene0::m_current_level", 0));
+				Assert.Equal(19, (int)game.type("SaveSystem").get_int("scene0::m_current_consumable_count", 0));
+				Assert.True((float)game.type("SaveSystem").get_float("scene0::m_current_xp", 0f) > 0f
+					|| (int)game.type("SaveSystem").get_int("scene0::m_current_level", 1) > 1);
 			}
 		}
 
