@@ -84,7 +84,7 @@ namespace Host
 			add<global::Player>(root("Player"));
 			add<LevelManager>(root("LevelManager"), "m_level_up_info", levels(), "m_level_up_display_hookups", level_up_rewards());
 			add<ScalabilityManager>(root("ScalabilityManager"));
-			add<SoundManager>(root("SoundManager"));
+			build_sound_manager();
 			add<MessageManager>(root("MessageManager"));
 			add<AchievementSystem>(root("AchievementSystem"));
 			GameObject missions = root("MissionSystem");
@@ -103,7 +103,7 @@ namespace Host
 			add<PuzzleFrameManager>(root("PuzzleFrameManager"));
 			build_shop(ui, scene_number);
 			add<PrizesScreen>(root("PrizesScreen"));
-			add<HelpTipManager>(root("HelpTipManager"));
+			add<HelpTipManager>(root("HelpTipManager"), "m_tip_prefab", new ResourceID("help_tip"));
 			add<MissionInfoScreen>(root("MissionInfoScreen"));
 			add<MissionCompleteScreen>(root("MissionCompleteScreen"));
 
@@ -131,6 +131,7 @@ namespace Host
 					"m_name_text_mesh", add<TextMesh>(child(timer_prefab, "Name")), "m_timer_text_mesh", add<TextMesh>(child(timer_prefab, "Time"))));
 			set(timers, "m_timer_position", timers.transform);
 
+			build_options(ui, prefabs);
 			GameObject loaders = child(ui, "Loaders");
 			add<ResourceLoader>(child(loaders, "HudTopLoader"), "m_resource_id", new ResourceID("hud_top"));
 			add<ResourceLoader>(child(loaders, "HudBottomLoader"), "m_resource_id", new ResourceID("hud_bottom"));
@@ -140,6 +141,8 @@ namespace Host
 				"m_hud_top_resource_id", new ResourceID("hud_top"),
 				"m_hud_bottom_resource_id", new ResourceID("hud_bottom"),
 				"m_switch_machines_confirmation_resource_id", new ResourceID("switch_machines_confirmation"),
+				"m_options_menu_resource_id", new ResourceID("options_menu"),
+				"m_help_screen_resource_id", new ResourceID("help_screen"),
 				"m_timer_system", timers);
 			add<OutOfConsumablesScreen>(child(ui, "OutOfConsumablesScreen"), "m_popup_resource", new ResourceID("out_of_grabs"));
 		}

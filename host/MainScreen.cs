@@ -41,7 +41,7 @@ namespace Host
 
 		static void build_main_screen()
 		{
-			GameObject main_menu_object = root("MainMenu");
+			GameObject main_menu_object = root("WelcomeBackManager");
 			MainMenu main_menu = add<MainMenu>(main_menu_object,
 				"m_puzzle_descriptions", puzzle_descriptions(),
 				"m_welcome_back_screen_resource_id", new ResourceID("welcome_back"),

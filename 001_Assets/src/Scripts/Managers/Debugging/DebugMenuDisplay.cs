@@ -148,7 +148,7 @@ public class DebugMenuDisplay : MonoBehaviour
         foreach (Type type in all_types)
         {
             // static methods
-            System.Reflection.MethodInfo[] methods = (type.GetMethods(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.FlattenHierarchy) ?? new System.Reflection.MethodInfo[] { })
+            System.Reflection.MethodInfo[] methods = (type.GetMethods(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.FlattenHierarchy) ?? new System.Reflection.MethodInfo[] { })
                 .Where(x => !x.GetCustomAttributes(typeof(DebugMenuMainFunction), false).is_null_or_empty()).ToArray();
 
             // non-static members
