@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using Xunit;
 
 namespace Tests
@@ -53,6 +54,12 @@ namespace Tests
 				Assert.Equal(0, (int)game.type("UnityEngine.PlayerPrefs").GetInt("NotificationsManager::notifications_enabled", 1));
 				Assert.Contains("OpenURL: https://studio.example/privacy", output);
 				Assert.Contains("OpenURL: https://studio.example/terms", output);
+
+				// offline (the connection test failed), a link opens nothing and the no-internet tip shows
+				game.find_type("NetworkStateManager").GetField("s_is_connected", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+				output = game.run("tap PrivacyPolicy", "wait 0.1", "screen");
+				Assert.DoesNotContain("OpenURL", output);
+				Assert.Contains("TipText: \"Unable to connect. Are you connected to the Internet?\"", output);
 			}
 		}
 
