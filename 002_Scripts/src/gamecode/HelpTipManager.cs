@@ -69,7 +69,7 @@ public class HelpTipManager : MonoBehaviourSingleton<HelpTipManager>
 	
 	private GameObject m_current_tip_obj = null;
 	
-	private static bool m_is_initialized = false;
+	private bool m_is_initialized = false;
 	
 	public static System.Action<HelpItemTypes> s_help_tip_dismissed_event = null;
 	
