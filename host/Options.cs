@@ -6,8 +6,6 @@ using UnityEngine;
 
 namespace Host
 {
-	using Player = UnityEngine.Hosting.Player;
-
 	public static partial class Scenes
 	{
 		static void register_options()
