@@ -84,8 +84,7 @@ namespace Host
 			add<global::Player>(root("Player"));
 			add<LevelManager>(root("LevelManager"), "m_level_up_info", levels(), "m_level_up_display_hookups", level_up_rewards());
 			add<ScalabilityManager>(root("ScalabilityManager"));
-			add<SoundManager>(root("SoundManager"));
-			add<MessageManager>(root("MessageManager"));
+			build_sound_manager();
 			add<AchievementSystem>(root("AchievementSystem"));
 			GameObject missions = root("MissionSystem");
 			GameObject mission_list = child(missions, "MissionLoop");
@@ -95,7 +94,6 @@ namespace Host
 					"m_xp_value", 10, "m_coin_value", 20, "m_mission_description", "Put a prize in the bin", "m_is_repeating", true),
 			});
 			add<MissionSystemPrizeClaw>(missions, "m_mission_loop", new System.Collections.Generic.List<MissionList> { mission_list.GetComponent<MissionList>() });
-			add<ToastManager>(root("ToastManager"));
 			GameObject frames = root("MachineFrames");
 			add<MachineFrameManager>(root("MachineFrameManager"),
 				"m_default_machine_frame", machine_frame(frames, (scene_number == 0) ? "Arcade Frame" : "Space Frame"),
@@ -103,7 +101,7 @@ namespace Host
 			add<PuzzleFrameManager>(root("PuzzleFrameManager"));
 			build_shop(ui, scene_number);
 			add<PrizesScreen>(root("PrizesScreen"));
-			add<HelpTipManager>(root("HelpTipManager"));
+			add<HelpTipManager>(root("HelpTipManager"), "m_tip_prefab", new ResourceID("help_tip"));
 			add<MissionInfoScreen>(root("MissionInfoScreen"));
 			add<MissionCompleteScreen>(root("MissionCompleteScreen"));
 
@@ -132,16 +130,20 @@ namespace Host
 			set(timers, "m_timer_position", timers.transform);
 
 			build_powers_hud(ui);
+			build_rewards(ui);
+			build_options(ui, prefabs);
 
 			GameObject loaders = child(ui, "Loaders");
 			add<ResourceLoader>(child(loaders, "HudTopLoader"), "m_resource_id", new ResourceID("hud_top"));
 			add<ResourceLoader>(child(loaders, "HudBottomLoader"), "m_resource_id", new ResourceID("hud_bottom"));
 			add<ResourceLoader>(child(loaders, "SwitchMachinesConfirmationLoader"), "m_resource_id", new ResourceID("switch_machines_confirmation"),
-				"m_is_screen", true, "m_unload_on_hardware_back", true);
+				"m_unload_on_hardware_back", true);
 			add<GameUIManager>(root("GameUIManager"),
 				"m_hud_top_resource_id", new ResourceID("hud_top"),
 				"m_hud_bottom_resource_id", new ResourceID("hud_bottom"),
 				"m_switch_machines_confirmation_resource_id", new ResourceID("switch_machines_confirmation"),
+				"m_options_menu_resource_id", new ResourceID("options_menu"),
+				"m_help_screen_resource_id", new ResourceID("help_screen"),
 				"m_timer_system", timers);
 			add<OutOfConsumablesScreen>(child(ui, "OutOfConsumablesScreen"), "m_popup_resource", new ResourceID("out_of_grabs"));
 		}

@@ -41,7 +41,7 @@ namespace Host
 
 		static void build_main_screen()
 		{
-			GameObject main_menu_object = root("MainMenu");
+			GameObject main_menu_object = root("WelcomeBackManager");
 			MainMenu main_menu = add<MainMenu>(main_menu_object,
 				"m_puzzle_descriptions", puzzle_descriptions(),
 				"m_welcome_back_screen_resource_id", new ResourceID("welcome_back"),
@@ -52,6 +52,7 @@ namespace Host
 				"m_daily_bonus_screen_resource_id", new ResourceID("daily_bonus"),
 				"m_daily_bonus_items", new DailyBonusItem[] { daily_bonus(25, DailyBonusManager.DailyBonusType.Coins), daily_bonus(5, DailyBonusManager.DailyBonusType.Grabs) },
 				"m_secondary_repeating_items", new DailyBonusItem[] { daily_bonus(50, DailyBonusManager.DailyBonusType.Experience), daily_bonus(10, DailyBonusManager.DailyBonusType.Grabs) });
+			build_notifications();
 
 			GameObject popups = root("Popups");
 			foreach (string guid in new string[] { "welcome_back", "machine_purchase_confirmation", "quit_game_confirmation", "daily_bonus" })
