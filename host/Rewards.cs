@@ -40,7 +40,7 @@ namespace Host
 
 			GameObject messages = child(ui, "MessageManager");
 			MessageManager message_manager = add<MessageManager>(messages,
-				"m_top_position", child(messages, "Top").transform,
+				"m_top_position", child(messages, "TopAnchor").transform,
 				"m_center_position", child(messages, "Center").transform,
 				"m_bottom_left_position", child(messages, "BottomLeft").transform);
 			foreach (MessageManager.MessageTypes type in Enum.GetValues(typeof(MessageManager.MessageTypes)))
