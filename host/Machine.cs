@@ -415,7 +415,6 @@ namespace Host
 		static GameObject build_hud_top()
 		{
 			GameObject hud = new GameObject("HudTop");
-			hud.transform.position = new Vector3(0f, 100f, 0f);
 			bound_label(hud, "Coins", "Player.current_coins", "COINS ");
 			bound_label(hud, "Grabs", "Player.current_grabs", "GRABS ");
 			bound_label(hud, "GrabsTimer", "Resources.grabs_timer", "NEXT GRAB IN ");
@@ -429,7 +428,6 @@ namespace Host
 		static GameObject build_hud_bottom()
 		{
 			GameObject hud = new GameObject("HudBottom");
-			hud.transform.position = new Vector3(0f, 100f, 0f);
 			button(hud, "Grab", "PrizeClawManager.drop_claw", 0);
 			return hud;
 		}
