@@ -96,6 +96,17 @@ namespace Tests
 		}
 
 		/// <summary>
+		/// That item moved to the near half of the machine, which nothing hides from the camera.
+		/// </summary>
+		static dynamic in_view(Game game, string name)
+		{
+			dynamic item = find(game, name);
+			item.transform.position = vector(game, 0.7f, 0.1f, -0.7f);
+			game.run("wait 0.2");
+			return item;
+		}
+
+		/// <summary>
 		/// The screen point (for touch) where the main camera shows that object.
 		/// </summary>
 		static string screen_point(Game game, dynamic target)
@@ -164,7 +175,7 @@ namespace Tests
 		{
 			using (Game game = arcade(4))
 			{
-				dynamic prize = find(game, "DalraTecVeryCommon(Clone)");
+				dynamic prize = in_view(game, "DalraTecVeryCommon(Clone)");
 				string point = screen_point(game, prize);
 				game.run("tap Power3", "wait 0.5", "touch began " + point, "touch ended " + point, "wait 3");
 
@@ -179,7 +190,7 @@ namespace Tests
 		{
 			using (Game game = space(2))
 			{
-				dynamic prize = find(game, "SpacesuitVeryCommon(Clone)");
+				dynamic prize = in_view(game, "SpacesuitVeryCommon(Clone)");
 				string point = screen_point(game, prize);
 				game.run("tap Power1", "wait 0.5", "touch began " + point, "touch ended " + point);
 				Assert.Equal(15, energy(game));
@@ -196,12 +207,12 @@ namespace Tests
 			using (Game game = space(3))
 			{
 				string screen = game.run("tap Power2", "wait 2.5", "screen");
-				Assert.DoesNotContain("Coin", in_spawner(screen));
+				Assert.DoesNotMatch("Coin[0-9]+\\(Clone\\)", in_spawner(screen));
 				Assert.Contains("Name: \"Phase Out\"", screen);
 
 				screen = game.run("wait 11", "screen");
-				Assert.DoesNotContain("Phase Out", screen);
-				Assert.Contains("Coin", in_spawner(screen));
+				Assert.DoesNotContain("Name: \"Phase Out\"", screen);
+				Assert.Matches("Coin[0-9]+\\(Clone\\)", in_spawner(screen));
 			}
 		}
 
@@ -214,7 +225,7 @@ namespace Tests
 				string screen = game.run("tap Power3", "wait 5", "screen");
 
 				Assert.All(prizes, prize => Assert.True(prize == null));
-				Assert.Contains("Coin", in_spawner(screen));
+				Assert.Matches("Coin[0-9]+\\(Clone\\)", in_spawner(screen));
 			}
 		}
 
@@ -452,7 +463,7 @@ namespace Tests
 
 				string screen = game.run("wait 2", "screen");
 				Assert.Equal(5, (int)bonus_manager(game).get_money_and_xp_multiplier());
-				Assert.DoesNotContain("x2 Coin/EXP", screen);
+				Assert.DoesNotContain("Name: \"x2 Coin/EXP\"", screen);
 				Assert.Contains("Name: \"x5 Coin/EXP\"", screen);
 			}
 		}
