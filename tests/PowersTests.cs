@@ -19,35 +19,26 @@ namespace Tests
 		}
 
 		/// <summary>
-		/// The Arcade machine loaded from the main menu of a second start, with the player at that level; before_start
-		/// changes the saved game first.
+		/// A machine loaded from the main menu of a second start (its button LoadArcade or LoadSpace), with the player at
+		/// that level; before_start changes the saved game first.
 		/// </summary>
-		static Game arcade_again(int level, Action<Game> before_start)
+		static Game from_menu(string load_button, int level, Action<Game> before_start = null)
 		{
 			Game game = new Game();
 			game.run("wait 1");
 			game.restart(before_start);
-			game.run("wait 1", "tap LoadArcade", "wait 2");
+			game.run("wait 1", "tap " + load_button, "wait 2");
 			game.type("Player").get_instance().CurrentLevel = level;
 			game.run("wait 0.1");
 			return game;
 		}
 
-		/// <summary>
-		/// The Space machine, unlocked, loaded from the main menu of a second start, with the player at that level.
-		/// </summary>
 		static Game space(int level)
 		{
-			Game game = new Game();
-			game.run("wait 1");
-			game.restart(before => {
+			return from_menu("LoadSpace", level, before => {
 				before.type("SaveSystem").set_int("machine_two_unlocked", 1);
 				before.type("SaveSystem").save_game_state();
 			});
-			game.run("wait 1", "tap LoadSpace", "wait 2");
-			game.type("Player").get_instance().CurrentLevel = level;
-			game.run("wait 0.1");
-			return game;
 		}
 
 		static dynamic bonus_manager(Game game)
@@ -326,7 +317,7 @@ namespace Tests
 			foreach (bool strong_claw in new bool[] { false, true })
 			{
 				// the claw's first three grabs, which the game makes easier, already played
-				using (Game game = arcade_again(2, before => {
+				using (Game game = from_menu("LoadArcade", 2, before => {
 					before.type("SaveSystem").set_int("PrizeClawManager::modified_grab_count", 3);
 					before.type("SaveSystem").save_game_state();
 				}))
@@ -451,7 +442,7 @@ namespace Tests
 		[Fact]
 		public void boosts_loaded_with_time_left_count_once_and_run_out()
 		{
-			using (Game game = arcade_again(1, before => {
+			using (Game game = from_menu("LoadArcade", 1, before => {
 				before.type("SaveSystem").set_float("BonusManager::scene_0::x2_money_and_xp_timer", 4f);
 				before.type("SaveSystem").set_float("BonusManager::scene_0::x5_money_and_xp_timer", 100f);
 				before.type("SaveSystem").save_game_state();
