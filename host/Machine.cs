@@ -100,7 +100,7 @@ namespace Host
 			add<MachineFrameManager>(root("MachineFrameManager"),
 				"m_default_machine_frame", machine_frame(frames, (scene_number == 0) ? "Arcade Frame" : "Space Frame"),
 				"m_unlockable_machine_frames", new MachineFrame[] { machine_frame(prefabs, "Gold Frame"), machine_frame(prefabs, "Neon Frame") });
-			add<PuzzleFrameManager>(root("PuzzleFrameManager"));
+			add<PuzzleFrameManager>(root("PuzzleFrameManager"), "m_puzzle_frame_resource_ids", new ResourceID[] { new ResourceID("puzzle_frame_0"), new ResourceID("puzzle_frame_1") });
 			add<ShopScreen>(root("ShopScreen"));
 			add<PrizesScreen>(root("PrizesScreen"));
 			add<HelpTipManager>(root("HelpTipManager"));
@@ -114,7 +114,7 @@ namespace Host
 			ItemBase[] first_prizes;
 			GameObject prize_line_sets = prize_lines(scene_number, prefabs, trade_ins, out first_prizes);
 			build_spawner(scene_number, prefabs, gems, first_prizes);
-			add<CollectionSetManager>(prize_line_sets, "m_trade_in_ranks", new CollectionSetManager.TradeInRank[] { trade_in_rank("Bronze", 1), trade_in_rank("Silver", 2) });
+			add<CollectionSetManager>(prize_line_sets, "m_trade_in_ranks", new CollectionSetManager.TradeInRank[] { trade_in_rank("Bronze", 2), trade_in_rank("Silver", 3) });
 			add<PuzzleManager>(root("PuzzleManager"), "m_puzzle_roots", puzzles(scene_number, prefabs), "m_floor_collider", floor);
 
 			GameObject fx = root("FXManager");
@@ -131,6 +131,7 @@ namespace Host
 					"m_name_text_mesh", add<TextMesh>(child(timer_prefab, "Name")), "m_timer_text_mesh", add<TextMesh>(child(timer_prefab, "Time"))));
 			set(timers, "m_timer_position", timers.transform);
 
+			build_prizes(ui);
 			GameObject loaders = child(ui, "Loaders");
 			add<ResourceLoader>(child(loaders, "HudTopLoader"), "m_resource_id", new ResourceID("hud_top"));
 			add<ResourceLoader>(child(loaders, "HudBottomLoader"), "m_resource_id", new ResourceID("hud_bottom"));
@@ -140,6 +141,7 @@ namespace Host
 				"m_hud_top_resource_id", new ResourceID("hud_top"),
 				"m_hud_bottom_resource_id", new ResourceID("hud_bottom"),
 				"m_switch_machines_confirmation_resource_id", new ResourceID("switch_machines_confirmation"),
+				"m_prize_screen_resource_id", new ResourceID("prize_screen"),
 				"m_timer_system", timers);
 			add<OutOfConsumablesScreen>(child(ui, "OutOfConsumablesScreen"), "m_popup_resource", new ResourceID("out_of_grabs"));
 		}
@@ -367,14 +369,17 @@ namespace Host
 				}
 				add<CollectionSet>(set_object,
 					"m_name", lines[line], "m_variable_name", lines[line],
-					"m_associated_bonus", trade_ins[line]);
+					"m_associated_bonus", trade_ins[line], "m_display_priority", line,
+					"m_prize_screen_arrangement_resource_id", new ResourceID("prizes_" + lines[line]),
+					"m_prize_screen_trade_in_reward_info_resource_id", new ResourceID("trade_in_reward_" + lines[line]));
+				set(trade_ins[line], "m_custom_description", TRADE_IN_REWARDS);
 			}
 			return manager;
 		}
 
 		static CollectionSetManager.TradeInRank trade_in_rank(string name, int tiers)
 		{
-			return new CollectionSetManager.TradeInRank { m_rank_name = name, m_num_trade_in_tiers = tiers };
+			return new CollectionSetManager.TradeInRank { m_rank_name = name, m_num_trade_in_tiers = tiers, m_roll_delta = 100f };
 		}
 
 		/// <summary>
@@ -393,8 +398,12 @@ namespace Host
 					ItemBase piece_item = item(prefabs, name + "Piece" + piece, ItemBase.ItemType.ITEM_PUZZLE, puzzle, piece, ItemBase.ItemWeight.LIGHT, 10, 100, 1);
 					add<PuzzlePiece>(child(puzzle_root, "Piece" + piece), "m_index", piece, "m_item_base", piece_item);
 				}
-				definitions[puzzle] = new PuzzleManager.PuzzleRootDefinition { puzzle_root = puzzle_root, index = puzzle, puzzle_name = name };
+				puzzle_reward(puzzle_root);
+				definitions[puzzle] = new PuzzleManager.PuzzleRootDefinition { puzzle_root = puzzle_root, index = puzzle, puzzle_name = name,
+					m_puzzle_widget_resource_id = new ResourceID(puzzle_widget_id(scene_number, puzzle)) };
 			}
+			add<ValueObjectBinding>(child(puzzle_parent, "PuzzleFrame"), "m_named_value",
+				(scene_number == 0) ? "PuzzleFrameManager.CurrentArcadeFrame" : "PuzzleFrameManager.CurrentSpaceFrame");
 			return definitions;
 		}
 

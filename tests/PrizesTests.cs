@@ -1,0 +1,76 @@
+using System;
+using Xunit;
+
+namespace Tests
+{
+	public class PrizesTests
+	{
+		/// <summary>
+		/// A start into the Arcade machine from the main menu, on a data folder where it has been played once and
+		/// where saved sets what the test needs.
+		/// </summary>
+		static Game arcade(Action<dynamic> saved)
+		{
+			Game game = new Game();
+			game.run("wait 1");
+			game.restart(before => {
+				saved(before.type("SaveSystem"));
+				before.type("SaveSystem").save_game_state();
+			});
+			game.run("wait 1", "tap LoadArcade", "wait 1");
+			return game;
+		}
+
+		// the saved count of a prize of the Arcade machine's line
+		static void set_count(dynamic save, int line, int rarity, int count)
+		{
+			save.set_int("s_0::CS" + line + "::P" + rarity + "::num_collected", count);
+		}
+
+		[Fact]
+		public void a_completed_line_is_traded_in_tier_by_tier_until_it_cannot_be()
+		{
+			using (Game game = arcade(save => {
+				for (int rarity = 0; rarity < 5; ++rarity)
+				{
+					set_count(save, 0, rarity, 2);
+				}
+				set_count(save, 1, 0, 3);
+			}))
+			{
+				dynamic player = game.type("Player").get_instance();
+				int coins = player.CurrentCurrency;
+				string screen = game.run("tap OpenPrizes", "wait 1", "screen");
+				Assert.Contains("LineComplete0: \"LINE COMPLETE: TRADE IT IN!\"", screen);
+				Assert.DoesNotContain("LineComplete1: \"", screen);
+
+				Assert.Contains("ConfirmBody: \"Trade in Bear 100 COINS?\"", game.run("tap TradeIn0", "screen"));
+				screen = game.run("tap ConfirmOkay", "wait 2", "screen");
+				Assert.Equal(coins + 100, (int)player.CurrentCurrency);
+				Assert.Contains("LineCount0_0: \"VERY COMMON: 1\"", screen);
+				Assert.Contains("LineCount0_4: \"VERY RARE: 1\"", screen);
+				Assert.Contains("LineRankProgress0: \"RANK PROGRESS 50%\"", screen);
+
+				int grabs = player.CurrentConsumables;
+				Assert.Contains("ConfirmBody: \"Trade in Bear 10 GRABS?\"", game.run("tap TradeIn0", "screen"));
+				screen = game.run("tap ConfirmOkay", "wait 2", "screen");
+				Assert.Equal(grabs + 10, (int)player.CurrentConsumables);
+				Assert.Contains("LineCount0_0: \"VERY COMMON: 0\"", screen);
+				Assert.Contains("LineRank0: \"RANK Silver\"", screen);
+				Assert.DoesNotContain("LineComplete0: \"", screen);
+
+				screen = game.run("tap TradeIn1", "screen");
+				Assert.Contains("ConfirmBody: \"Can't trade in DalraTec 100 COINS.\"", screen);
+				Assert.Contains("ConfirmOkay (disabled)", screen);
+				game.run("tap ConfirmCancel");
+				Assert.Contains("LineCount1_0: \"VERY COMMON: 3\"", game.run("wait 1", "screen"));
+
+				game.restart();
+				dynamic save = game.type("SaveSystem");
+				Assert.Equal(0, (int)save.get_int("s_0::CS0::P2::num_collected", -1));
+				Assert.Equal(2, (int)save.get_int("scene0::CS0::m_num_times_traded_in", -1));
+				Assert.Equal(2, (int)save.get_int("scene0::CS0::m_trade_in_bonus_level", -1));
+			}
+		}
+	}
+}
