@@ -28,6 +28,39 @@ namespace Tests
 		}
 
 		[Fact]
+		public void a_grabbed_prize_goes_into_its_line_on_the_prizes_screen_and_is_kept()
+		{
+			using (Game game = new Game())
+			{
+				string screen = game.run("wait 2", "tap Grab", "wait 8", "tap OpenPrizes", "wait 1", "screen");
+				Assert.Contains("Prize0: \"Bear Very Common\"", screen);
+				Assert.Contains("LineCount0_0: \"VERY COMMON: 1\"", screen);
+				Assert.Contains("LineCount0_1: \"COMMON: 0\"", screen);
+				Assert.Contains("LineCount1_0: \"VERY COMMON: 0\"", screen);
+				Assert.DoesNotContain("PrizesPage", game.run("tap DismissPrizes", "wait 1", "screen"));
+
+				game.restart();
+				Assert.Equal(1, (int)game.type("SaveSystem").get_int("s_0::CS0::P0::num_collected", 0));
+			}
+		}
+
+		[Fact]
+		public void the_last_missing_prize_completes_its_line_and_opens_the_prizes_screen_at_it()
+		{
+			using (Game game = new Game())
+			{
+				for (int rarity = 1; rarity < 5; ++rarity)
+				{
+					set_count(game.type("SaveSystem"), 0, rarity, 1);
+				}
+				string screen = game.run("wait 2", "tap Grab", "wait 12", "screen");
+				Assert.Contains("PrizesPage", screen);
+				Assert.Contains("LineCount0_0: \"VERY COMMON: 1\"", screen);
+				Assert.Contains("LineComplete0: \"LINE COMPLETE: TRADE IT IN!\"", screen);
+			}
+		}
+
+		[Fact]
 		public void a_completed_line_is_traded_in_tier_by_tier_until_it_cannot_be()
 		{
 			using (Game game = arcade(save => {
