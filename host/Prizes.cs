@@ -83,8 +83,8 @@ namespace Host
 		{
 			Type tier_type = typeof(BonusItemWithGenericReward).GetNestedType("BonusRewardTier", System.Reflection.BindingFlags.NonPublic);
 			Array tiers = Array.CreateInstance(tier_type, 2);
-			string[] rewards = { "m_currency_amount", "m_consumable_amount" };
-			int[] amounts = { 250, 25 };
+			string[] rewards = { "m_consumable_amount", "m_currency_amount" };
+			int[] amounts = { 25, 250 };
 			for (int tier = 0; tier < tiers.Length; ++tier)
 			{
 				object reward = System.Activator.CreateInstance(tier_type);

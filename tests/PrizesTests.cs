@@ -5,6 +5,33 @@ namespace Tests
 {
 	public class PrizesTests
 	{
+		// the claw moves right and toward the player until it stops in the empty corner at x 0.9, z -0.9
+		static readonly string[] TO_EMPTY_CORNER = { "touch began 100 100", "touch moved 200 0", "wait 6", "touch ended 200 0" };
+
+		/// <summary>
+		/// The puzzle pieces lying in the machine.
+		/// </summary>
+		static System.Collections.IList pieces_in_machine(Game game)
+		{
+			object puzzle_type = Enum.Parse(game.find_type("ItemBase+ItemType"), "ITEM_PUZZLE");
+			return (System.Collections.IList)game.type("Spawner").get_instance().get_objects_by_type((dynamic)puzzle_type);
+		}
+
+		/// <summary>
+		/// The claw is moved to the empty corner, a piece is spawned as the puzzle timer spawns one, and once it has
+		/// landed it is laid in that corner under the claw; returns the piece's name.
+		/// </summary>
+		static string piece_under_the_claw(Game game)
+		{
+			game.run("wait 2");
+			game.run(TO_EMPTY_CORNER);
+			Assert.NotNull(game.type("PuzzleManager").get_instance().spawn_puzzle_piece(true));
+			game.run("wait 6");
+			dynamic piece = pieces_in_machine(game)[0];
+			piece.transform.position = (dynamic)System.Activator.CreateInstance(game.find_type("UnityEngine.Vector3"), 0.9f, 0.1f, -0.9f);
+			return piece.name;
+		}
+
 		/// <summary>
 		/// A start into the Arcade machine from the main menu, on a data folder where it has been played once and
 		/// where saved sets what the test needs.
@@ -103,6 +130,57 @@ namespace Tests
 				Assert.Equal(0, (int)save.get_int("s_0::CS0::P2::num_collected", -1));
 				Assert.Equal(2, (int)save.get_int("scene0::CS0::m_num_times_traded_in", -1));
 				Assert.Equal(2, (int)save.get_int("scene0::CS0::m_trade_in_bonus_level", -1));
+			}
+		}
+	
+		[Fact]
+		public void a_grabbed_piece_goes_into_its_puzzle_on_the_puzzle_screen_and_is_kept()
+		{
+			using (Game game = new Game())
+			{
+				string piece = piece_under_the_claw(game).Replace("(Clone)", "").Replace("ArcadePuzzle0", "");
+				string screen = game.run("tap Grab", "wait 8", "screen");
+				Assert.Contains("TimesCompleted: \"TIMES COMPLETED: 0\"", screen);
+				Assert.Contains("PuzzleName: \"ARCADE PUZZLE 1\"", screen);
+				Assert.Contains("    ArcadePuzzle0\n      " + piece + "\n", screen);
+				Assert.Equal(0, pieces_in_machine(game).Count);
+
+				game.restart();
+				Assert.Equal(1, (int)game.type("SaveSystem").get_int("PzlMgr::s_0::pzl0::pcs_collected", 0));
+			}
+		}
+
+		[Fact]
+		public void the_last_piece_completes_the_puzzle_which_pays_its_reward_and_starts_again()
+		{
+			using (Game game = new Game())
+			{
+				dynamic save = game.type("SaveSystem");
+				save.set_int("PzlMgr::s_0::pzl0::has_puzzle_pieces-p0", 0xff);
+				save.set_int("PzlMgr::s_0::pzl0::is_spawnable-p0", 0x100);
+				string piece = piece_under_the_claw(game);
+				// one piece at a time in the machine, and only the one not yet collected
+				Assert.Null(game.type("PuzzleManager").get_instance().spawn_puzzle_piece(true));
+				Assert.Equal(1, pieces_in_machine(game).Count);
+				Assert.Equal("ArcadePuzzle0Piece8(Clone)", piece);
+
+				dynamic player = game.type("Player").get_instance();
+				int grabs = player.CurrentConsumables;
+				string screen = game.run("tap Grab", "wait 8", "screen");
+				Assert.Equal(grabs - 1 + 25, (int)player.CurrentConsumables);
+				Assert.Contains("      Piece0\n", screen);
+				Assert.Contains("      Piece8\n", screen);
+
+				screen = game.run("wait 10", "tap PuzzlesTab", "screen");
+				Assert.DoesNotContain("      Piece0\n", screen);
+				Assert.Contains("PuzzleName: \"ARCADE PUZZLE 2\"", screen);
+				Assert.DoesNotContain("SwitchPuzzle (disabled)", screen);
+				Assert.Contains("PuzzleName: \"ARCADE PUZZLE 1\"", game.run("tap SwitchPuzzle", "wait 1", "screen"));
+				Assert.Contains("TimesCompleted: \"TIMES COMPLETED: 1\"", game.run("screen"));
+
+				game.restart();
+				Assert.Equal(1, (int)save.get_int("PzlMgr::s_0::pzl0::times_completed", 0));
+				Assert.Equal(0, (int)save.get_int("PzlMgr::s_0::pzl0::pcs_collected", -1));
 			}
 		}
 	}
