@@ -138,10 +138,14 @@ namespace Tests
 		{
 			using (Game game = new Game())
 			{
+				game.type("SaveSystem").set_int("PuzzleFrameManager::scene_0::current_frame", 1);
 				string piece = piece_under_the_claw(game).Replace("(Clone)", "").Replace("ArcadePuzzle0", "");
 				string screen = game.run("tap Grab", "wait 8", "screen");
 				Assert.Contains("TimesCompleted: \"TIMES COMPLETED: 0\"", screen);
 				Assert.Contains("PuzzleName: \"ARCADE PUZZLE 1\"", screen);
+				Assert.Contains("FrameName: \"GOLDEN FRAME\"", screen);
+				Assert.DoesNotContain("PuzzleShown: \"", screen);
+				Assert.Contains("PuzzleShown: \"PUZZLE SHOWN IN THE MACHINE\"", game.run("tap TogglePieces", "screen"));
 				Assert.Contains("    ArcadePuzzle0\n      " + piece + "\n", screen);
 				Assert.Equal(0, pieces_in_machine(game).Count);
 
