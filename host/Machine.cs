@@ -85,7 +85,6 @@ namespace Host
 			add<LevelManager>(root("LevelManager"), "m_level_up_info", levels(), "m_level_up_display_hookups", level_up_rewards());
 			add<ScalabilityManager>(root("ScalabilityManager"));
 			add<SoundManager>(root("SoundManager"));
-			add<MessageManager>(root("MessageManager"));
 			add<AchievementSystem>(root("AchievementSystem"));
 			GameObject missions = root("MissionSystem");
 			GameObject mission_list = child(missions, "MissionLoop");
@@ -95,13 +94,12 @@ namespace Host
 					"m_xp_value", 10, "m_coin_value", 20, "m_mission_description", "Put a prize in the bin", "m_is_repeating", true),
 			});
 			add<MissionSystemPrizeClaw>(missions, "m_mission_loop", new System.Collections.Generic.List<MissionList> { mission_list.GetComponent<MissionList>() });
-			add<ToastManager>(root("ToastManager"));
 			GameObject frames = root("MachineFrames");
 			add<MachineFrameManager>(root("MachineFrameManager"),
 				"m_default_machine_frame", machine_frame(frames, (scene_number == 0) ? "Arcade Frame" : "Space Frame"),
 				"m_unlockable_machine_frames", new MachineFrame[] { machine_frame(prefabs, "Gold Frame"), machine_frame(prefabs, "Neon Frame") });
 			add<PuzzleFrameManager>(root("PuzzleFrameManager"), "m_puzzle_frame_resource_ids", new ResourceID[] { new ResourceID("puzzle_frame_0"), new ResourceID("puzzle_frame_1") });
-			add<ShopScreen>(root("ShopScreen"));
+			build_shop(ui, scene_number);
 			add<PrizesScreen>(root("PrizesScreen"));
 			add<HelpTipManager>(root("HelpTipManager"));
 			add<MissionInfoScreen>(root("MissionInfoScreen"));
@@ -131,12 +129,14 @@ namespace Host
 					"m_name_text_mesh", add<TextMesh>(child(timer_prefab, "Name")), "m_timer_text_mesh", add<TextMesh>(child(timer_prefab, "Time"))));
 			set(timers, "m_timer_position", timers.transform);
 
+			build_rewards(ui);
 			build_prizes(ui);
+
 			GameObject loaders = child(ui, "Loaders");
 			add<ResourceLoader>(child(loaders, "HudTopLoader"), "m_resource_id", new ResourceID("hud_top"));
 			add<ResourceLoader>(child(loaders, "HudBottomLoader"), "m_resource_id", new ResourceID("hud_bottom"));
 			add<ResourceLoader>(child(loaders, "SwitchMachinesConfirmationLoader"), "m_resource_id", new ResourceID("switch_machines_confirmation"),
-				"m_is_screen", true, "m_unload_on_hardware_back", true);
+				"m_unload_on_hardware_back", true);
 			add<GameUIManager>(root("GameUIManager"),
 				"m_hud_top_resource_id", new ResourceID("hud_top"),
 				"m_hud_bottom_resource_id", new ResourceID("hud_bottom"),
@@ -187,6 +187,7 @@ namespace Host
 			PrizeClaw.Stat coin_increase = new PrizeClaw.Stat { Name = "Coin Increase", Rank = rank };
 			PrizeClaw.Stat stability = new PrizeClaw.Stat { Name = "Stability", Rank = rank };
 			return add<PrizeClaw>(claw_object,
+				"m_animation", animation(claw_object, "open", 0.5f, "close", 0.5f, "shut", 0.25f, "open_full", 0.5f),
 				"m_grab_position", marker(claw_object, "GrabPosition", new Vector3(0f, -0.1f, 0f)).transform,
 				"m_rope_attachment_point", marker(claw_object, "RopeAttachment", new Vector3(0f, 0.15f, 0f)).transform,
 				"m_identifier", identifier,
@@ -510,6 +511,26 @@ namespace Host
 			GameObject marker_object = child(parent, name);
 			marker_object.transform.localPosition = local_position;
 			return marker_object;
+		}
+
+		/// <summary>
+		/// A legacy Animation with clips of those names and lengths, given as name, length, name, length ...
+		/// </summary>
+		static Animation animation(GameObject animated, params object[] clips)
+		{
+			Animation animation_component = add<Animation>(animated);
+			System.Collections.IList states = (System.Collections.IList)typeof(Animation)
+				.GetField("m_states", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(animation_component);
+			for (int index = 0; index + 1 < clips.Length; index += 2)
+			{
+				AnimationClip clip = new AnimationClip();
+				clip.name = (string)clips[index];
+				clip.length = (float)clips[index + 1];
+				AnimationState state = (AnimationState)System.Activator.CreateInstance(typeof(AnimationState), true);
+				set(state, "<name>k__BackingField", clip.name, "<clip>k__BackingField", clip);
+				states.Add(state);
+			}
+			return animation_component;
 		}
 
 		static GameObject emitter(GameObject parent, string name)

@@ -1,6 +1,6 @@
 // The prize lines and puzzles of the machines: the Prizes screen that GameUIManager loads (PrizeScreenUI with a
 // WidgetPrizeline row for each prize line, and the puzzle tab), the prize arrangements and trade-in rewards its rows
-// show, the trade-in confirmation, the puzzle widgets and the puzzle frames.
+// show, the puzzle widgets and the puzzle frames (the trade-in's confirmation is the shop's ConfirmationPopup).
 using System;
 using UnityEngine;
 
@@ -11,12 +11,11 @@ namespace Host
 	public static partial class Scenes
 	{
 		static readonly string[] TRADE_IN_REWARDS = { "100 COINS", "10 GRABS", "20 ENERGY" };
-		static readonly string[] PUZZLE_FRAMES = { "Wooden Frame", "Golden Frame" };
+		static readonly string[] PUZZLE_FRAMES = { "Wood Puzzle Frame", "Star Puzzle Frame" };
 
 		static void register_prizes()
 		{
 			resource("prize_screen", "Screens/PrizeScreen", build_prize_screen);
-			resource("purchase_confirmation", "Popups/PurchaseConfirmation", build_confirmation);
 			for (int machine = 0; machine < PRIZE_LINES.Length; ++machine)
 			{
 				foreach (string line in PRIZE_LINES[machine])
@@ -62,16 +61,13 @@ namespace Host
 		}
 
 		/// <summary>
-		/// The machine's button that opens the Prizes screen, and the loaders of the screen and of the confirmation.
+		/// The machine's button that opens the Prizes screen, and the screen's loader.
 		/// </summary>
 		static void build_prizes(GameObject ui)
 		{
 			button(ui, "OpenPrizes", "GameUIManager.open_prize_screen", 0);
-			GameObject loaders = child(ui, "PrizeLoaders");
-			add<ResourceLoader>(child(loaders, "PrizeScreenLoader"), "m_resource_id", new ResourceID("prize_screen"),
+			add<ResourceLoader>(child(ui, "PrizeScreenLoader"), "m_resource_id", new ResourceID("prize_screen"),
 				"m_is_screen", true, "m_unload_on_hardware_back", true);
-			add<ResourceLoader>(child(loaders, "PurchaseConfirmationLoader"), "m_resource_id", new ResourceID("purchase_confirmation"),
-				"m_is_screen", true);
 		}
 
 		static string puzzle_widget_id(int machine, int puzzle)
@@ -165,20 +161,6 @@ namespace Host
 			add<ValueVisibilityBinding>(locked, "m_named_value", prefix + "IsUnlocked", "m_invert", true);
 			bound_label(locked, "LineUnlockLevel" + row, prefix + "UnlockLevel", "UNLOCKS AT LEVEL ");
 			add<WidgetPrizeline>(row_object, "m_widget_identifier", widget);
-		}
-
-		/// <summary>
-		/// The confirmation popup that ConfirmationPopup fills and loads by its loader's name (the trade-in's, and the shop's).
-		/// </summary>
-		static GameObject build_confirmation()
-		{
-			GameObject popup = new GameObject("PurchaseConfirmation");
-			bound_label(popup, "ConfirmHeader", "ConfirmationPopup.header", null);
-			bound_label(popup, "ConfirmBody", "ConfirmationPopup.body", null);
-			add<ValueVisibilityBinding>(button(popup, "ConfirmOkay", "ConfirmationPopup.okay_pressed", 0),
-				"m_named_value", "ConfirmationPopup.okay_active");
-			button(popup, "ConfirmCancel", "ConfirmationPopup.cancel_pressed", 0);
-			return popup;
 		}
 	}
 }

@@ -72,7 +72,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void the_last_missing_prize_completes_its_line_and_opens_the_prizes_screen_at_it()
+		public void the_last_missing_prize_completes_its_line_with_its_message_and_opens_the_prizes_screen_at_it()
 		{
 			using (Game game = new Game())
 			{
@@ -80,7 +80,10 @@ namespace Tests
 				{
 					set_count(game.type("SaveSystem"), 0, rarity, 1);
 				}
-				string screen = game.run("wait 2", "tap Grab", "wait 12", "screen");
+				string screen = game.run("wait 2", "tap Grab", "wait 9", "screen");
+				Assert.Contains("Text: \"COLLECTION COMPLETE!\"", screen);
+				Assert.DoesNotContain("PrizesPage", screen);
+				screen = game.run("wait 3", "screen");
 				Assert.Contains("PrizesPage", screen);
 				Assert.Contains("LineCount0_0: \"VERY COMMON: 1\"", screen);
 				Assert.Contains("LineComplete0: \"LINE COMPLETE: TRADE IT IN!\"", screen);
@@ -104,7 +107,7 @@ namespace Tests
 				Assert.Contains("LineComplete0: \"LINE COMPLETE: TRADE IT IN!\"", screen);
 				Assert.DoesNotContain("LineComplete1: \"", screen);
 
-				Assert.Contains("ConfirmBody: \"Trade in Bear 100 COINS?\"", game.run("tap TradeIn0", "screen"));
+				Assert.Contains("ConfirmationBody: \"Trade in Bear 100 COINS?\"", game.run("tap TradeIn0", "screen"));
 				screen = game.run("tap ConfirmOkay", "wait 2", "screen");
 				Assert.Equal(coins + 100, (int)player.CurrentCurrency);
 				Assert.Contains("LineCount0_0: \"VERY COMMON: 1\"", screen);
@@ -112,7 +115,7 @@ namespace Tests
 				Assert.Contains("LineRankProgress0: \"RANK PROGRESS 50%\"", screen);
 
 				int grabs = player.CurrentConsumables;
-				Assert.Contains("ConfirmBody: \"Trade in Bear 10 GRABS?\"", game.run("tap TradeIn0", "screen"));
+				Assert.Contains("ConfirmationBody: \"Trade in Bear 10 GRABS?\"", game.run("tap TradeIn0", "screen"));
 				screen = game.run("tap ConfirmOkay", "wait 2", "screen");
 				Assert.Equal(grabs + 10, (int)player.CurrentConsumables);
 				Assert.Contains("LineCount0_0: \"VERY COMMON: 0\"", screen);
@@ -120,7 +123,7 @@ namespace Tests
 				Assert.DoesNotContain("LineComplete0: \"", screen);
 
 				screen = game.run("tap TradeIn1", "screen");
-				Assert.Contains("ConfirmBody: \"Can't trade in DalraTec 100 COINS.\"", screen);
+				Assert.Contains("ConfirmationBody: \"Can't trade in DalraTec 100 COINS.\"", screen);
 				Assert.Contains("ConfirmOkay (disabled)", screen);
 				game.run("tap ConfirmCancel");
 				Assert.Contains("LineCount1_0: \"VERY COMMON: 3\"", game.run("wait 1", "screen"));
@@ -143,7 +146,7 @@ namespace Tests
 				string screen = game.run("tap Grab", "wait 8", "screen");
 				Assert.Contains("TimesCompleted: \"TIMES COMPLETED: 0\"", screen);
 				Assert.Contains("PuzzleName: \"ARCADE PUZZLE 1\"", screen);
-				Assert.Contains("FrameName: \"GOLDEN FRAME\"", screen);
+				Assert.Contains("FrameName: \"STAR PUZZLE FRAME\"", screen);
 				Assert.DoesNotContain("PuzzleShown: \"", screen);
 				Assert.Contains("PuzzleShown: \"PUZZLE SHOWN IN THE MACHINE\"", game.run("tap TogglePieces", "screen"));
 				Assert.Contains("    ArcadePuzzle0\n      " + piece + "\n", screen);
