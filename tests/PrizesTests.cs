@@ -55,7 +55,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void a_grabbed_prize_goes_into_its_line_on_the_prizes_screen_and_is_kept()
+		public void a_grabbed_prize_goes_into_its_line_on_the_prizes_screen_and_is_kept_and_the_tip_tells_how_to_return()
 		{
 			using (Game game = new Game())
 			{
@@ -64,7 +64,9 @@ namespace Tests
 				Assert.Contains("LineCount0_0: \"VERY COMMON: 1\"", screen);
 				Assert.Contains("LineCount0_1: \"COMMON: 0\"", screen);
 				Assert.Contains("LineCount1_0: \"VERY COMMON: 0\"", screen);
-				Assert.DoesNotContain("PrizesPage", game.run("tap DismissPrizes", "wait 1", "screen"));
+				screen = game.run("tap NavigationTipOk", "tap DismissPrizes", "wait 3", "screen");
+				Assert.DoesNotContain("PrizesPage", screen);
+				Assert.Contains("Return to the Prize Screen by using the Prize Button in the Menu.", screen);
 
 				game.restart();
 				Assert.Equal(1, (int)game.type("SaveSystem").get_int("s_0::CS0::P0::num_collected", 0));
