@@ -52,7 +52,7 @@ namespace Host
 		static void build_machine(int scene_number)
 		{
 			GameObject ui = root("UI");
-			ui.transform.position = new Vector3(0f, 100f, 0f);
+			ui.transform.position = UI_POSITION;
 			GameObject prefabs = root("Prefabs");
 			prefabs.SetActive(false);
 

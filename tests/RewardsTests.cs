@@ -237,7 +237,7 @@ namespace Tests
 
 		static string out_of_grabs(Game game)
 		{
-			return game.run("tap Grab", "wait 8", "screen");
+			return game.run("tap Grab", "wait 12", "screen");
 		}
 
 		[Fact]
