@@ -86,15 +86,6 @@ namespace Host
 			add<ScalabilityManager>(root("ScalabilityManager"));
 			add<SoundManager>(root("SoundManager"));
 			add<MessageManager>(root("MessageManager"));
-			add<AchievementSystem>(root("AchievementSystem"));
-			GameObject missions = root("MissionSystem");
-			GameObject mission_list = child(missions, "MissionLoop");
-			add<MissionList>(mission_list, "m_mission_list", new System.Collections.Generic.List<MissionBase>
-			{
-				add<PrizeInBinMission>(child(mission_list, "PrizeInBin"), "m_mission_id", 0, "m_completion_amount", 1,
-					"m_xp_value", 10, "m_coin_value", 20, "m_mission_description", "Put a prize in the bin", "m_is_repeating", true),
-			});
-			add<MissionSystemPrizeClaw>(missions, "m_mission_loop", new System.Collections.Generic.List<MissionList> { mission_list.GetComponent<MissionList>() });
 			add<ToastManager>(root("ToastManager"));
 			GameObject frames = root("MachineFrames");
 			add<MachineFrameManager>(root("MachineFrameManager"),
@@ -104,8 +95,6 @@ namespace Host
 			add<ShopScreen>(root("ShopScreen"));
 			add<PrizesScreen>(root("PrizesScreen"));
 			add<HelpTipManager>(root("HelpTipManager"));
-			add<MissionInfoScreen>(root("MissionInfoScreen"));
-			add<MissionCompleteScreen>(root("MissionCompleteScreen"));
 
 			build_claw(scene_number, prefabs, machine);
 			build_joysticks(scene_number, prefabs);
@@ -130,6 +119,8 @@ namespace Host
 				"m_timer_prefab", add<TimerItem>(timer_prefab,
 					"m_name_text_mesh", add<TextMesh>(child(timer_prefab, "Name")), "m_timer_text_mesh", add<TextMesh>(child(timer_prefab, "Time"))));
 			set(timers, "m_timer_position", timers.transform);
+
+			build_missions(scene_number, ui, prize_line_sets);
 
 			GameObject loaders = child(ui, "Loaders");
 			add<ResourceLoader>(child(loaders, "HudTopLoader"), "m_resource_id", new ResourceID("hud_top"));
