@@ -73,7 +73,7 @@ namespace Host
 				mission<PrizeInBinMission>(tutorial, "PrizeInBin", 0, "(Prize in the bin){Drop the glowing prize in}", 1, 10, 20, 0, 0),
 				mission<PressButtonsMission>(tutorial, "RotateCamera", 1, "(Rotate both ways){Turn the camera both ways}", 1, 5, 10, 0, 0,
 					"m_button_identifiers", new string[] { "RotateLeft", "RotateRight" }),
-				mission<CollectItemMission>(tutorial, "CollectCoins", 2, "(Collect \\total coins){Grab \\total coins}", 3, 0, 0, 3, 0,
+				mission<CollectItemMission>(tutorial, "CollectCoins", 2, "(Collect \\total coins){Grab \\total coins}", 2, 0, 0, 3, 0,
 					"m_collection_item_type", ItemBase.ItemType.ITEM_COIN));
 
 			GameObject loop = child(missions, "Loop");

@@ -1,0 +1,103 @@
+using System;
+using Xunit;
+
+namespace Tests
+{
+	public class MissionsTests
+	{
+		// the claw moves right and toward the player until it stops in the empty corner, where a grab gives the smallest coin
+		static readonly string[] TO_EMPTY_CORNER = { "touch began 100 100", "touch moved 200 0", "wait 6", "touch ended 200 0" };
+
+		/// <summary>
+		/// A start into the Arcade machine from the main menu, on a data folder where it has been played once;
+		/// before_start changes the saved game first.
+		/// </summary>
+		static Game arcade(Action<dynamic> before_start = null)
+		{
+			Game game = new Game();
+			game.run("wait 1");
+			game.restart(before_start);
+			game.run("wait 1", "tap LoadArcade", "wait 2");
+			return game;
+		}
+
+		static void save_int(dynamic game, string key, int value)
+		{
+			dynamic prefs = game.type("UnityEngine.PlayerPrefs");
+			prefs.SetInt(key, value);
+			prefs.Save();
+		}
+
+		/// <summary>
+		/// The saved game goes on with that mission of that list of the Arcade machine.
+		/// </summary>
+		static Action<dynamic> on_mission(int list, int mission)
+		{
+			return before =>
+			{
+				save_int(before, "Mission::s_0current_index", list);
+				save_int(before, "GML_0_" + list + "::idx", mission);
+			};
+		}
+
+		[Fact]
+		public void tapping_both_rotate_buttons_completes_the_button_mission()
+		{
+			using (Game game = arcade(on_mission(0, 1)))
+			{
+				string screen = game.run("screen");
+				Assert.Contains("RotateLeftPulse: \"TAP!\"", screen);
+				Assert.Contains("RotateRightPulse: \"TAP!\"", screen);
+
+				screen = game.run("tap RotateLeft", "wait 1", "screen");
+				Assert.Contains("MissionProgress: \"1/2\"", screen);
+				Assert.DoesNotContain("RotateLeftPulse: \"TAP!\"", screen);
+
+				string output = game.run("tap RotateRight", "wait 1", "screen");
+				Assert.Contains("MISSION COMPLETE!", output);
+				Assert.Contains("Type=MissionReward, Phylum=Resources, Value=10", output);
+			}
+		}
+
+		[Fact]
+		public void grabbed_coins_count_toward_the_coin_mission_and_its_progress_is_kept_by_a_new_start()
+		{
+			using (Game game = arcade(on_mission(0, 2)))
+			{
+				game.run(TO_EMPTY_CORNER);
+				Assert.Contains("MissionProgress: \"1/2\"", game.run("tap Grab", "wait 8", "screen"));
+
+				game.restart();
+				game.run("wait 1", "tap LoadArcade", "wait 2");
+				Assert.Contains("MissionProgress: \"1/2\"", game.run("screen"));
+
+				game.run(TO_EMPTY_CORNER);
+				string output = game.run("tap Grab", "wait 8", "screen");
+				Assert.Contains("REWARD GRABS 3", output);
+				Assert.Contains("GrabsEarned {", output);
+
+				// the tutorial list is done: the looping list goes on
+				Assert.Contains("MISSION: Collect 2 Bear prizes", game.run("tap MissionCompleteOkay", "wait 1", "screen"));
+			}
+		}
+
+		[Fact]
+		public void a_shop_mission_comes_first_once_its_level_and_coins_hold()
+		{
+			using (Game game = arcade(before => { save_int(before, "scene0::m_current_level", 3); save_int(before, "Player::bonus_currency", 149); }))
+			{
+				string screen = game.run("screen");
+				Assert.Contains("MissionText: \"MISSION: Prize in the bin\"", screen);
+				Assert.DoesNotContain("ShopArrow", screen);
+
+				game.restart(before => save_int(before, "Player::bonus_currency", 150));
+				screen = game.run("wait 1", "tap LoadArcade", "wait 2", "screen");
+				Assert.Contains("MissionText: \"MISSION: Buy a joystick\"", screen);
+				Assert.Contains("ShopArrow", screen);
+
+				game.restart(before => save_int(before, "scene0::m_current_level", 2));
+				Assert.Contains("MissionText: \"MISSION: Prize in the bin\"", game.run("wait 1", "tap LoadArcade", "wait 2", "screen"));
+			}
+		}
+	}
+}
