@@ -41,6 +41,31 @@ namespace Tests
 		}
 
 		[Fact]
+		public void a_prize_grabbed_into_the_bin_completes_the_first_mission_which_pays_and_hands_over_to_the_next()
+		{
+			using (Game game = new Game())
+			{
+				Assert.Contains("MissionText: \"MISSION: Prize in the bin\"", game.run("wait 2", "screen"));
+
+				string output = game.run("tap Grab", "wait 8", "screen");
+				Assert.Contains("MissionCompleted {", output);
+				Assert.Contains("Type=MissionReward, Phylum=Resources, Value=20", output);
+				Assert.Contains("REWARD COINS 20", output);
+				Assert.Contains("REWARD XP 10", output);
+
+				output = game.run("tap MissionCompleteOkay", "wait 1", "screen");
+				Assert.DoesNotContain("MISSION COMPLETE!", output);
+				Assert.Contains("MissionSummaryText: \"MISSION: Turn the camera both ways\"", output);
+				Assert.Contains("MissionText: \"MISSION: Rotate both ways\"", output);
+				Assert.DoesNotContain("MissionSummaryText", game.run("tap MissionSummaryOkay", "wait 1", "screen"));
+
+				// achievements are Amazon GameCircle's: this build turns none on, so none counts the mission
+				game.run("pause");
+				Assert.False((bool)game.type("SaveSystem").has_key("scene0::Mission Accomplished_current_progress"));
+			}
+		}
+
+		[Fact]
 		public void tapping_both_rotate_buttons_completes_the_button_mission()
 		{
 			using (Game game = arcade(on_mission(0, 1)))
