@@ -107,10 +107,27 @@ namespace Tests
 		}
 
 		[Fact]
-		public void a_shop_mission_comes_first_once_its_level_and_coins_hold()
+		public void buying_the_item_a_shop_mission_asks_for_completes_it()
+		{
+			using (Game game = arcade(before => save_int(before, "scene0::m_current_level", 4)))
+			{
+				string screen = game.run("screen");
+				Assert.Contains("MissionText: \"MISSION: Buy a frame\"", screen);
+				Assert.Contains("ShopArrow", screen);
+
+				screen = game.run("tap ShopButton", "wait 1", "tap BuyFrame0", "tap ConfirmOkay", "wait 1", "screen");
+				Assert.Contains("MISSION COMPLETE!", screen);
+				Assert.Contains("REWARD XP 30", screen);
+				Assert.DoesNotContain("ShopArrow", screen);
+			}
+		}
+
+		[Fact]
+		public void a_shop_mission_comes_first_while_its_level_and_coins_hold()
 		{
 			using (Game game = arcade(before => { save_int(before, "scene0::m_current_level", 3); save_int(before, "Player::bonus_currency", 149); }))
 			{
+				// the frame mission waits for level 4, the joystick mission for 150 coins
 				string screen = game.run("screen");
 				Assert.Contains("MissionText: \"MISSION: Prize in the bin\"", screen);
 				Assert.DoesNotContain("ShopArrow", screen);
@@ -120,8 +137,11 @@ namespace Tests
 				Assert.Contains("MissionText: \"MISSION: Buy a joystick\"", screen);
 				Assert.Contains("ShopArrow", screen);
 
-				game.restart(before => save_int(before, "scene0::m_current_level", 2));
-				Assert.Contains("MissionText: \"MISSION: Prize in the bin\"", game.run("wait 1", "tap LoadArcade", "wait 2", "screen"));
+				// coins spent on a claw leave too few for the joystick: its mission gives way
+				screen = game.run("tap ClawShopButton", "wait 1", "tap BuyGear0", "tap ConfirmOkay", "wait 1",
+					"tap DismissPurchaseSuccess", "tap DismissShop", "wait 1", "tap MissionHUD", "wait 1", "screen");
+				Assert.Contains("MissionSummaryText: \"MISSION: Drop the glowing prize in\"", screen);
+				Assert.DoesNotContain("ShopArrow", screen);
 			}
 		}
 	}
