@@ -55,7 +55,7 @@ namespace Host
 				add<ValueVisibilityBinding>(label(rotate_button, rotate + "Pulse", "TAP!").gameObject,
 					"m_named_value", "PressButtonMission." + rotate + ".pulse_active");
 			}
-			MissionIndicator power_arrow = add<ArrowIndicator>(child(ui, "PowerArrow"), "m_identifier", "Power0");
+			MissionIndicator power_arrow = add<ArrowIndicator>(child(ui, "PowerArrow"), "m_identifier", "Power");
 			MissionIndicator shop_arrow = add<ArrowIndicator>(child(ui, "ShopArrow"), "m_identifier", "Shop");
 
 			GameObject hud = button(ui, "MissionHUD", "MissionHUD.click", 0);
@@ -71,7 +71,7 @@ namespace Host
 			GameObject tutorial = child(missions, "Tutorial");
 			MissionList tutorial_list = mission_list(tutorial, 0, "ALL_BEFORE_CHANGING", true,
 				mission<PrizeInBinMission>(tutorial, "PrizeInBin", 0, "(Prize in the bin){Drop the glowing prize in}", 1, 10, 20, 0, 0),
-				mission<PressButtonsMission>(tutorial, "RotateCamera", 1, "(Rotate both ways){Turn the camera both ways}", 1, 5, 10, 0, 0,
+				mission<PressButtonsMission>(tutorial, "RotateCamera", 1, "(Rotate both ways){Turn the camera both ways}", 2, 5, 10, 0, 0,
 					"m_button_identifiers", new string[] { "RotateLeft", "RotateRight" }),
 				mission<CollectItemMission>(tutorial, "CollectCoins", 2, "(Collect \\total coins){Grab \\total coins}", 2, 0, 0, 3, 0,
 					"m_collection_item_type", ItemBase.ItemType.ITEM_COIN));
@@ -102,7 +102,7 @@ namespace Host
 					"m_shop_item_bought", ShopItem.UnlockType.UNLOCK_MACHINE_FRAMES, "m_mission_indicator", shop_arrow,
 					"m_prerequisite_list", prerequisites(level(shop, 4),
 						add<UnlockedItemPrerequisite>(child(shop, "BuyFrameUnlocked"), "m_shop_item_type", ShopItem.UnlockType.UNLOCK_MACHINE_FRAMES),
-						add<ItemPurchasedPrerequisite>(child(shop, "BuyFrameAffordable"), "m_shop_item", shop_item(ShopItem.UnlockType.UNLOCK_MACHINE_FRAMES)))));
+						add<ItemPurchasedPrerequisite>(child(shop, "BuyFrameAffordable"), "m_shop_item", first_shop_item(ShopItem.UnlockType.UNLOCK_MACHINE_FRAMES)))));
 
 			add<MissionSystemPrizeClaw>(missions,
 				"m_mission_loop", new List<MissionList> { tutorial_list, loop_list },
@@ -154,7 +154,7 @@ namespace Host
 		/// <summary>
 		/// The machine's first shop item of that kind, once the shop's items are built.
 		/// </summary>
-		static ShopItem shop_item(ShopItem.UnlockType type)
+		static ShopItem first_shop_item(ShopItem.UnlockType type)
 		{
 			foreach (ShopItem item in UnityEngine.Object.FindObjectsOfType<ShopItem>())
 			{
