@@ -85,8 +85,6 @@ namespace Host
 			add<LevelManager>(root("LevelManager"), "m_level_up_info", levels(), "m_level_up_display_hookups", level_up_rewards());
 			add<ScalabilityManager>(root("ScalabilityManager"));
 			add<SoundManager>(root("SoundManager"));
-			add<MessageManager>(root("MessageManager"));
-			add<ToastManager>(root("ToastManager"));
 			GameObject frames = root("MachineFrames");
 			add<MachineFrameManager>(root("MachineFrameManager"),
 				"m_default_machine_frame", machine_frame(frames, (scene_number == 0) ? "Arcade Frame" : "Space Frame"),
@@ -121,12 +119,13 @@ namespace Host
 			set(timers, "m_timer_position", timers.transform);
 
 			build_missions(scene_number, ui, prize_line_sets);
+			build_rewards(ui);
 
 			GameObject loaders = child(ui, "Loaders");
 			add<ResourceLoader>(child(loaders, "HudTopLoader"), "m_resource_id", new ResourceID("hud_top"));
 			add<ResourceLoader>(child(loaders, "HudBottomLoader"), "m_resource_id", new ResourceID("hud_bottom"));
 			add<ResourceLoader>(child(loaders, "SwitchMachinesConfirmationLoader"), "m_resource_id", new ResourceID("switch_machines_confirmation"),
-				"m_is_screen", true, "m_unload_on_hardware_back", true);
+				"m_unload_on_hardware_back", true);
 			add<GameUIManager>(root("GameUIManager"),
 				"m_hud_top_resource_id", new ResourceID("hud_top"),
 				"m_hud_bottom_resource_id", new ResourceID("hud_bottom"),
