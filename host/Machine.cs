@@ -84,7 +84,7 @@ namespace Host
 			add<global::Player>(root("Player"));
 			add<LevelManager>(root("LevelManager"), "m_level_up_info", levels(), "m_level_up_display_hookups", level_up_rewards());
 			add<ScalabilityManager>(root("ScalabilityManager"));
-			add<SoundManager>(root("SoundManager"));
+			build_sound_manager();
 			GameObject frames = root("MachineFrames");
 			add<MachineFrameManager>(root("MachineFrameManager"),
 				"m_default_machine_frame", machine_frame(frames, (scene_number == 0) ? "Arcade Frame" : "Space Frame"),
@@ -92,7 +92,7 @@ namespace Host
 			add<PuzzleFrameManager>(root("PuzzleFrameManager"));
 			build_shop(ui, scene_number);
 			add<PrizesScreen>(root("PrizesScreen"));
-			add<HelpTipManager>(root("HelpTipManager"));
+			add<HelpTipManager>(root("HelpTipManager"), "m_tip_prefab", new ResourceID("help_tip"));
 
 			build_claw(scene_number, prefabs, machine);
 			build_joysticks(scene_number, prefabs);
@@ -118,8 +118,9 @@ namespace Host
 					"m_name_text_mesh", add<TextMesh>(child(timer_prefab, "Name")), "m_timer_text_mesh", add<TextMesh>(child(timer_prefab, "Time"))));
 			set(timers, "m_timer_position", timers.transform);
 
-			build_missions(scene_number, ui, prize_line_sets);
+			build_missions(scene_number, ui, prefabs, prize_line_sets);
 			build_rewards(ui);
+			build_options(ui, prefabs);
 
 			GameObject loaders = child(ui, "Loaders");
 			add<ResourceLoader>(child(loaders, "HudTopLoader"), "m_resource_id", new ResourceID("hud_top"));
@@ -130,6 +131,8 @@ namespace Host
 				"m_hud_top_resource_id", new ResourceID("hud_top"),
 				"m_hud_bottom_resource_id", new ResourceID("hud_bottom"),
 				"m_switch_machines_confirmation_resource_id", new ResourceID("switch_machines_confirmation"),
+				"m_options_menu_resource_id", new ResourceID("options_menu"),
+				"m_help_screen_resource_id", new ResourceID("help_screen"),
 				"m_timer_system", timers);
 			add<OutOfConsumablesScreen>(child(ui, "OutOfConsumablesScreen"), "m_popup_resource", new ResourceID("out_of_grabs"));
 		}

@@ -40,7 +40,7 @@ namespace Host
 		/// <summary>
 		/// The machine's missions, their HUD and screens under the user interface, and the achievements.
 		/// </summary>
-		static void build_missions(int scene_number, GameObject ui, GameObject prize_line_sets)
+		static void build_missions(int scene_number, GameObject ui, GameObject prefabs, GameObject prize_line_sets)
 		{
 			// the rotate buttons tell the button mission when they are tapped, and pulse while it waits for them
 			foreach (Transform rotate_button_transform in ui.transform)
@@ -70,7 +70,8 @@ namespace Host
 
 			GameObject tutorial = child(missions, "Tutorial");
 			MissionList tutorial_list = mission_list(tutorial, 0, "ALL_BEFORE_CHANGING", true,
-				mission<PrizeInBinMission>(tutorial, "PrizeInBin", 0, "(Prize in the bin){Drop the glowing prize in}", 1, 10, 20, 0, 0),
+				mission<PrizeInBinMission>(tutorial, "PrizeInBin", 0, "(Prize in the bin){Drop the glowing prize in}", 1, 10, 20, 0, 0,
+					"m_item_particle_system_prefab", add<ParticleSystem>(child(prefabs, "PrizeGlow"))),
 				mission<PressButtonsMission>(tutorial, "RotateCamera", 1, "(Rotate both ways){Turn the camera both ways}", 2, 5, 10, 0, 0,
 					"m_button_identifiers", new string[] { "RotateLeft", "RotateRight" }),
 				mission<CollectItemMission>(tutorial, "CollectCoins", 2, "(Collect \\total coins){Grab \\total coins}", 2, 0, 0, 3, 0,

@@ -1,4 +1,5 @@
 using System;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Tests
@@ -45,7 +46,14 @@ namespace Tests
 		{
 			using (Game game = new Game())
 			{
-				Assert.Contains("MissionText: \"MISSION: Prize in the bin\"", game.run("wait 2", "screen"));
+				string screen = game.run("wait 2", "screen");
+				Assert.Contains("MissionText: \"MISSION: Prize in the bin\"", screen);
+				// the prize the mission picks glows: the claw starts over the Bear, the DalraTec lies right and away
+				Assert.Contains("PrizeGlow(Clone)", screen);
+				if (Regex.IsMatch(screen, @"DalraTecVeryCommon\(Clone\)\r?\n\s+PrizeGlow"))
+				{
+					game.run("touch began 100 100", "touch moved 200 200", "wait 1.5", "touch ended 200 200");
+				}
 
 				string output = game.run("tap Grab", "wait 8", "screen");
 				Assert.Contains("MissionCompleted {", output);

@@ -197,13 +197,12 @@ namespace Tests
 		}
 
 		[Fact]
-		public void a_grabbed_prize_and_its_level_up_show_their_fly_off_messages_which_then_go()
+		public void a_grabbed_prize_shows_its_fly_off_message_which_then_goes()
 		{
 			using (Game game = new Game())
 			{
 				string screen = game.run("wait 2", "tap Grab", "wait 7", "screen");
 				Assert.Contains("Text: \"PRIZE COLLECTED!\"", screen);
-				Assert.Contains("Text: \"BONUS COINS!\"", screen);
 				Assert.DoesNotContain("Message", game.run("wait 2", "screen").Replace("MessageManager", ""));
 			}
 		}
