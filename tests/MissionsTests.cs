@@ -93,6 +93,20 @@ namespace Tests
 		}
 
 		[Fact]
+		public void using_the_power_a_mission_asks_for_completes_it()
+		{
+			using (Game game = arcade(on_mission(1, 1)))
+			{
+				Assert.Contains("PowerArrow", game.run("screen"));
+
+				string output = game.run("tap Power0", "wait 5", "screen");
+				Assert.Contains("MISSION COMPLETE!", output);
+				Assert.Matches("EnergyEarned {[^}]*Type=GameActivity, Phylum=Resources, Value=10,", output);
+				Assert.DoesNotContain("PowerArrow", output);
+			}
+		}
+
+		[Fact]
 		public void grabbed_coins_count_toward_the_coin_mission_and_its_progress_is_kept_by_a_new_start()
 		{
 			using (Game game = arcade(on_mission(0, 2)))
