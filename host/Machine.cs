@@ -85,15 +85,6 @@ namespace Host
 			add<LevelManager>(root("LevelManager"), "m_level_up_info", levels(), "m_level_up_display_hookups", level_up_rewards());
 			add<ScalabilityManager>(root("ScalabilityManager"));
 			build_sound_manager();
-			add<AchievementSystem>(root("AchievementSystem"));
-			GameObject missions = root("MissionSystem");
-			GameObject mission_list = child(missions, "MissionLoop");
-			add<MissionList>(mission_list, "m_mission_list", new System.Collections.Generic.List<MissionBase>
-			{
-				add<PrizeInBinMission>(child(mission_list, "PrizeInBin"), "m_mission_id", 0, "m_completion_amount", 1,
-					"m_xp_value", 10, "m_coin_value", 20, "m_mission_description", "Put a prize in the bin", "m_is_repeating", true),
-			});
-			add<MissionSystemPrizeClaw>(missions, "m_mission_loop", new System.Collections.Generic.List<MissionList> { mission_list.GetComponent<MissionList>() });
 			GameObject frames = root("MachineFrames");
 			add<MachineFrameManager>(root("MachineFrameManager"),
 				"m_default_machine_frame", machine_frame(frames, (scene_number == 0) ? "Arcade Frame" : "Space Frame"),
@@ -102,8 +93,6 @@ namespace Host
 			build_shop(ui, scene_number);
 			add<PrizesScreen>(root("PrizesScreen"));
 			add<HelpTipManager>(root("HelpTipManager"), "m_tip_prefab", new ResourceID("help_tip"));
-			add<MissionInfoScreen>(root("MissionInfoScreen"));
-			add<MissionCompleteScreen>(root("MissionCompleteScreen"));
 
 			build_claw(scene_number, prefabs, machine);
 			build_joysticks(scene_number, prefabs);
@@ -129,6 +118,7 @@ namespace Host
 					"m_name_text_mesh", add<TextMesh>(child(timer_prefab, "Name")), "m_timer_text_mesh", add<TextMesh>(child(timer_prefab, "Time"))));
 			set(timers, "m_timer_position", timers.transform);
 
+			build_missions(scene_number, ui, prefabs, prize_line_sets);
 			build_powers_hud(ui);
 			build_rewards(ui);
 			build_options(ui, prefabs);
