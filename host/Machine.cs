@@ -322,7 +322,7 @@ namespace Host
 				}
 				add<CollectionSet>(set_object,
 					"m_name", lines[line], "m_variable_name", lines[line],
-					"m_associated_bonus", trade_ins[line], "m_display_priority", line,
+					"m_associated_bonus", trade_ins[line], "m_display_priority", line, "m_is_light_set", line == 0,
 					"m_prize_screen_arrangement_resource_id", new ResourceID("prizes_" + lines[line]),
 					"m_prize_screen_trade_in_reward_info_resource_id", new ResourceID("trade_in_reward_" + lines[line]));
 				set(trade_ins[line], "m_custom_description", TRADE_IN_REWARDS);

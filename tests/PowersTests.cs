@@ -341,8 +341,9 @@ namespace Tests
 		{
 			using (Game game = arcade(3))
 			{
-				find(game, "DalraTecVeryCommon(Clone)").transform.position = vector(game, 0.9f, 0.1f, -0.9f);
 				dynamic[] near = { find(game, "BearVeryCommon(Clone)"), find(game, "Coin5(Clone)") };
+				under_the_claw(game, near[0]);
+				near[1].transform.position = vector(game, 0.55f, 0.1f, 0.3f);
 				game.run("wait 0.5", "tap Power2", "wait 0.1");
 				Assert.Equal(10, energy(game));
 				string output = game.run("tap Grab", "wait 10");

@@ -18,15 +18,15 @@ namespace Tests
 		}
 
 		/// <summary>
-		/// The claw is moved to the empty corner, a piece is spawned as the puzzle timer spawns one, and once it has
-		/// landed it is laid in that corner under the claw; returns the piece's name.
+		/// A piece is spawned as the puzzle timer spawns one, before the refill fills the machine, the claw is moved to
+		/// the empty corner, and once the piece has landed it is laid in that corner under the claw; returns its name.
 		/// </summary>
 		static string piece_under_the_claw(Game game)
 		{
-			game.run("wait 2");
-			game.run(TO_EMPTY_CORNER);
+			game.run("wait 0.5");
 			Assert.NotNull(game.type("PuzzleManager").get_instance().spawn_puzzle_piece(true));
-			game.run("wait 6");
+			game.run("wait 1.5");
+			game.run(TO_EMPTY_CORNER);
 			dynamic piece = pieces_in_machine(game)[0];
 			piece.transform.position = (dynamic)System.Activator.CreateInstance(game.find_type("UnityEngine.Vector3"), 0.9f, 0.1f, -0.9f);
 			return piece.name;
