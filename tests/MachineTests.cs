@@ -89,7 +89,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void at_zero_grabs_the_out_of_grabs_screen_offers_free_grabs_and_closes()
+		public void at_zero_grabs_the_out_of_grabs_screen_offers_free_grabs_and_grabs_to_buy_and_closes()
 		{
 			using (Game game = arcade(before => save_int(before, "scene0::m_current_consumable_count", 0)))
 			{
@@ -101,6 +101,11 @@ namespace Tests
 				Assert.DoesNotContain("OUT OF GRABS!", output);
 
 				Assert.DoesNotContain("OUT OF GRABS!", game.run("tap Grab", "wait 1", "tap DismissOutOfGrabs", "wait 1", "screen"));
+
+				// buy grabs opens the shop's in-app items, whose purchase the store does not pay
+				Assert.Contains("Iap2Name: \"25 Grabs\"", game.run("tap Grab", "wait 1", "tap BuyGrabs", "wait 1", "screen"));
+				Assert.Contains("not paid", game.run("tap BuyIap2", "wait 1"));
+				Assert.Contains("Grabs: \"GRABS 0\"", game.run("screen"));
 			}
 		}
 
