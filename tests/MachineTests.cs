@@ -177,6 +177,10 @@ namespace Tests
 				string screen = game.run("tap ChangeMachine", "tap ConfirmChangeMachine", "wait 2", "screen");
 				Assert.Contains("scene Clawz_MainScreen", screen);
 				Assert.Contains("scene Clawz_Bedroom", game.run("tap LoadArcade", "wait 2", "screen"));
+				// the machine's own time runs again: no screen of the machine left stays open
+				float in_game_time = (float)game.type("GameClawz").get_in_game_time();
+				game.run("wait 1");
+				Assert.True((float)game.type("GameClawz").get_in_game_time() > in_game_time);
 			}
 		}
 
