@@ -68,6 +68,8 @@ namespace UnityEngine
 		// One fixed step: move the rigidbodies, then send OnTriggerEnter/Stay/Exit for overlapping pairs where one side is a trigger and one side has a Rigidbody.
 		internal static void simulate(float dt)
 		{
+			// moving bodies turns no collider on or off, so one list serves the whole step
+			List<Collider> colliders = live_colliders();
 			foreach (Object found in Object.FindObjectsOfType(typeof(Rigidbody)))
 			{
 				Rigidbody body = (Rigidbody)found;
@@ -77,12 +79,11 @@ namespace UnityEngine
 					body.integrate(dt);
 					if (body.transform.position.y < before.y)
 					{
-						rest_on_static_collider(body, before);
+						rest_on_static_collider(body, before, colliders);
 					}
 				}
 			}
 
-			List<Collider> colliders = live_colliders();
 			HashSet<TriggerPair> touching = new HashSet<TriggerPair>();
 			List<TriggerPair> entered = new List<TriggerPair>();
 			List<TriggerPair> stayed = new List<TriggerPair>();
@@ -151,7 +152,7 @@ namespace UnityEngine
 		}
 
 		// A body that fell into a static collider (one with no Rigidbody, not a trigger) that was below it stops on its top.
-		private static void rest_on_static_collider(Rigidbody body, Vector3 before)
+		private static void rest_on_static_collider(Rigidbody body, Vector3 before, List<Collider> colliders)
 		{
 			Collider own = body.GetComponent<Collider>();
 			if (!is_live(own) || own.isTrigger)
@@ -160,7 +161,7 @@ namespace UnityEngine
 			}
 			Bounds bounds = own.bounds;
 			float fallen = before.y - body.transform.position.y;
-			foreach (Collider other in live_colliders())
+			foreach (Collider other in colliders)
 			{
 				if (other.isTrigger || (object)other.attachedRigidbody != null || !bounds.Intersects(other.bounds))
 				{
