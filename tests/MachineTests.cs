@@ -6,13 +6,13 @@ namespace Tests
 	public class MachineTests
 	{
 		// the claw moves right and toward the player until it stops in the empty corner at x 0.9, z -0.9
-		static readonly string[] TO_EMPTY_CORNER = { "touch began 100 100", "touch moved 200 0", "wait 6", "touch ended 200 0" };
+		internal static readonly string[] TO_EMPTY_CORNER = { "touch began 100 100", "touch moved 200 0", "wait 6", "touch ended 200 0" };
 
 		/// <summary>
 		/// A start into the Arcade machine from the main menu, on a data folder where it has been played once;
 		/// before_start changes the saved game first.
 		/// </summary>
-		static Game arcade(Action<dynamic> before_start = null)
+		internal static Game arcade(Action<dynamic> before_start = null)
 		{
 			Game game = new Game();
 			game.run("wait 1");
@@ -37,7 +37,7 @@ namespace Tests
 			return lines;
 		}
 
-		static void save_int(dynamic game, string key, int value)
+		internal static void save_int(dynamic game, string key, int value)
 		{
 			dynamic prefs = game.type("UnityEngine.PlayerPrefs");
 			prefs.SetInt(key, value);

@@ -1,34 +1,12 @@
 using System;
 using System.Text.RegularExpressions;
 using Xunit;
+using static Tests.MachineTests;
 
 namespace Tests
 {
 	public class MissionsTests
 	{
-		// the claw moves right and toward the player until it stops in the empty corner, where a grab gives the smallest coin
-		static readonly string[] TO_EMPTY_CORNER = { "touch began 100 100", "touch moved 200 0", "wait 6", "touch ended 200 0" };
-
-		/// <summary>
-		/// A start into the Arcade machine from the main menu, on a data folder where it has been played once;
-		/// before_start changes the saved game first.
-		/// </summary>
-		static Game arcade(Action<dynamic> before_start = null)
-		{
-			Game game = new Game();
-			game.run("wait 1");
-			game.restart(before_start);
-			game.run("wait 1", "tap LoadArcade", "wait 2");
-			return game;
-		}
-
-		static void save_int(dynamic game, string key, int value)
-		{
-			dynamic prefs = game.type("UnityEngine.PlayerPrefs");
-			prefs.SetInt(key, value);
-			prefs.Save();
-		}
-
 		/// <summary>
 		/// The saved game goes on with that mission of that list of the Arcade machine.
 		/// </summary>

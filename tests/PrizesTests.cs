@@ -1,13 +1,11 @@
 using System;
 using Xunit;
+using static Tests.MachineTests;
 
 namespace Tests
 {
 	public class PrizesTests
 	{
-		// the claw moves right and toward the player until it stops in the empty corner at x 0.9, z -0.9
-		static readonly string[] TO_EMPTY_CORNER = { "touch began 100 100", "touch moved 200 0", "wait 6", "touch ended 200 0" };
-
 		/// <summary>
 		/// The puzzle pieces lying in the machine.
 		/// </summary>
