@@ -95,12 +95,12 @@ namespace Host
 			add<HelpTipManager>(root("HelpTipManager"), "m_tip_prefab", new ResourceID("help_tip"));
 
 			build_claw(scene_number, prefabs, machine);
-			build_joysticks(scene_number, prefabs);
+			build_joysticks(scene_number);
 			BonusItem[] trade_ins;
 			BonusItem[] gems = build_bonuses(scene_number, prefabs, out trade_ins);
 			ItemBase[] first_prizes;
 			GameObject prize_line_sets = prize_lines(scene_number, prefabs, trade_ins, out first_prizes);
-			build_spawner(scene_number, prefabs, gems, first_prizes);
+			build_spawner(prefabs, gems, first_prizes);
 			add<CollectionSetManager>(prize_line_sets, "m_trade_in_ranks", new CollectionSetManager.TradeInRank[] { trade_in_rank("Bronze", 2), trade_in_rank("Silver", 3) });
 			add<PuzzleManager>(root("PuzzleManager"), "m_puzzle_roots", puzzles(scene_number, prefabs), "m_floor_collider", floor);
 
@@ -192,7 +192,7 @@ namespace Host
 		/// The joystick: JoystickParent turns with the touches, the joystick of the machine under it, and two joysticks
 		/// to unlock for each machine.
 		/// </summary>
-		static void build_joysticks(int scene_number, GameObject prefabs)
+		static void build_joysticks(int scene_number)
 		{
 			GameObject parent = root("JoystickParent");
 			add<JoystickParent>(parent);
@@ -239,7 +239,7 @@ namespace Host
 		/// The Spawner with the coin and gem prefabs, and the machine's first layout: a prize of the first line right under the claw,
 		/// a prize of the second line and coins around it.
 		/// </summary>
-		static GameObject build_spawner(int scene_number, GameObject prefabs, BonusItem[] gems, ItemBase[] prizes)
+		static void build_spawner(GameObject prefabs, BonusItem[] gems, ItemBase[] prizes)
 		{
 			GameObject spawner = root("Spawner");
 			spawner.tag = "Spawner";
@@ -269,7 +269,6 @@ namespace Host
 				"m_spawn_area", new Vector3(0.5f, 0f, 0.5f),
 				"m_max_number_of_spawns", 12,
 				"m_max_prizes", 4);
-			return spawner;
 		}
 
 		static Spawner.LayoutItem layout(ItemBase prefab, float x, float z)
