@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Xunit;
 
 namespace Tests
@@ -151,6 +152,42 @@ namespace Tests
 				{
 					Assert.Contains(line, screen);
 				}
+			}
+		}
+
+		// each item in the machine's Spawner and where it lies
+		static List<string> layout(Game game)
+		{
+			dynamic spawner = game.type("Spawner").get_instance();
+			List<string> items = new List<string>();
+			foreach (object item_type in Enum.GetValues(game.find_type("ItemBase+ItemType")))
+			{
+				foreach (dynamic item in spawner.get_objects_by_type((dynamic)item_type))
+				{
+					items.Add(item.name + " " + item.transform.position.ToString());
+				}
+			}
+			return items;
+		}
+
+		[Fact]
+		public void a_machine_played_holds_the_same_items_in_the_same_places_after_a_new_start()
+		{
+			using (Game game = new Game())
+			{
+				game.run("wait 2", "tap Grab", "wait 8");
+				List<string> played = layout(game);
+				game.restart();
+				game.run("wait 1", "tap LoadArcade", "wait 2");
+				List<string> loaded = layout(game);
+
+				Assert.True(played.Count > 1);
+				foreach (string item in played)
+				{
+					Assert.True(loaded.Remove(item), item + " is not where it was saved");
+				}
+				// and the machine refills the place the grabbed prize left
+				Assert.Single(loaded);
 			}
 		}
 

@@ -125,6 +125,20 @@ namespace Tests
 		}
 
 		[Fact]
+		public void an_unlocked_space_machine_is_not_sold_again_even_by_a_paying_store()
+		{
+			using (Game game = MachineTests.arcade(before => MachineTests.save_int(before, "machine_two_unlocked", 1)))
+			{
+				game.type("Store").pay_next_purchase();
+				string output = game.run("tap ShopButton", "wait 1", "screen", "tap BuyIap5");
+
+				Assert.Contains("Iap5Owned: \"OWNED\"", output);
+				Assert.Contains("\"BuyIap5\" is disabled", output);
+				Assert.DoesNotContain("[Store] purchase space", output);
+			}
+		}
+
+		[Fact]
 		public void an_item_locked_by_level_is_sold_once_the_player_reaches_that_level()
 		{
 			using (Game game = machine(500, 4))
