@@ -328,7 +328,7 @@ public static class MathHelper
         if (int_value.Equals(multiple)) { return int_value; }
         if (int_value % multiple == 0) { return int_value; }
 
-        return ((int_value / multiple) + 1) * multiple;
+        return (int_value > 0 ? (int_value / multiple) + 1 : int_value / multiple) * multiple;
     }
 
     /// Rounds the value down to the closest multiple of the provided value.
@@ -343,7 +343,7 @@ public static class MathHelper
         if (int_value.Equals(multiple)) { return int_value; }
         if (int_value % multiple == 0) { return int_value; }
 
-        return ((int) (int_value / multiple)) * multiple;
+        return (int_value < 0 ? (int_value / multiple) - 1 : int_value / multiple) * multiple;
     }
 
     #endregion
