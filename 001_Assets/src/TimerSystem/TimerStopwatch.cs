@@ -78,6 +78,7 @@ namespace CyleBex
 		public override void clear()
 		{
 			PlayerPrefs.DeleteKey(this.build_save_key());
+			UnityEventManager.Instance.on_unity_update_event -= on_unity_update_listener;
 		}
 
 		private void on_unity_update_listener(float delta_time)
