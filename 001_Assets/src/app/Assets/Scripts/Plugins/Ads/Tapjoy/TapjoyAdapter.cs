@@ -506,7 +506,7 @@ public class TapjoyAdapter : AdWrapperBase, IIncentivized {
 
 	int get_spendable_points(int points) {
 		if (!PlayerPrefs.HasKey(m_lifetime_tapjoy_points_save_key)) {
-			LifeTimeTapjoyPoints = points;
+			LifeTimeTapjoyPoints = 0;
 		}
 
 		if (points == 0) {
