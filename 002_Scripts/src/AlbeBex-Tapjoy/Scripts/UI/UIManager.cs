@@ -199,7 +199,7 @@ public class UIManager : MonoBehaviourSingleton<UIManager>
         else if (!visible && get_faded_request_count(is_3D) != 0)
             return;
 
-        if (!is_3D && get_faded_request_count(is_3D) > 0)
+        if (!is_3D && get_faded_request_count(true) > 0)
             play_faded_background_tweens(!visible, true, is_instant);
 
         play_faded_background_tweens(visible, is_3D, is_instant);
