@@ -147,7 +147,7 @@ public class UIScrollableBase : MonoBehaviour
         int data_index_new = System.Array.IndexOf(m_data, m_widgets[0].Data);
         if (data_index_new + m_num_widgets > data.Length)
         {
-            int difference = m_data.Length - data.Length;
+            int difference = data_index_new + m_num_widgets - data.Length;
             data_index_new -= difference;
             var direction = (m_scroll_view.contentPivot == UIWidget.Pivot.Top) ? -1 : 1;
             var dy = CellHeight * direction;
@@ -487,11 +487,13 @@ public class UIScrollableBase : MonoBehaviour
 
         var dy = 0f;
         var scroll_view_y = m_scroll_view_transform.localPosition.y;
+        var is_top = m_scroll_view.contentPivot == UIWidget.Pivot.Top;
+        var y_limit = is_top ? m_y_max : m_y_min;
 
-        if (scroll_view_y < 0)
+        if (is_top ? scroll_view_y < 0 : scroll_view_y > 0)
             dy = -scroll_view_y * m_spring_power;
-        else if (Mathf.Abs(scroll_view_y) > Mathf.Abs(m_y_max))
-            dy = (m_y_max - scroll_view_y) * m_spring_power;
+        else if (Mathf.Abs(scroll_view_y) > Mathf.Abs(y_limit))
+            dy = (y_limit - scroll_view_y) * m_spring_power;
 
         if (Mathf.Abs(dy) > 0.1f)
         {
