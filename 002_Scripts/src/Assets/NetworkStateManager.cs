@@ -54,6 +54,11 @@ public class NetworkStateManager : MonoBehaviour
 		}
 		else
 		{
+			if (ping_event != null)
+			{
+				s_ping_event += ping_event;
+			}
+
 			if (s_connected_event != null)
 			{
 				if (s_is_connected)
