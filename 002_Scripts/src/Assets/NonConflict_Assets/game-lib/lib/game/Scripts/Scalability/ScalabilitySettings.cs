@@ -144,6 +144,13 @@ public class ScalabilitySettings : MonoBehaviour
 
 	public void OnEnable()
 	{
+		ScalabilityManager.DeviceCategories device_type = ScalabilityManager.get_current_device_category_static();
+		for (int i = 0; i < m_device_settings.Length && m_current_device_setting == null; ++i)
+		{
+			if (m_device_settings[i].device_type == device_type)
+				m_current_device_setting = m_device_settings[i];
+		}
+
 		if (get_object_enabled() == false)
 		{
 			if (m_affect_children_also)
