@@ -164,6 +164,7 @@ public class LinkBtnManager : MonoBehaviour
 
     private IEnumerator display_top_priority_button()
     {
+        m_displaying = true;
         while (!m_can_show_link_buttons)
         {
             yield return new WaitForSeconds(TIME_BETWEEN_NETWORK_CHECKS);
@@ -191,8 +192,8 @@ public class LinkBtnManager : MonoBehaviour
                 t += lerp_step_value * Time.deltaTime;
             }
             m_current_button_obj.transform.localPosition = m_end_pos;
-            m_displaying = false;
         }
+        m_displaying = false;
     }
 
     /// <summary>
