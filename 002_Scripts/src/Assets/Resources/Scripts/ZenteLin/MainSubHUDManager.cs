@@ -259,7 +259,7 @@ public class MainSubHUDManager : UIPanelManager
 		{
 			Arrows arrow = m_arrow_queue.Dequeue();
 			int index = get_index_for_arrow(arrow);
-			if (MathHelper.within(index, 0, m_arrows.Length))
+			if (MathHelper.within(index, 0, m_arrows.Length) && !m_arrows[index].is_showing())
 			{
 				m_arrows[index].set_is_showing(true);
 				StartCoroutine(show_menu_coroutine(arrow, false));
@@ -328,6 +328,7 @@ public class MainSubHUDManager : UIPanelManager
 				if(mission_manager == null || mission_manager.get_current_mission().get_tutorial_arrow() == arrow.get_arrow_type())
 				{
 					arrow.set_arrow_visible(true);
+					arrow.set_is_showing(true);
 					start_animating(arrow);
 					
 					UIButton[] buttons = arrow.get_animation_dismissal_button();
@@ -359,16 +360,22 @@ public class MainSubHUDManager : UIPanelManager
 						}
 					}
 				}
+				else if (m_arrow_queue.Count > 0 && m_arrow_queue.Peek() == which)
+				{
+					m_arrow_queue.Dequeue();
+				}
 			}
 			else
 			{
 				arrow.set_arrow_visible(true);
+				arrow.set_is_showing(true);
 				start_animating(arrow);
 				
 				if (bring_in_hidable_hud)
 				{
 					BringIn(m_hideable_hud, MENU_DIRECTION.Auto);
 					m_game_ui_manager_ref.switched_to_sub_panel(m_hideable_hud);
+					stop_waiting_for_hud_hide();
 					start_wait_for_hud_hide();
 				}
 			}
@@ -376,6 +383,10 @@ public class MainSubHUDManager : UIPanelManager
 		else
 		{
 			Debug.Log("m_arrow_ptrs are null!");
+			if (m_arrow_queue.Count > 0 && m_arrow_queue.Peek() == which)
+			{
+				m_arrow_queue.Dequeue();
+			}
 		}
 	}
 
