@@ -19,7 +19,7 @@ public class MessageItem : MonoBehaviour
     {
         if (m_message_lifetime > 0.0f)
         {
-            StartCoroutine(wait_for_destruction(m_message_lifetime, m_message_lifetime * m_percent_of_time_animating));
+            MonoBehaviourSingleton<MessageManager>.Instance.StartCoroutine(wait_for_destruction(m_message_lifetime, m_message_lifetime * m_percent_of_time_animating));
         }
 
         DepthManager.setup_render_queue(gameObject, DepthManager.DepthValues.DEPTH_UI10);
