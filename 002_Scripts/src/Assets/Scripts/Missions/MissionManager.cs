@@ -22,6 +22,7 @@ public class MissionManager : MonoBehaviour {
   private bool m_waiting_for_complete_screen_to_finish;
   private BitArray m_prerequisite_completion_status;
   private int m_start_pulsating_coroutine_instances;
+  private int m_pulsate_generation;
   private bool m_pulsating;
   private int m_num_times_missions_reset;
   private int m_num_missions_complete;
@@ -213,7 +214,7 @@ public class MissionManager : MonoBehaviour {
     if (m_prerequisite_completion_status[mission.get_prerequisite_mission_index()]) {
       return;
     }
-    if (!m_current_mission.is_not_interruptable() && !m_waiting_for_complete_screen_to_finish) {
+    if (!m_current_mission.is_not_interruptable() && !m_waiting_for_complete_screen_to_finish && m_paused_mission == null) {
       MessageManager.display_message_static(MessageManager.MessageTypes.MSG_NEW_MISSION_INTERRUPTED);
       m_paused_mission = m_current_mission;
       m_paused_mission.unregister_state_change_handler(new Mission.MissionStateChangeHandler(this.handle_mission_change));
@@ -458,6 +459,9 @@ public class MissionManager : MonoBehaviour {
       if (m_paused_mission) {
         normal_mission_id = m_paused_mission.get_mission_identifier();
         m_paused_mission.save_instance_data(scene);
+        if (m_current_mission.is_global_mission()) {
+          global_mission_id = m_current_mission.get_mission_identifier();
+        }
       } else {
         if (m_current_mission.is_global_mission()) {
           global_mission_id = m_current_mission.get_mission_identifier();
@@ -661,7 +665,12 @@ public class MissionManager : MonoBehaviour {
 
   private IEnumerator start_pulsating_tutorial_object_coroutine() {
     m_start_pulsating_coroutine_instances++;
+    int generation = ++m_pulsate_generation;
     while (m_start_pulsating_coroutine_instances > 1) {
+      if (generation != m_pulsate_generation) {
+        m_start_pulsating_coroutine_instances--;
+        yield break;
+      }
       yield return new WaitForFixedUpdate();
     }
     float m_scale_over_time_duration = 0.4f;
@@ -702,8 +711,8 @@ public class MissionManager : MonoBehaviour {
         }
       }
       pBtn.transform.localScale = pulsating_base_scale;
-      m_start_pulsating_coroutine_instances--;
     }
+    m_start_pulsating_coroutine_instances--;
   }
 
   public void force_mission_complete()//for testing
