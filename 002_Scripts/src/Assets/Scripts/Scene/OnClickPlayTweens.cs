@@ -32,6 +32,7 @@ public class OnClickPlayTweens : OnClickBase
 	private void OnEnable()
     {
         on_play_tween_opened += on_play_tween_opened_listener;
+        on_play_tween_closed += on_play_tween_closed_listener;
     }
 
     private void OnDisable()
@@ -47,11 +48,13 @@ public class OnClickPlayTweens : OnClickBase
         }
 
         on_play_tween_opened -= on_play_tween_opened_listener;
+        on_play_tween_closed -= on_play_tween_closed_listener;
     }
     
     private void OnDestroy()
     {
         on_play_tween_opened -= on_play_tween_opened_listener;
+        on_play_tween_closed -= on_play_tween_closed_listener;
     }
 
     private void on_play_tween_opened_listener(OnClickPlayTweens tween)
@@ -94,6 +97,7 @@ public class OnClickPlayTweens : OnClickBase
                 StopAllCoroutines();
             }
             m_displaying_tweens = false;
+            TweenHelper.play(m_tweens, false, false);
         }
     }
 
