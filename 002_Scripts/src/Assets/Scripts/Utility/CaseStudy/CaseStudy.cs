@@ -224,6 +224,7 @@ public class CaseStudy : MonoBehaviour
 		}
 		m_my_case = new_profile_case;
 		save_profile_case();
+		send_event();
 	}
 
 	private Case create_profile_case()
