@@ -13,7 +13,7 @@ public static class DebugOptionsPlugins
 	private const string SEPARATOR = "-----";
 
 	private const string VARIABLE_VALUE_OVERRIDE_FORMAT = "Current Value = <color={0}>{1}</color>";
-	private const string VARIABLE_VALUE_FORMAT = "Current Value = {0}";
+	private const string VARIABLE_VALUE_FORMAT = "Current Value = {1}";
 
 	//---------------------------------------------------------------------------------------------------
 	[DebugMenuMainFunction("[Plugins]", 10)]
