@@ -28,7 +28,7 @@ public class AsyncResult<T> : AsyncResult {
     public static AsyncResult<T> failure() {
         return new AsyncResult<T> {
             ResultType = AsyncResultType.Failure,
-            IsDone = false,
+            IsDone = true,
             m_progress = 0f,
             UnderlyingRequest = null,
             Asset = default(T),
