@@ -177,9 +177,9 @@ public class ResourceLoader : MonoBehaviour
 		}
 
 		ResourceLoader last_resource_loader = s_hardware_back_resource_stack.last();
-		while (last_resource_loader != null)
+		while (s_hardware_back_resource_stack.Count > 0)
 		{
-			if (last_resource_loader.IsActive)
+			if (last_resource_loader.is_active())
 			{
 				last_resource_loader.unload();
 				return true;
