@@ -2293,6 +2293,7 @@ public class BonusManager : MonoBehaviour
             }
             else
             {
+                deactivate_power(BonusTypes.TossPrize);
                 yield break;
             }
             Vector3 start_position = prize_to_toss.transform.position;
@@ -2376,6 +2377,9 @@ public class BonusManager : MonoBehaviour
                 }
                 else
                 {
+                    m_prize_claw_manager.return_to_basket();
+                    m_tractor_beam_target = null;
+                    m_can_activate_power = true;
                     yield break;
                 }
 
