@@ -160,7 +160,7 @@ public class ItemCollectionMission : Mission
 			case ItemCollectionMissionType.COLLECT_ANY:
 				return m_num_collected [0] + "/" + m_num_to_collect;
 			case ItemCollectionMissionType.COLLECT_SEQUENCE:
-				return (m_num_collected [0] + (m_num_to_collect * m_num_collected [1])) + "/" + (m_num_collected.Length * m_num_to_collect);
+				return (m_num_collected [0] + (m_items.Length * m_num_collected [1])) + "/" + (m_items.Length * m_num_to_collect);
 			}
 		}
 		return base.get_progress_text ();
@@ -183,7 +183,7 @@ public class ItemCollectionMission : Mission
 				set_progress ((float)m_num_collected [0] / (float)m_num_to_collect);
 				break;
 			case ItemCollectionMissionType.COLLECT_SEQUENCE:
-				set_progress ((float)(m_num_collected [0] + (m_num_to_collect * m_num_collected [1])) / ((float)((m_num_collected.Length) * (m_num_to_collect))));
+				set_progress ((float)(m_num_collected [0] + (m_items.Length * m_num_collected [1])) / ((float)((m_items.Length) * (m_num_to_collect))));
 				break;
 			}
 		}
