@@ -32,6 +32,8 @@ public class Laser : MonoBehaviour
 
     bool m_laser_expanding = true;
 
+    Coroutine m_pulsate_coroutine = null;
+
     public void init()
     {
         m_line_renderer = GetComponent<LineRenderer>();
@@ -57,7 +59,20 @@ public class Laser : MonoBehaviour
 
         if (is_enabled)
         {
-            StartCoroutine(pulsate_laser());
+            if (m_pulsate_coroutine != null)
+            {
+                StopCoroutine(m_pulsate_coroutine);
+                m_pulsate_coroutine = null;
+
+                PrizeClawManager prize_claw_manager = PrizeClawManager.get_instance();
+
+                if (prize_claw_manager)
+                {
+                    prize_claw_manager.unregister_claw_event_handler(turn_off_laser_during_claw_switch, PrizeClawManager.ClawEventEnum.CLAW_SWITCH_REQUEST);
+                }
+            }
+
+            m_pulsate_coroutine = StartCoroutine(pulsate_laser());
         }
     }    
     
@@ -183,6 +198,7 @@ public class Laser : MonoBehaviour
 
         }
 
+        m_pulsate_coroutine = null;
 
         if (prize_claw_manager)
         {
