@@ -91,7 +91,10 @@ public abstract class MissionBase : MonoBehaviour
 		m_current_amount = 0;
 
 		// hand out supplies if this is a game mission 
-		give_reward(0, m_start_supplies_coins, 0, m_start_supplies_energy, m_start_supplies_item);
+		if (m_use_starting_supplies)
+		{
+			give_reward(0, m_start_supplies_coins, 0, m_start_supplies_energy, m_start_supplies_item);
+		}
 
 		// a child class is in charge of mission logic so pass this call off
 		return start_or_resume_mission(end_mission_callback, update_mission_callback);
