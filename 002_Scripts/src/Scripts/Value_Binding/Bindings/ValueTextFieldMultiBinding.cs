@@ -35,14 +35,7 @@ public class ValueTextFieldMultiBinding : ValueBindingBase
 	
 	void OnDestroy() 
 	{
-		for (int index = 0; index < m_values.Count; ++index)
-		{
-			if (m_values[index] != null)
-			{
-				m_values[index].on_changed_event -= on_value_changed_listener;
-				m_values[index].on_disconnect_event -= on_value_disconnect_listener;
-			}
-		}
+		clear_values();
 	}
 
 	void on_value_changed_listener(NamedValueBase value_in)
@@ -55,6 +48,20 @@ public class ValueTextFieldMultiBinding : ValueBindingBase
 		value_in.on_disconnect_event -= on_value_disconnect_listener;
 		
 		m_values.Remove(value_in);
+	}
+
+	void clear_values()
+	{
+		for (int index = 0; index < m_values.Count; ++index)
+		{
+			if (m_values[index] != null)
+			{
+				m_values[index].on_changed_event -= on_value_changed_listener;
+				m_values[index].on_disconnect_event -= on_value_disconnect_listener;
+			}
+		}
+
+		m_values.Clear();
 	}
 
 	void set_text()
@@ -126,6 +133,8 @@ public class ValueTextFieldMultiBinding : ValueBindingBase
 			return;
 		}
 		
+		clear_values();
+
 		// if get any nulls - restart the update loop
 		for (int index = 0; index < m_named_values.Length; ++index)
 		{
@@ -133,7 +142,7 @@ public class ValueTextFieldMultiBinding : ValueBindingBase
 
 			if (named_value == null)
 			{
-				m_values.Clear();
+				clear_values();
 				break;
 			}
 
