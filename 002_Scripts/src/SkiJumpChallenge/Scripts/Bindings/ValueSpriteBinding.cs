@@ -34,7 +34,12 @@ public class ValueSpriteBinding : ValueStringBinding
 	{
 		if (m_sprite != null)
 		{
-			trigger_binding(null, m_sprite.spriteName);
+			string sprite_name = m_sprite.spriteName;
+			if ((m_suffix != string.Empty) && (sprite_name != null) && sprite_name.EndsWith(m_suffix, StringComparison.Ordinal))
+			{
+				sprite_name = sprite_name.Substring(0, sprite_name.Length - m_suffix.Length);
+			}
+			trigger_binding(null, sprite_name);
 		}
 	}
 
