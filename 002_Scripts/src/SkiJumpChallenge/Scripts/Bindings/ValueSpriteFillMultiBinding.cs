@@ -203,6 +203,7 @@ public class ValueSpriteFillMultiBinding : ValueBindingBase
 			{
 				m_current_value = m_target_value;
 				set_fill();
+				break;
 			}
 
 			// wait until the next update
@@ -305,7 +306,10 @@ public class ValueSpriteFillMultiBinding : ValueBindingBase
 			if (m_value_min != null)
 			{
 				m_min = m_value_min.get_value();
-				TargetValue = m_value_progress.get_value();
+				if (m_value_progress != null)
+				{
+					TargetValue = m_value_progress.get_value();
+				}
 				m_value_min.on_changed_event += on_value_changed_listener;
 				m_value_min.on_disconnect_event += on_value_disconnect_listener;
 			}
@@ -319,7 +323,10 @@ public class ValueSpriteFillMultiBinding : ValueBindingBase
 			if (m_value_max != null)
 			{
 				m_max = m_value_max.get_value();
-				TargetValue = m_value_progress.get_value();
+				if (m_value_progress != null)
+				{
+					TargetValue = m_value_progress.get_value();
+				}
 				m_value_max.on_changed_event += on_value_changed_listener;
 				m_value_max.on_disconnect_event += on_value_disconnect_listener;
 			}
