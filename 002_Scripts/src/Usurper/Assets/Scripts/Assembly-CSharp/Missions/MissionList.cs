@@ -158,7 +158,7 @@ public class MissionList : MonoBehaviour
 		{
 			m_update_mission_callback();
 		}
-		if ((bool)m_mission_list[m_mission_index])
+		if (MathHelper.within(m_mission_index, 0, m_mission_list.Count) && (bool)m_mission_list[m_mission_index])
 		{
 			m_mission_list[m_mission_index].save_instance_data(GameBase.get_scene_number_static(), m_mission_list_id);
 		}
@@ -251,12 +251,13 @@ public class MissionList : MonoBehaviour
 	private void pick_random_mission()
 	{
 		int mission_index = m_mission_index;
-		m_mission_index = UnityEngine.Random.Range(0, m_mission_list.Count - 1);
-		if (m_mission_index >= mission_index)
+		bool has_previous = mission_index >= 0 && m_mission_list.Count > 1;
+		m_mission_index = UnityEngine.Random.Range(0, m_mission_list.Count - (has_previous ? 1 : 0));
+		if (has_previous && m_mission_index >= mission_index)
 		{
 			m_mission_index++;
 		}
-		for (int i = 0; !m_mission_list[m_mission_index].is_mission_locked() && i < m_mission_list.Count; i++)
+		for (int i = 0; m_mission_list[m_mission_index].is_mission_locked() && i < m_mission_list.Count; i++)
 		{
 			m_mission_index++;
 			if (m_mission_index == mission_index)
@@ -281,7 +282,7 @@ public class MissionList : MonoBehaviour
 		if (m_mission_index >= m_mission_list.Count)
 		{
 			m_mission_index = 0;
-			while ((bool)m_mission_list[m_mission_index])
+			while (m_mission_index < m_mission_list.Count && !(bool)m_mission_list[m_mission_index])
 			{
 				m_mission_index++;
 			}
