@@ -36,6 +36,7 @@ public class LoadScene : MonoBehaviour
     private void request_pending_android_permission()
     {
         NativeUtilitiesCallbackManager.OnRequestPermissionsResultGranted -= on_request_permissions_result_granted_listener;
+        NativeUtilitiesCallbackManager.OnRequestPermissionsResultDenied -= on_request_permissions_result_denied_listener;
         while (m_pending_android_permissions.Count > 0)
         {
             CyleBex.NativeUtilities.AndroidDangerousPermissions permission =
@@ -58,6 +59,8 @@ public class LoadScene : MonoBehaviour
 
         NativeUtilitiesCallbackManager.OnRequestPermissionsResultGranted += 
             on_request_permissions_result_granted_listener;
+        NativeUtilitiesCallbackManager.OnRequestPermissionsResultDenied +=
+            on_request_permissions_result_denied_listener;
         DeviceUtilities.check_and_request_permission(
             m_pending_android_permissions.Dequeue());
     }
