@@ -689,12 +689,12 @@ public class PuzzleManager : MonoBehaviour
             SaveSystem.delete_key("PuzzleManager::scene_" + scene_number + "::current_puzzle_rank");
             SaveSystem.delete_key("PuzzleManager::scene_" + scene_number + "::times_puzzle_completed");
 
-            SaveSystem.set_int("PzlMgr::s_" + scene_number + "::pzl" + scene_number + "::ppc", puzzle_pieces_count);
-            UnityHelper.save_bitarray_with_prefix("PzlMgr::s_" + scene_number + "::pzl" + scene_number + "::has_puzzle_pieces-p", has_puzzle_pieces);
-            UnityHelper.save_bitarray_with_prefix("PzlMgr::s_" + scene_number + "::pzl" + scene_number + "::is_spawnable-p", is_spawnable);
+            SaveSystem.set_int("PzlMgr::s_" + scene_number + "::pzl" + m_puzzle_roots[0].index + "::ppc", puzzle_pieces_count);
+            UnityHelper.save_bitarray_with_prefix("PzlMgr::s_" + scene_number + "::pzl" + m_puzzle_roots[0].index + "::has_puzzle_pieces-p", has_puzzle_pieces);
+            UnityHelper.save_bitarray_with_prefix("PzlMgr::s_" + scene_number + "::pzl" + m_puzzle_roots[0].index + "::is_spawnable-p", is_spawnable);
 
-            SaveSystem.set_int("PzlMgr::s_" + scene_number + "::pzl" + scene_number + "::rank", current_rank);
-            SaveSystem.set_int("PzlMgr::s_" + scene_number + "::pzl" + scene_number + "::times_completed", times_completed);
+            SaveSystem.set_int("PzlMgr::s_" + scene_number + "::pzl" + m_puzzle_roots[0].index + "::rank", current_rank);
+            SaveSystem.set_int("PzlMgr::s_" + scene_number + "::pzl" + m_puzzle_roots[0].index + "::times_completed", times_completed);
         }
     }
 
