@@ -40,25 +40,32 @@ public static class SaveSystem
 		{
 			foreach (string line in File.ReadAllLines(path))
 			{
-				string[] parts = line.Split('\t');
-				if (parts.Length != 3)
-					continue;
+				try
+				{
+					string[] parts = line.Split('\t');
+					if (parts.Length != 3)
+						continue;
 
-				string key = decode(parts[0]);
-				if (s_nodes.ContainsKey(key))
-					continue;
+					string key = decode(parts[0]);
+					if (s_nodes.ContainsKey(key))
+						continue;
 
-				FileSaveNodeBase node;
-				if (parts[1] == "i")
-					node = new FileSaveNodeInt(parts[0], key, int.Parse(parts[2], CultureInfo.InvariantCulture));
-				else if (parts[1] == "f")
-					node = new FileSaveNodeFloat(parts[0], key, float.Parse(parts[2], CultureInfo.InvariantCulture));
-				else
-					node = new FileSaveNodeString(parts[0], key, decode(parts[2]));
+					FileSaveNodeBase node;
+					if (parts[1] == "i")
+						node = new FileSaveNodeInt(parts[0], key, int.Parse(parts[2], CultureInfo.InvariantCulture));
+					else if (parts[1] == "f")
+						node = new FileSaveNodeFloat(parts[0], key, float.Parse(parts[2], CultureInfo.InvariantCulture));
+					else
+						node = new FileSaveNodeString(parts[0], key, decode(parts[2]));
 
-				s_nodes[key] = node;
-				if (!PlayerPrefs.HasKey(key))
-					node.save_to_prefs();
+					s_nodes[key] = node;
+					if (!PlayerPrefs.HasKey(key))
+						node.save_to_prefs();
+				}
+				catch (FormatException e)
+				{
+					Debug.LogWarning("SaveSystem: save file line unreadable, skipped: " + e.Message);
+				}
 			}
 		}
 		catch (Exception e) when (e is FormatException || e is IOException)
