@@ -165,7 +165,7 @@ namespace Host
 				"m_rope", rope.GetComponent<RopeDraw>(),
 				"m_far_right", marker(machine, "FarRight", new Vector3(0.9f, 0.95f, 0.9f)).transform,
 				"m_near_left", marker(machine, "NearLeft", new Vector3(-0.9f, 0.95f, -0.9f)).transform,
-				"m_over_basket", marker(machine, "OverBasket", new Vector3(-0.5f, 0.95f, -0.5f)).transform,
+				"m_over_basket", marker(machine, "OverBasket", new Vector3(-0.75f, 0.95f, -0.75f)).transform,
 				"m_claw_parent", claw_parent.transform,
 				"m_first_grabs_modifiers", new float[] { 2.0f, 2.0f, 1.5f },
 				"m_strength_rank_values", new float[] { 1000f, 1200f, 1400f, 1600f, 1800f },
