@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using Xunit;
@@ -209,7 +210,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void events_below_the_ab_metrics_level_are_not_sent_and_the_ab_page_marks_the_override()
+		public void events_below_the_ab_metrics_level_are_not_sent_and_the_ab_page_shows_each_value_marking_the_override()
 		{
 			using (Game game = new Game())
 			{
@@ -224,6 +225,7 @@ namespace Tests
 
 				output = gui(game, "[Go Back]", "[Plugins]", "[ABVariables]", "Variables...", "CyleBex_MetricsLevel");
 				Assert.Contains("GUI Button: Current Value = <color=#ff00ffff>40</color>", output);
+				Assert.Contains("GUI Button: Current Value = 6", gui(game, "[Go Back]", "Incentivized_RewardAmount"));
 			}
 		}
 
@@ -236,10 +238,14 @@ namespace Tests
 				int chosen = (int)game.type("UnityEngine.PlayerPrefs").GetInt("CaseStudy::FirstSession", -1);
 				Assert.InRange(chosen, 0, 1);
 				string metrics_value = (chosen == 0) ? "Control" : "Variant";
+				IEnumerable<string> sent = game.type("FlurryGeneric").recorded_events;
+				Assert.Contains(sent, sent_event => sent_event.StartsWith("FirstSessionCase {Phylum=" + metrics_value + ","));
 
 				game.restart();
 				Assert.Equal(chosen, (int)game.type("UnityEngine.PlayerPrefs").GetInt("CaseStudy::FirstSession", -1));
 				Assert.Contains("FirstSessionCase=" + metrics_value + ",", game.run("wait 1", "pause"));
+				sent = game.type("FlurryGeneric").recorded_events;
+				Assert.DoesNotContain(sent, sent_event => sent_event.StartsWith("FirstSessionCase "));
 			}
 		}
 

@@ -192,6 +192,45 @@ namespace Tests
 			}
 		}
 
+		/// <summary>
+		/// The screen point where the main camera shows the floor, at the place that in_view clears for that item.
+		/// </summary>
+		static string floor_point(Game game, string name)
+		{
+			dynamic item = in_view(game, name);
+			string point = screen_point(game, item);
+			item.transform.position = vector(game, 0.7f, 0.1f, 0.7f);
+			game.run("wait 0.2");
+			return point;
+		}
+
+		[Fact]
+		public void a_flick_or_a_tractor_beam_touched_on_the_floor_ends_and_leaves_the_claw_free()
+		{
+			using (Game game = arcade(4))
+			{
+				string point = floor_point(game, "DalraTecVeryCommon(Clone)");
+				game.run("tap Power3", "wait 0.5", "touch began " + point, "touch ended " + point, "wait 3");
+
+				Assert.Equal(5, energy(game));
+				Assert.False((bool)bonus_manager(game).is_joystick_disabled());
+			}
+			using (Game game = space(2))
+			{
+				string point = floor_point(game, "SpacesuitVeryCommon(Clone)");
+				game.run("tap Power1", "wait 0.5", "touch began " + point, "touch ended " + point);
+				Assert.Equal(15, energy(game));
+				game.run("wait 8");
+				Assert.False((bool)bonus_manager(game).is_joystick_disabled());
+
+				int energy_left = energy(game);
+				dynamic prize = in_view(game, "SpacesuitVeryCommon(Clone)");
+				point = screen_point(game, prize);
+				game.run("tap Power1", "wait 0.5", "touch began " + point, "touch ended " + point);
+				Assert.Equal(energy_left - 15, energy(game));
+			}
+		}
+
 		[Fact]
 		public void phase_out_vaporizes_the_coins_for_its_time_then_the_machine_refills()
 		{
