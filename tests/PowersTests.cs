@@ -110,6 +110,14 @@ namespace Tests
 			return x.ToString("F1", CultureInfo.InvariantCulture) + " " + y.ToString("F1", CultureInfo.InvariantCulture);
 		}
 
+		/// <summary>
+		/// Taps that power's HUD button, then touches the screen at that point, where the power takes its target.
+		/// </summary>
+		static void use_power_at(Game game, string power_button, string point)
+		{
+			game.run("tap " + power_button, "wait 0.5", "touch began " + point, "touch ended " + point);
+		}
+
 		static System.Collections.Generic.List<dynamic> items(Game game)
 		{
 			System.Collections.Generic.List<dynamic> list = new System.Collections.Generic.List<dynamic>();
@@ -168,7 +176,8 @@ namespace Tests
 			{
 				dynamic prize = in_view(game, "DalraTecVeryCommon(Clone)");
 				string point = screen_point(game, prize);
-				game.run("tap Power3", "wait 0.5", "touch began " + point, "touch ended " + point, "wait 3");
+				use_power_at(game, "Power3", point);
+				game.run("wait 3");
 
 				Assert.Equal(5, energy(game));
 				Assert.True(prize == null);
@@ -183,7 +192,7 @@ namespace Tests
 			{
 				dynamic prize = in_view(game, "SpacesuitVeryCommon(Clone)");
 				string point = screen_point(game, prize);
-				game.run("tap Power1", "wait 0.5", "touch began " + point, "touch ended " + point);
+				use_power_at(game, "Power1", point);
 				Assert.Equal(15, energy(game));
 				game.run("wait 12");
 
@@ -210,7 +219,8 @@ namespace Tests
 			using (Game game = arcade(4))
 			{
 				string point = floor_point(game, "DalraTecVeryCommon(Clone)");
-				game.run("tap Power3", "wait 0.5", "touch began " + point, "touch ended " + point, "wait 3");
+				use_power_at(game, "Power3", point);
+				game.run("wait 3");
 
 				Assert.Equal(5, energy(game));
 				Assert.False((bool)bonus_manager(game).is_joystick_disabled());
@@ -218,7 +228,7 @@ namespace Tests
 			using (Game game = space(2))
 			{
 				string point = floor_point(game, "SpacesuitVeryCommon(Clone)");
-				game.run("tap Power1", "wait 0.5", "touch began " + point, "touch ended " + point);
+				use_power_at(game, "Power1", point);
 				Assert.Equal(15, energy(game));
 				game.run("wait 8");
 				Assert.False((bool)bonus_manager(game).is_joystick_disabled());
@@ -226,7 +236,7 @@ namespace Tests
 				int energy_left = energy(game);
 				dynamic prize = in_view(game, "SpacesuitVeryCommon(Clone)");
 				point = screen_point(game, prize);
-				game.run("tap Power1", "wait 0.5", "touch began " + point, "touch ended " + point);
+				use_power_at(game, "Power1", point);
 				Assert.Equal(energy_left - 15, energy(game));
 			}
 		}
