@@ -36,8 +36,8 @@ public abstract class CaseStudyManager : MonoBehaviour
 		for (int i = 0; i < m_all_case_studies.Length; ++i)
 		{
 			m_all_case_studies[i].init();
-			CaseStudy.on_new_ab_case_event += on_case_study_event;
 		}
+		CaseStudy.on_new_ab_case_event += on_case_study_event;
 	}
 
 	protected void load_case_study_manager()
