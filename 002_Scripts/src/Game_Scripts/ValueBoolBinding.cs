@@ -260,11 +260,11 @@ public class ValueBoolBinding : ValueBindingBase
             return;
         }
         // No value registry yet.
-        if (NamedValueRegistry.Root == null)
+        if (!cache_value_registry())
         {
             return;
         }
-        NamedValueBase value_base = NamedValueRegistry.Root.get_named_value(m_named_value);
+        NamedValueBase value_base = m_value_registry.get_named_value(m_named_value);
         if (value_base == null)
         {
         	return;
