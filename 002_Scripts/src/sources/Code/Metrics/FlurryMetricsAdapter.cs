@@ -24,8 +24,7 @@ public class FlurryMetricsAdapter : IMetricsAdapter
     public void init(string advertising_id, bool new_player, bool test_mode)
     {
         m_test_mode = test_mode;
-        m_user_id = advertising_id ?? string.Empty;
-        m_sampling_bucket = get_sampling_bucket(m_user_id);
+        m_sampling_bucket = get_sampling_bucket(advertising_id ?? string.Empty);
         m_initialized = true;
 
         if (new_player && can_send_event())

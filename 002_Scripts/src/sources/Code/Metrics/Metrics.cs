@@ -29,8 +29,8 @@ public class Metrics : Singleton<Metrics>
         string user_id = UserIDs.get_user_id();
         foreach (IMetricsAdapter adapter in metrics.m_adapters)
         {
-            adapter.init(advertising_id, new_player, test_mode);
             adapter.set_user_id(user_id);
+            adapter.init(advertising_id, new_player, test_mode);
         }
 
         UserIDs.on_user_id_changed_event += metrics.on_user_id_changed_listener;
