@@ -95,7 +95,7 @@ namespace Host
 			add<HelpTipManager>(root("HelpTipManager"), "m_tip_prefab", new ResourceID("help_tip"));
 
 			build_claw(scene_number, prefabs, machine);
-			build_joysticks(scene_number);
+			build_joysticks(prefabs);
 			BonusItem[] trade_ins;
 			BonusItem[] gems = build_bonuses(scene_number, prefabs, out trade_ins);
 			ItemBase[] first_prizes;
@@ -189,30 +189,29 @@ namespace Host
 		}
 
 		/// <summary>
-		/// The joystick: JoystickParent turns with the touches, the joystick of the machine under it, and two joysticks
-		/// to unlock for each machine.
+		/// The joystick: JoystickParent turns with the touches and shows a copy of the current joystick's object; the
+		/// joystick of each machine and two joysticks to unlock for each machine lie in the prefabs.
 		/// </summary>
-		static void build_joysticks(int scene_number)
+		static void build_joysticks(GameObject prefabs)
 		{
 			GameObject parent = root("JoystickParent");
 			add<JoystickParent>(parent);
-			Joystick arcade = joystick(parent, "ArcadeJoystick", 1);
-			Joystick space = joystick(parent, "SpaceJoystick", 1);
-			(scene_number == 0 ? space : arcade).gameObject.SetActive(false);
+			add<ValueObjectBinding>(parent, "m_named_value", "JoystickManager.current_joystick");
 			add<JoystickManager>(root("JoystickManager"),
-				"m_default_arcade_joystick", arcade,
-				"m_unlockable_arcade_joysticks", new Joystick[] { joystick(parent, "ProJoystick", 2), joystick(parent, "MasterJoystick", 3) },
-				"m_default_space_joystick", space,
-				"m_unlockable_space_joysticks", new Joystick[] { joystick(parent, "PlasmaJoystick", 2), joystick(parent, "QuantumJoystick", 3) },
+				"m_default_arcade_joystick", joystick(prefabs, "ArcadeJoystick", 1),
+				"m_unlockable_arcade_joysticks", new Joystick[] { joystick(prefabs, "ProJoystick", 2), joystick(prefabs, "MasterJoystick", 3) },
+				"m_default_space_joystick", joystick(prefabs, "SpaceJoystick", 1),
+				"m_unlockable_space_joysticks", new Joystick[] { joystick(prefabs, "PlasmaJoystick", 2), joystick(prefabs, "QuantumJoystick", 3) },
 				"m_accuracy_rank_values", new float[] { 1.0f, 1.1f, 1.2f },
 				"m_xp_increase_rank_values", new float[] { 0f, 10f, 20f },
 				"m_energy_regen_rank_values", new float[] { 6f, 5f, 4f });
 		}
 
+		// the Joystick sits on the stick, under the joystick's object: the claw's results name the joystick by that object
 		static Joystick joystick(GameObject parent, string name, int rank)
 		{
 			GameObject joystick_object = child(parent, name);
-			return add<Joystick>(joystick_object,
+			return add<Joystick>(child(joystick_object, "Stick"),
 				"m_accuracy", new Joystick.Stat { Name = "Accuracy", Rank = rank },
 				"m_xp_increase", new Joystick.Stat { Name = "XP Increase", Rank = rank },
 				"m_energy_regen", new Joystick.Stat { Name = "Energy Regen", Rank = rank },

@@ -241,13 +241,19 @@ namespace Tests
 		}
 
 		[Fact]
-		public void the_claw_shown_is_the_one_equipped()
+		public void the_claw_and_the_joystick_shown_are_the_ones_equipped_and_a_grab_reports_them()
 		{
-			using (Game game = arcade(before => save_int(before, "PrizeClawManager::scene_0::current_claw", 0)))
+			using (Game game = arcade(before => {
+				save_int(before, "PrizeClawManager::scene_0::current_claw", 0);
+				save_int(before, "JoystickwManager::scene_0::current_joystick", 0);
+			}))
 			{
 				string screen = game.run("screen");
 				Assert.Contains("GoldClaw(Clone)", screen);
 				Assert.DoesNotContain("ArcadeClaw", screen);
+				Assert.Contains("ProJoystick(Clone)", screen);
+				Assert.DoesNotContain("ArcadeJoystick", screen);
+				Assert.Contains("Joystick=ProJoystick,", game.run("tap Grab", "wait 8"));
 			}
 		}
 	}
