@@ -253,7 +253,7 @@ namespace Tests
 				Assert.DoesNotContain("ArcadeClaw", screen);
 				Assert.Contains("ProJoystick(Clone)", screen);
 				Assert.DoesNotContain("ArcadeJoystick", screen);
-				Assert.Contains("Joystick=ProJoystick,", game.run("tap Grab", "wait 8"));
+				Assert.Contains("Claw=GoldClaw, Joystick=ProJoystick,", game.run("tap Grab", "wait 8"));
 			}
 		}
 	}
